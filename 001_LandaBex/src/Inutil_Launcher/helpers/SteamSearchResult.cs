@@ -1,0 +1,15 @@
+using System.Net.Http;
+using System.Text.Json;
+using System.Web;
+using Inutil_Launcher.Models.Steam;
+
+
+namespace Inutil_Launcher.helpers
+{
+    public sealed class SteamSearchResult
+    {
+        public int AppId { get; set; }
+        public string Name { get; set; } = string.Empty;
+    }
+
+}

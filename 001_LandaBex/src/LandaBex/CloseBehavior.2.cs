@@ -1,0 +1,9 @@
+namespace LandaBex
+{
+    public enum CloseBehavior
+    {
+        CloseAutomatically,
+        MinimizeToTray,
+        Ask
+    }
+}

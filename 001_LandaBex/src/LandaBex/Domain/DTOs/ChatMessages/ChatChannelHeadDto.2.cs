@@ -1,0 +1,11 @@
+using System;
+
+namespace LandaBex.Domain.DTOs.ChatMessages
+{
+    public class ChatChannelHeadDto
+    {
+        public long ChannelId { get; set; }
+        public long LastMessageId { get; set; }
+        public DateTimeOffset? LastMessageAt { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace LandaBex.Domain.Users
+{
+    public class GameTagDTO
+    {
+
+        public string? nombre { get; set; }
+        public string? gamertag { get; set; }
+        public string? imagenBase64 { get; set; }
+        public bool usarImagenGoogle { get; set; } = false;
+    }
+}

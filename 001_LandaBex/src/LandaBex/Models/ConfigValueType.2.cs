@@ -1,0 +1,11 @@
+using System;
+
+namespace LandaBex.Models
+{
+    public enum ConfigValueType
+    {
+        String,
+        Number,
+        Boolean
+    }
+}

@@ -1,0 +1,11 @@
+namespace LandaBex.Models.Emulator;
+
+public enum EmulatorControlVisualKind
+{
+    FaceButton,
+    DPad,
+    Shoulder,
+    Trigger,
+    Analog,
+    System
+}

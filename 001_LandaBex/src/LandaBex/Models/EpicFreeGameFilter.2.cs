@@ -1,0 +1,8 @@
+namespace LandaBex.Models;
+
+public enum EpicFreeGameFilter
+{
+    Todos,
+    Activos,
+    Proximamente
+}

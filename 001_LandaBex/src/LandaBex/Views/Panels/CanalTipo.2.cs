@@ -1,0 +1,9 @@
+namespace LandaBex.Views.Panels
+{
+    public enum CanalTipo
+    {
+        Grupo,
+        Voz,
+        Texto
+    }
+}

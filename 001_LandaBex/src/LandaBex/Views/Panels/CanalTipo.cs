@@ -1,0 +1,12 @@
+/*
+ * Channel kinds: group, voice or text.
+ */
+namespace LandaBex.Views.Panels
+{
+    public enum CanalTipo
+    {
+        Grupo,
+        Voz,
+        Texto
+    }
+}

@@ -1,0 +1,9 @@
+namespace LandaBex.Views.Popups
+{
+    public enum ServerResourceType
+    {
+        Icon,
+        Image,
+        Cover
+    }
+}

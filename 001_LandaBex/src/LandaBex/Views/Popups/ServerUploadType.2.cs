@@ -1,0 +1,8 @@
+namespace LandaBex.Views.Popups
+{
+    public enum ServerUploadType
+    {
+        Icon,
+        LauncherImage
+    }
+}
