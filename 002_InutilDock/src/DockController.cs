@@ -53,6 +53,8 @@ namespace InutilDock
             CargarPlataformas();
         }
 
+        public void MouseSobreFormulario() => _icons.MouseSobreFormulario();
+
         private void CargarPlataformas()
         {
             string jsonPlataformas = Path.Combine(_launcherRoot, "DockPlataformas.json");

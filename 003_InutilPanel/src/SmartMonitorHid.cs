@@ -113,7 +113,7 @@ public sealed class SmartMonitorHid : IDisposable
 
         // For example, a 20-byte read returns a new 20-byte copy, while a full 64-byte read
         // returns the buffer itself.
-        return buffer[..read];
+        return buffer.AsSpan(0, read).ToArray();
     }
 
     public void Dispose()

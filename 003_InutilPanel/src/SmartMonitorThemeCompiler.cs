@@ -282,7 +282,7 @@ public static class SmartMonitorThemeCompiler
         try
         {
             using var font = new Font(fontFamily, fontSize, FontStyle.Regular, GraphicsUnit.Point);
-            using var brush = Brushes.White;
+            using var brush = new SolidBrush(Color.White);
             using var path = new GraphicsPath();
             // Converts the point size to pixels for AddString; e.g. 12 pt at 96 dpi gives 16 px.
             var em = font.SizeInPoints * graphics.DpiY / 72f;

@@ -149,7 +149,7 @@ public sealed class SystemMetricsProvider
                 process.Kill(true);
             }
 
-            var parts = output.Split(',', StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries);
+            var parts = output.Split(',').Select(part => part.Trim()).Where(part => part.Length > 0).ToArray();
             if (parts.Length >= 5)
             {
                 var memUsed = ParseInt(parts[2], 0);
