@@ -5,7 +5,10 @@
  * returns the original image URL instead, so callers receive either a local path or the remote
  * address.
  */
+using System;
+using System.IO;
 using System.Net.Http;
+using System.Threading.Tasks;
 using System.Security.Cryptography;
 using System.Text;
 
