@@ -8,8 +8,6 @@ using System.Numerics;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Web;
-using WinIU3_Dalletro_Launcher.BribedexJammer;
-using WinIU3_Dalletro_Launcher.ViewModels;
 using Windows.Foundation;
 using WinRT.Interop;
 using static System.Net.WebRequestMethods;

@@ -4,7 +4,6 @@
  * child items to build nested trees. Sidebar items derive initials only when no icon exists, and
  * the selector picks a XAML template from each TreeViewNode's content type.
  */
-using LandaBex.Models.Fonts.General;
 using LandaBex.Models.Voip;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;

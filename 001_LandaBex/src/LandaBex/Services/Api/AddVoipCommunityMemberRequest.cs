@@ -1,0 +1,6 @@
+namespace LandaBex.Services.Api;
+
+public sealed class AddVoipCommunityMemberRequest
+{
+    public string Gamertag { get; set; } = string.Empty;
+}

@@ -1,0 +1,5 @@
+namespace LandaBex.Services.Api;
+
+public sealed class UpdateVoipCommunityRequest : CreateVoipCommunityRequest
+{
+}

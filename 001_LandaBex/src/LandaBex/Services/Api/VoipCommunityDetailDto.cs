@@ -1,0 +1,6 @@
+namespace LandaBex.Services.Api;
+
+public sealed class VoipCommunityDetailDto : VoipCommunityListDto
+{
+    public List<VoipChannelDto> Channels { get; set; } = new();
+}
