@@ -73,7 +73,7 @@ namespace LandaBex.Views.Panels
         private readonly VoipCommunitiesApiClient _voipCommunitiesApi;
         private readonly UsuarioApiClient _usuarioApiClient;
         private readonly RomsApiClient _romsApi;
-        private readonly BribedexArcadeChannelApiClient _arcadeApi;
+        private readonly InutilArcadeChannelApiClient _arcadeApi;
         private CanalInfo _canalSeleccionado;
         private TreeViewNode _vozNode;
         private TreeViewNode _textoNode;
@@ -191,7 +191,7 @@ namespace LandaBex.Views.Panels
             _voipCommunitiesApi = new VoipCommunitiesApiClient(new System.Net.Http.HttpClient());
             _usuarioApiClient = new UsuarioApiClient(new System.Net.Http.HttpClient());
             _romsApi = new RomsApiClient(new System.Net.Http.HttpClient());
-            _arcadeApi = new BribedexArcadeChannelApiClient(new System.Net.Http.HttpClient());
+            _arcadeApi = new InutilArcadeChannelApiClient(new System.Net.Http.HttpClient());
             SetEstado("Desconectado", Colors.Gray);
             _voipConfig = VoipConfigHelper.Load();
 
