@@ -101,6 +101,7 @@ public class LauncherSettings
             "Inutil_Launcher"
         );
         string file = Path.Combine(dir, SettingsFileName);
+        Directory.CreateDirectory(dir);
 
         string json = JsonSerializer.Serialize(settings, new JsonSerializerOptions
         {
@@ -162,6 +163,7 @@ public class LauncherSettings
     public string VoipMicrophoneDevice { get; set; } = "default";
     public string VoipOutputDevice { get; set; } = "default";
     public string VoipWebcamDevice { get; set; } = "default";
+    public string VoipScreenDevice { get; set; } = string.Empty;
     public int VoipMicSensitivity { get; set; } = 50;
     public int VoipOutputVolume { get; set; } = 80;
     public bool VoipNoiseSuppression { get; set; } = true;
@@ -244,5 +246,14 @@ public static class SettingsManager
         // the write then throws.
         Settings = settings;
         LauncherSettings.Save(settings);
+    }
+
+    /// <summary>
+    /// Aplica un cambio sobre los ajustes compartidos y los guarda.
+    /// </summary>
+    public static void UpdateSetting(Action<LauncherSettings> update)
+    {
+        update(Settings);
+        Save(Settings);
     }
 }
