@@ -12,6 +12,8 @@ using LandaBex.Extensions;
 using LandaBex.Services;
 using LandaBex.Views.Popups;
 using Microsoft.UI.Windowing;
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
 using Microsoft.Web.WebView2.Core;
 using System.Diagnostics;
 using System.Threading.Tasks;
