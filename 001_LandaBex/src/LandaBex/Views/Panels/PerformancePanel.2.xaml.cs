@@ -14,7 +14,6 @@ using System.Security.Principal;
 using LandaBex.Models.Performance;
 using LandaBex.Services;
 using LandaBex.Services.Performance;
-using LandaBex.ViewModels.Performance;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;

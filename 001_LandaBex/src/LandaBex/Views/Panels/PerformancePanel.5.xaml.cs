@@ -26,6 +26,7 @@ using NAudio.CoreAudioApi;
 using System;
 using System.IO;
 using System.Linq; 
+using Path = System.IO.Path;
 
 namespace LandaBex.Views.Panels
 {

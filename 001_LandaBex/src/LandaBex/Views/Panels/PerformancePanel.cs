@@ -27,6 +27,7 @@ using System.Linq;
 using System.Management;
 using System.Text.Json;
 using System.Threading.Tasks;
+using ColorHelper = Microsoft.UI.ColorHelper;
 
 namespace LandaBex.Views.Panels
 {
@@ -574,6 +575,96 @@ namespace LandaBex.Views.Panels
             }
 
             return "ms-appx:///Assets/Performance/CalmezoGraficaNvidia.png";
+        }
+
+        private async void BTN_AddGame_Click(object sender, global::Microsoft.UI.Xaml.RoutedEventArgs e)
+        {
+            var picker = new global::Windows.Storage.Pickers.FileOpenPicker
+            {
+                SuggestedStartLocation = global::Windows.Storage.Pickers.PickerLocationId.Desktop
+            };
+            picker.FileTypeFilter.Add(".exe");
+            var hwnd = global::WinRT.Interop.WindowNative.GetWindowHandle(MainWindow.Instance);
+            global::WinRT.Interop.InitializeWithWindow.Initialize(picker, hwnd);
+            global::Windows.Storage.StorageFile file = await picker.PickSingleFileAsync();
+            if (file == null)
+            {
+                return;
+            }
+
+            _gameProfiles.Add(new global::LandaBex.Models.Performance.GameOptimizationProfile
+            {
+                Name = global::System.IO.Path.GetFileNameWithoutExtension(file.Path),
+                Path = file.Path,
+                AutoApply = this.TS_GameAutoApply.IsOn,
+                Mode = (this.CB_GameMode.SelectedItem as global::Microsoft.UI.Xaml.Controls.ComboBoxItem)?.Content?.ToString() ?? "Equilibrado",
+                HighPriority = this.TS_GameHighPriority.IsOn,
+                PreferDedicatedGpu = this.TS_GameGpu.IsOn,
+                SuspendBackgroundHints = this.TS_GameBackground.IsOn,
+                DisableFullscreenOptimizations = this.TS_GameFullscreenOptimizations.IsOn,
+                HighDpiApplicationScaling = this.TS_GameHighDpi.IsOn,
+                DisableEnhancedPointerPrecision = this.TS_GamePointerPrecision.IsOn,
+                UseHighPerformancePowerPlan = this.TS_GamePowerPlan.IsOn,
+                EnableWindowsGameMode = this.TS_GameMode.IsOn
+            });
+            this.LV_GameProfiles.SelectedIndex = _gameProfiles.Count - 1;
+            SaveGameProfilesAndReloadMonitor();
+            this.TB_GameStatus.Text = "Juego anadido al panel de optimizacion.";
+        }
+
+        private async void BTN_ApplyGameBoost_Click(object sender, global::Microsoft.UI.Xaml.RoutedEventArgs e)
+        {
+            var profile = this.LV_GameProfiles.SelectedItem as global::LandaBex.Models.Performance.GameOptimizationProfile;
+            if (profile == null)
+            {
+                this.TB_GameStatus.Text = "Selecciona primero un juego.";
+                return;
+            }
+
+            profile.Mode = (this.CB_GameMode.SelectedItem as global::Microsoft.UI.Xaml.Controls.ComboBoxItem)?.Content?.ToString() ?? "Equilibrado";
+            profile.AutoApply = this.TS_GameAutoApply.IsOn;
+            profile.HighPriority = this.TS_GameHighPriority.IsOn;
+            profile.PreferDedicatedGpu = this.TS_GameGpu.IsOn;
+            profile.SuspendBackgroundHints = this.TS_GameBackground.IsOn;
+            profile.DisableFullscreenOptimizations = this.TS_GameFullscreenOptimizations.IsOn;
+            profile.HighDpiApplicationScaling = this.TS_GameHighDpi.IsOn;
+            profile.DisableEnhancedPointerPrecision = this.TS_GamePointerPrecision.IsOn;
+            profile.UseHighPerformancePowerPlan = this.TS_GamePowerPlan.IsOn;
+            profile.EnableWindowsGameMode = this.TS_GameMode.IsOn;
+            try
+            {
+                SaveGameProfilesAndReloadMonitor();
+                await global::System.Threading.Tasks.Task.Run(() =>
+                {
+                    using var service = new global::LandaBex.Services.Performance.GameOptimizationService();
+                    service.ApplyProfileNow(profile);
+                });
+                this.TB_GameStatus.Text = $"Perfil {profile.Mode} guardado y aplicado. El monitor global lo reaplicara al detectar el juego.";
+            }
+            catch (global::System.Exception ex)
+            {
+                this.TB_GameStatus.Text = $"No se pudo aplicar el perfil: {ex.Message}";
+            }
+        }
+
+        private async void BTN_KillMemoryProcess_Click(object sender, global::Microsoft.UI.Xaml.RoutedEventArgs e)
+        {
+            if ((sender as global::Microsoft.UI.Xaml.FrameworkElement)?.DataContext is not global::LandaBex.Models.Performance.ProcessMetricModel process)
+            {
+                return;
+            }
+
+            try
+            {
+                this.TB_MemoryProcessStatus.Text = $"Finalizando {process.Name} ({process.Detail})...";
+                await global::System.Threading.Tasks.Task.Run(() => _monitor.TerminateProcess(process.ProcessId));
+                this.TB_MemoryProcessStatus.Text = $"{process.Name} finalizado.";
+                await RefreshSnapshotAsync(true);
+            }
+            catch (global::System.Exception ex)
+            {
+                this.TB_MemoryProcessStatus.Text = $"No se pudo finalizar {process.Name}: {ex.Message}";
+            }
         }
     }
 }

@@ -127,7 +127,7 @@ public sealed partial class PerformancePanel : Page
 
         // The task is discarded rather than awaited, so Loaded returns and both timers start at
         // once. Faults from this first refresh are not observed here.
-        _ = RefreshSnapshotAsync(forceDownloads: true);
+        _ = RefreshSnapshotAsync(force: true);
         _timer.Start();
         _fanAnimationTimer.Start();
     }
@@ -142,13 +142,13 @@ public sealed partial class PerformancePanel : Page
     /// Leaving the tab therefore resumes refreshes on the next tick. Because the handler is async
     /// void, the timer does not wait for one refresh to finish before the next tick.
     /// </summary>
-    private async void Timer_Tick(object? sender, object e) { if (!_isStartupTabActive) await RefreshSnapshotAsync(forceDownloads: false); }
+    private async void Timer_Tick(object? sender, object e) { if (!_isStartupTabActive) await RefreshSnapshotAsync(force: false); }
 
     private async void BTN_Refresh_Click(object sender, RoutedEventArgs e)
     {
         // A manual refresh is forced and also works while the startup tab is active or
         // auto-refresh is off.
-        await RefreshSnapshotAsync(forceDownloads: true);
+        await RefreshSnapshotAsync(force: true);
     }
 
     private void TS_AutoRefresh_Toggled(object sender, RoutedEventArgs e)
