@@ -2,6 +2,9 @@
  * Game metadata with a Spanish title and description, a fallback background image and a list of
  * screenshots, plus a timestamp for cache control.
  */
+using System;
+using System.Collections.Generic;
+
 namespace LandaBex.Domain
 {
     public class JuegoMetadataDto

@@ -4,6 +4,7 @@
  * ArchiveOrgClientName and get a JSON Accept header, a fixed user agent and a 12 second timeout.
  */
 using Microsoft.Extensions.DependencyInjection;
+using System;
 using System.Net.Http;
 
 namespace LandaBex.Services.Http
