@@ -13,6 +13,9 @@ namespace LandaBex.Domain.Users
         public string Nombre { get; set; }
         public string Email { get; set; }
 
+        // En JSON va solo como "gamertag" (GamertagApi): con los nombres sin distinguir
+        // mayusculas de ReadFromJsonAsync, "gamerTag" y "gamertag" chocarian.
+        [JsonIgnore]
         public string GamerTag { get; set; }
 
         /// <summary>
