@@ -20,6 +20,14 @@ namespace LibreHardwareMonitor.Hardware
         SensorType SensorType { get; }
         float? Value { get; }
         IHardware Hardware { get; }
+        IControl? Control { get; }
+    }
+
+    // Fan control of a Control sensor; no sensor here has one, as no fan driver is loaded.
+    public interface IControl
+    {
+        void SetSoftware(float value);
+        void SetDefault();
     }
 
     internal sealed class Sensor : ISensor
@@ -35,5 +43,6 @@ namespace LibreHardwareMonitor.Hardware
         public SensorType SensorType { get; }
         public float? Value { get; set; }
         public IHardware Hardware { get; }
+        public IControl? Control => null;
     }
 }

@@ -4,6 +4,7 @@
  * actualiza en su sitio (procesos y grupos de puertos) avisan de sus cambios.
  */
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
