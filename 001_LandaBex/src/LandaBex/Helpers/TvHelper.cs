@@ -17,11 +17,11 @@ namespace LandaBex.Helpers
     {
         private const string SeccionPorDefecto = "General";
 
-        internal static string Carpeta { get; set; } = Path.Combine(
+        private static readonly string Carpeta = Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
             "Inutil_Launcher");
 
-        private static string RutaArchivo => Path.Combine(Carpeta, "tv_plataformas.json");
+        private static readonly string RutaArchivo = Path.Combine(Carpeta, "tv_plataformas.json");
 
         public static ObservableCollection<SeccionTv> Secciones { get; } = new();
 
