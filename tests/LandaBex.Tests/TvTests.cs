@@ -14,6 +14,7 @@ namespace LandaBex.Tests
 
         public TvTests()
         {
+            Directory.CreateDirectory(Path.GetDirectoryName(Archivo));
             File.Delete(Archivo);
             TvHelper.CargarSecciones();
         }
@@ -65,7 +66,6 @@ namespace LandaBex.Tests
         [Fact]
         public void ArchivoDañadoDejaLaListaVacia()
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(Archivo));
             File.WriteAllText(Archivo, "{ no es json");
             Assert.Empty(TvHelper.CargarSecciones());
         }
