@@ -1,7 +1,6 @@
 using System.Net.Http;
 using System.Text.Json;
 using System.Web;
-using Inutil_Launcher.Models.Steam;
 
 
 namespace Inutil_Launcher.helpers

@@ -166,6 +166,28 @@ namespace LandaBex.Helpers
 
 
         // ================================================
+        // LIMPIAR TÍTULO (nombres de release / archivo)
+        // ================================================
+        public static string CleanGameTitle(string? title)
+        {
+            if (string.IsNullOrWhiteSpace(title))
+                return string.Empty;
+
+            // Quitar extensión de archivo y etiquetas entre corchetes o paréntesis
+            var limpio = System.Text.RegularExpressions.Regex.Replace(title, @"\.(torrent|iso|zip|rar|7z|exe)$", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            limpio = System.Text.RegularExpressions.Regex.Replace(limpio, @"\[[^\]]*\]|\([^\)]*\)", " ");
+
+            // Separadores de release (puntos, guiones bajos) como espacios
+            limpio = System.Text.RegularExpressions.Regex.Replace(limpio, @"[._]+", " ");
+
+            // Grupo de release al final en mayúsculas ("Juego-CODEX")
+            limpio = System.Text.RegularExpressions.Regex.Replace(limpio, @"-[A-Z0-9]{3,}\s*$", " ");
+
+            return System.Text.RegularExpressions.Regex.Replace(limpio, @"\s+", " ").Trim(' ', '-');
+        }
+
+
+        // ================================================
         // GUARDAR IMAGEN + REDIMENSIONAR
         // ================================================
         public static async Task<string?> SaveImageToTemp(string imageUrl, int width, int height)

@@ -22,7 +22,6 @@ using Windows.Storage.Pickers;
 using WinRT.Interop;
 using Windows.Storage;
 using System.IO;
-using LandaBex.WebViewConfig;
 
 
 namespace LandaBex.Views.Panels;
