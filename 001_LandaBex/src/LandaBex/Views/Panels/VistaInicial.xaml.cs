@@ -11,7 +11,6 @@
  */
 using LandaBex.Domain;
 using LandaBex.Helpers;
-using LandaBex.Managers;
 using LandaBex.Models;
 using LandaBex.Services.Api;
 using Microsoft.UI;
@@ -28,7 +27,6 @@ using System.Threading.Tasks;
 using WinIU3_Dalletro_Launcher.Domain;
 using WinIU3_Dalletro_Launcher.Domain.Entities;
 using WinIU3_Dalletro_Launcher.Helpers.Discord;
-using WinIU3_Dalletro_Launcher.Managers;
 using WinIU3_Dalletro_Launcher.Services.Api;
 
 namespace LandaBex.Views.Panels
