@@ -1,6 +1,9 @@
 namespace LandaBex.Models.Devices
 {
-    // Asignación guardada en los ajustes: acción del emulador de un sistema -> tecla y entrada del mando.
+    /// <summary>
+    /// Asignación guardada de una acción de emulador a una tecla y a una entrada del mando,
+    /// por sistema y por dispositivo (DeviceId vacío = asignación sin dispositivo).
+    /// </summary>
     public class ControllerButtonMapping
     {
         public string SystemId { get; set; } = string.Empty;
