@@ -224,8 +224,8 @@ namespace LandaBex.Views.GamePanels
                     break;
             }
 
-            if (DG_Personajes.SelectedItem is PersonajeDto pj)
-                Console.WriteLine("🎮 Iniciando World of Warcraft TBC con el personaje: " + pj.Nombre);
+            if (DG_Personajes.SelectedItem is CharacterDto pj)
+                Console.WriteLine("🎮 Iniciando World of Warcraft TBC con el personaje: " + pj.Name);
             else
                 Console.WriteLine("⚠️ Selecciona un personaje antes de iniciar.");
         }
