@@ -1,4 +1,5 @@
 using Microsoft.UI;
+using ColorHelper = Microsoft.UI.ColorHelper;
 using Microsoft.UI.Text;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
