@@ -6,15 +6,12 @@
  */
 using LandaBex.Models.Devices;
 using LandaBex.Services;
-using LandaBex.Utils;
-using LandaBex.Views.Windows;
 using Microsoft.UI;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Media.Imaging;
 using Microsoft.Win32;
-using Script;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -81,8 +78,8 @@ namespace LandaBex.Views.Panels
       }
     }
 
-    // Cargar avatar personalizado Tallara en 100x100
-    private async void BTN_TallaraPickAvatar_Click(object sender, RoutedEventArgs e)
+    // Cargar avatar personalizado Alnonia en 100x100
+    private async void BTN_AlnoniaPickAvatar_Click(object sender, RoutedEventArgs e)
     {
       // Every failure, including one in conversion or loading, ends in the status text instead of
       // escaping this async void handler.
@@ -104,9 +101,9 @@ namespace LandaBex.Views.Panels
           return;
 
         // CreateDirectory has no effect if the folder already exists, so repeated picks work.
-        Directory.CreateDirectory(GetPreparedTallaraThemeFolder());
+        Directory.CreateDirectory(GetPreparedAlnoniaThemeFolder());
 
-        string outputPath = GetPreparedTallaraCustomAvatarPath();
+        string outputPath = GetPreparedAlnoniaCustomAvatarPath();
         // The output path is fixed, so each new pick overwrites the previous avatar file.
         SaveImage100x100Jpeg(pickedFile.Path, outputPath);
 
@@ -115,14 +112,14 @@ namespace LandaBex.Views.Panels
         var bitmap = await LoadBitmapImageFromFileAsync(outputPath);
         if (bitmap != null)
         {
-          IMG_TallaraAvatarPreview.Source = bitmap;
+          IMG_AlnoniaAvatarPreview.Source = bitmap;
         }
 
-        TB_TallaraUiStatus.Text = $"Avatar personalizado preparado en 100x100 JPG: {outputPath}";
+        TB_AlnoniaUiStatus.Text = $"Avatar personalizado preparado en 100x100 JPG: {outputPath}";
       }
       catch (Exception ex)
       {
-        TB_TallaraUiStatus.Text = $"No se pudo preparar el avatar personalizado: {ex.Message}";
+        TB_AlnoniaUiStatus.Text = $"No se pudo preparar el avatar personalizado: {ex.Message}";
       }
     }
 

@@ -9,7 +9,6 @@
  */
 using Inutil_Launcher;
 using Inutil_Launcher.helpers;
-using Inutil_Launcher.Core;
 using LandaBex.Helpers;
 using LandaBex.Models;
 using LandaBex.Models.Devices;
@@ -34,9 +33,7 @@ using System.Runtime.InteropServices;
 using System.Text.Json;
 using WinUIEx;
 using Windows.Media.Control;
-using static LandaBex.Services.DiscordRpcService;
-using static LandaBex.Services.DiscordStatsService;
-using static LandaBex.Services.SettingsManager;
+using static SettingsManager;
 
 namespace LandaBex.Views.Panels;
 

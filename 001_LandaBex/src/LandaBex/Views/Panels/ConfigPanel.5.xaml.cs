@@ -10,15 +10,10 @@
  * being saved again or reloading the rows.
  */
 using LandaBex;
-using LandaBex.Services.Audio;
-using LandaBex.Services.Display;
-using LandaBex.Services.Repair;
 using LandaBex.Models.Devices;
 using LandaBex.Models.Emulator;
 using LandaBex.Services.Emulator;
 using LandaBex.Services.Input;
-using LandaBex.Services.Installer;
-using LandaBex.Services.Display;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;

@@ -1,4 +1,4 @@
-/*
+﻿/*
  * Builds the launcher's settings page: on construction it selects the profile section, loads saved
  * preferences and copies them into the controls, then starts loading the user profile and the
  * online news text without awaiting either, and prepares the voice, controller, arcade, dock and
@@ -18,7 +18,6 @@ using System.Threading.Tasks;
 using LandaBex.Helpers;
 using LandaBex.Models;
 using LandaBex.Models.Calmezo;
-using LandaBex.Services.Arcade;
 using LandaBex.Services.Calmezo;
 using LandaBex.Services.Monitors;
 using LandaBex.Services.Performance;
@@ -58,6 +57,17 @@ namespace LandaBex.Views.Panels
         private readonly CalmezoService _calmezoService = new();
         private readonly PerformanceMonitorService _performanceMonitor = new();
         private readonly InutilPanelManager _panelManager = new();
+        private LauncherSettings _settings;
+        private string _originalNombre;
+        private string _originalEmail;
+        private string _originalGamertag;
+        private string _originalTelefono;
+        private string _originalCiudad;
+        private string _originalProvincia;
+        private string _originalPais;
+        private string _originalAvatarBase64;
+        private static readonly global::System.Uri DefaultControllerImageUri = new global::System.Uri("ms-appx:///Assets/arcade.png");
+        private static readonly byte[] InutilThemeGamertagXorKey = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
 
         public ConfigPanel()
         {
@@ -323,6 +333,148 @@ namespace LandaBex.Views.Panels
                 };
                 CB_PerformanceGpuFanTarget.SelectedIndex = 0;
                 TB_PerformanceGpuTargetStatus.Text = "No se pudieron detectar GPU NVIDIA: " + ex.Message;
+            }
+        }
+
+        private async Task MostrarOk(string msg)
+        {
+            var d = new ContentDialog
+            {
+                Title = "Éxito",
+                Content = msg,
+                CloseButtonText = "Cerrar",
+                XamlRoot = this.XamlRoot
+            };
+            await d.ShowAsync();
+        }
+
+        private sealed class CalmezoMonitorOption
+        {
+            public string DeviceName { get; init; } = string.Empty;
+            public string DisplayName { get; init; } = string.Empty;
+            public string Name { get; init; } = string.Empty;
+            public global::Windows.Graphics.RectInt32 Bounds { get; init; }
+            public global::Windows.Graphics.RectInt32 WorkArea { get; init; }
+            public int PhysicalWidth { get; init; }
+            public int PhysicalHeight { get; init; }
+            public uint DpiX { get; init; }
+            public uint DpiY { get; init; }
+        }
+
+        private sealed class ControllerMappingRow : global::System.ComponentModel.INotifyPropertyChanged
+        {
+            private static readonly global::Microsoft.UI.Xaml.Media.SolidColorBrush TransparentBrush = new global::Microsoft.UI.Xaml.Media.SolidColorBrush(global::Microsoft.UI.Colors.Transparent);
+            private static readonly global::Microsoft.UI.Xaml.Media.SolidColorBrush HighlightBrushValue = new global::Microsoft.UI.Xaml.Media.SolidColorBrush(global::Microsoft.UI.ColorHelper.FromArgb(70, 61, 106, 232));
+            private static readonly global::Microsoft.UI.Xaml.Media.SolidColorBrush HighlightBorderBrushValue = new global::Microsoft.UI.Xaml.Media.SolidColorBrush(global::Microsoft.UI.ColorHelper.FromArgb(255, 126, 200, 255));
+
+            private string _keyboardInputCode = string.Empty;
+            private string _keyboardDisplay = "-";
+            private string _controllerInputCode = string.Empty;
+            private string _controllerInputDisplay = "-";
+            private bool _isHighlighted;
+            private bool _isCapturingKeyboard;
+            private bool _isCapturingController;
+
+            public event global::System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+            public string SystemId { get; set; } = "generic";
+            public string ActionId { get; set; } = string.Empty;
+            public string Label { get; set; } = string.Empty;
+
+            public string KeyboardInputCode
+            {
+                get => _keyboardInputCode;
+                set
+                {
+                    if (_keyboardInputCode == value) return;
+                    _keyboardInputCode = value;
+                    OnPropertyChanged(nameof(KeyboardInputCode));
+                }
+            }
+
+            public string KeyboardDisplay
+            {
+                get => string.IsNullOrWhiteSpace(_keyboardDisplay) ? "-" : _keyboardDisplay;
+                set
+                {
+                    string display = string.IsNullOrWhiteSpace(value) ? "-" : value;
+                    if (_keyboardDisplay == display) return;
+                    _keyboardDisplay = display;
+                    OnPropertyChanged(nameof(KeyboardDisplay));
+                }
+            }
+
+            public string ControllerInputCode
+            {
+                get => _controllerInputCode;
+                set
+                {
+                    if (_controllerInputCode == value) return;
+                    _controllerInputCode = value;
+                    OnPropertyChanged(nameof(ControllerInputCode));
+                }
+            }
+
+            public string ControllerInputDisplay
+            {
+                get => string.IsNullOrWhiteSpace(_controllerInputDisplay) ? "-" : _controllerInputDisplay;
+                set
+                {
+                    string display = string.IsNullOrWhiteSpace(value) ? "-" : value;
+                    if (_controllerInputDisplay == display) return;
+                    _controllerInputDisplay = display;
+                    OnPropertyChanged(nameof(ControllerInputDisplay));
+                }
+            }
+
+            public bool IsHighlighted
+            {
+                get => _isHighlighted;
+                set
+                {
+                    if (_isHighlighted == value) return;
+                    _isHighlighted = value;
+                    OnPropertyChanged(nameof(IsHighlighted));
+                    OnPropertyChanged(nameof(HighlightBrush));
+                    OnPropertyChanged(nameof(HighlightBorderBrush));
+                }
+            }
+
+            public bool IsCapturingKeyboard
+            {
+                get => _isCapturingKeyboard;
+                set
+                {
+                    if (_isCapturingKeyboard == value) return;
+                    _isCapturingKeyboard = value;
+                    OnPropertyChanged(nameof(IsCapturingKeyboard));
+                    OnPropertyChanged(nameof(CaptureKeyboardButtonText));
+                }
+            }
+
+            public bool IsCapturingController
+            {
+                get => _isCapturingController;
+                set
+                {
+                    if (_isCapturingController == value) return;
+                    _isCapturingController = value;
+                    OnPropertyChanged(nameof(IsCapturingController));
+                    OnPropertyChanged(nameof(CaptureControllerButtonText));
+                }
+            }
+
+            public string CaptureKeyboardButtonText => IsCapturingKeyboard ? "Pulsa..." : "Cambiar";
+
+            public string CaptureControllerButtonText => IsCapturingController ? "Pulsa..." : "Asignar";
+
+            public global::Microsoft.UI.Xaml.Media.SolidColorBrush HighlightBrush => IsHighlighted ? HighlightBrushValue : TransparentBrush;
+
+            public global::Microsoft.UI.Xaml.Media.SolidColorBrush HighlightBorderBrush => IsHighlighted ? HighlightBorderBrushValue : TransparentBrush;
+
+            private void OnPropertyChanged(string propertyName)
+            {
+                PropertyChanged?.Invoke(this, new global::System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
     }
