@@ -943,7 +943,7 @@ namespace LandaBex.Views.Panels
             System.Drawing.Color layerColor = System.Drawing.Color.Black;
 
             AddSensorRow(theme, 112, 174, InutilPanel.SmartMonitorSensor.GpuTemperature, progressColor, layerColor);
-            AddSensorRow(theme, 112, 254, InutilPanel.SmartMonitorSensor.MemoryUsage, progressColor, layerColor);
+            AddSensorRow(theme, 112, 254, InutilPanel.SmartMonitorSensor.RamUsage, progressColor, layerColor);
             theme.Widgets.Add(new InutilPanel.SmartMonitorProgressBarWidget(
                 112,
                 342,

@@ -57,13 +57,14 @@ namespace LandaBex.Views.Panels
             {
                 DeviceId = currentDeviceId,
                 SystemId = currentSystemId,
-                Action = r.Field,
-                ButtonName = r.Action,
-                SourceKind = r.IsAxis ? "Axis" : "Button",
-                SourceSignature = r.Signature ?? r.PhysicalButton,
-                Trigger = r.IsLeftTrigger ? "L" : r.IsRightTrigger ? "R" : null,
-                IsReverse = r.IsReverse,
-                VirtualKey = r.VirtualKey
+                ActionId = r.ActionId,
+                Label = r.Label,
+                KeyboardInputCode = r.KeyboardInputCode,
+                KeyboardDisplay = r.KeyboardDisplay,
+                ControllerInputCode = r.ControllerInputCode,
+                ControllerInputDisplay = r.ControllerInputDisplay,
+                InputCode = r.ControllerInputCode,
+                DisplayName = r.ControllerInputDisplay
             }).ToList();
             otherMappings.AddRange(currentRowMappings);
             settings.ControllerMappings = otherMappings;

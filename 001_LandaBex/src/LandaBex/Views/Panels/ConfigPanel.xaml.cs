@@ -68,6 +68,15 @@ namespace LandaBex.Views.Panels
         private string _originalAvatarBase64;
         private static readonly global::System.Uri DefaultControllerImageUri = new global::System.Uri("ms-appx:///Assets/arcade.png");
         private static readonly byte[] InutilThemeGamertagXorKey = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+        private static readonly string AlnoniaAssetsFolder = global::System.IO.Path.Combine(AppContext.BaseDirectory, "InutilPanel", "Assets");
+        private static readonly string AlnoniaUiPath = global::System.IO.Path.Combine(AlnoniaAssetsFolder, "theme_inutil.ui");
+        private static readonly string AlnoniaBackgroundPath = global::System.IO.Path.Combine(AlnoniaAssetsFolder, "theme_inutil_background.png");
+        private static readonly string AlnoniaAvatarPath = global::System.IO.Path.Combine(AlnoniaAssetsFolder, "theme_inutil_avatar_100x100.jpg");
+        private const string SmartMonitorCompiledThemeFileName = "img.dat";
+        // Un caracter por byte de InutilThemeGamertagXorKey.
+        private const int InutilThemeGamertagLength = 18;
+        // Posicion del gamertag en theme_inutil.ui; el formato .ui no esta documentado (ver GenerateInutilThemePackageAsync).
+        private const int InutilThemeGamertagOffset = 0;
 
         public ConfigPanel()
         {
