@@ -13,7 +13,6 @@ using System;
 using System.IO;
 using System.Net.Http.Json;
 using Microsoft.UI;
-using WinIU3_Dalletro_Launcher.Controls;
 using LandaBex.Helpers.MainWindow;
 using System.Threading.Tasks; // Para manejar tareas asíncronas
 using Microsoft.UI.Xaml.Controls;
@@ -21,12 +20,10 @@ using LandaBex.Views;
 using Windows.Storage.Pickers;
 using WinIU3_Dalletro_Launcher.Services;
 using WinIU3_Dalletro_Launcher.Services.Info;
-using WinIU3_Dalletro_Launcher.Helpers.Launch;
 
 using Microsoft.UI.Xaml.Media.Imaging;
 using LandaBex.Models;
 using Microsoft.UI.Xaml;
-using LandaBex.Views.Windows;
 using LandaBex.Services.Api;
 using Microsoft.Win32;
 using Microsoft.Web.WebView2.Core;
@@ -37,7 +34,6 @@ using WinIU3_Dalletro_Launcher.Helpers.Cache;
 using WinIU3_Dalletro_Launcher.Services.Api;
 using LandaBex.Helpers;
 using WinIU3_Dalletro_Launcher.Helpers;
-using SelroLin.Notifications.Helpers.Notification;
 using WinIU3_Dalletro_Launcher.Helpers.Auth;
 using Inutil_Launcher;
 using LandaBex.Services;
@@ -54,7 +50,6 @@ using Microsoft.UI.Xaml.Input;
 using Microsoft.UI.Text;
 using Microsoft.UI.Dispatching;
 using WinUIEx;
-using Microsoft.Web.WebView2.Core.Raw;
 using LandaBex.Services.Input;
 using LandaBex.Services.Emulator;
 using LandaBex.Models.Devices;
@@ -948,7 +943,7 @@ namespace LandaBex.Views.Panels
             System.Drawing.Color layerColor = System.Drawing.Color.Black;
 
             AddSensorRow(theme, 112, 174, InutilPanel.SmartMonitorSensor.GpuTemperature, progressColor, layerColor);
-            AddSensorRow(theme, 112, 254, InutilPanel.SmartMonitorSensor.MemoryUsage, progressColor, layerColor);
+            AddSensorRow(theme, 112, 254, InutilPanel.SmartMonitorSensor.RamUsage, progressColor, layerColor);
             theme.Widgets.Add(new InutilPanel.SmartMonitorProgressBarWidget(
                 112,
                 342,
