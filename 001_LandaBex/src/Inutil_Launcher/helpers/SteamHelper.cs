@@ -563,8 +563,8 @@ namespace Inutil_Launcher.helpers
         }
 
         /// <summary>
-        /// Returns the Steam folder itself plus every existing folder listed on a "path" line of
-        /// libraryfolders.vdf. If that file is absent, the result is empty and does not even
+        /// Returns the Steam folder itself plus every existing folder, not yet listed, on a "path"
+        /// line of libraryfolders.vdf. If that file is absent, the result is empty and does not even
         /// include the Steam folder.
         /// </summary>
         private static List<string> ObtenerLibreriasSteam(string steamPath)
@@ -590,7 +590,8 @@ namespace Inutil_Launcher.helpers
                     {
                         var path = trimmed.Substring(start + 1, end - start - 1);
                         path = path.Replace(@"\\", @"\");
-                        if (Directory.Exists(path)) libs.Add(path);
+                        // Steam lists its own folder too ("0"), so a folder already listed is skipped
+                        if (Directory.Exists(path) && !libs.Any(l => string.Equals(Path.GetFullPath(l).TrimEnd('\\', '/'), Path.GetFullPath(path).TrimEnd('\\', '/'), StringComparison.OrdinalIgnoreCase))) libs.Add(path);
                     }
                 }
             }
