@@ -27,7 +27,7 @@ public static class MameXmlHelper
             if (_titulos.Count == 0 && (_carga == null || _carga.IsCompleted))
                 _carga = CargarDesdeServidorAsync(romUrl);
 
-            return _carga;
+            return _carga ?? Task.CompletedTask;
         }
     }
 
