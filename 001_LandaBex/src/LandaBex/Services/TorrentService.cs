@@ -284,7 +284,7 @@ namespace LandaBex.Services
                             WindowsToastHelper.Enviar(
                                 titulo: "Descarga completada",
                                 mensaje: $"El torrent \"{item.Title}\" ha finalizado.",
-                                imagenUri: !string.IsNullOrWhiteSpace(item.ImageUrl) && System.IO.File.Exists(item.ImageUrl)
+                                rutaImagen: !string.IsNullOrWhiteSpace(item.ImageUrl) && System.IO.File.Exists(item.ImageUrl)
                                     ? item.ImageUrl
                                     : System.IO.Path.GetFullPath("Assets/Icons/torrent.png")
                             );
