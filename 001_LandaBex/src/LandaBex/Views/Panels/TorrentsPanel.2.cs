@@ -6,12 +6,6 @@
  */
 using LandaBex.Helpers;
 using LandaBex.Models;
-using LandaBex.Services.Archivos;
-using LandaBex.Services.Auth;
-using LandaBex.Services.Comunidad;
-using LandaBex.Services.Panels;
-using LandaBex.Services.SistemaDescargas;
-using LandaBex.Services.Usuarios;
 using Microsoft.UI;
 using Microsoft.UI.Input;
 using Microsoft.UI.Text;

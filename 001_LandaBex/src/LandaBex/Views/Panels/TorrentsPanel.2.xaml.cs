@@ -8,10 +8,7 @@
  */
 using LandaBex.Models;
 using LandaBex.Services;
-using LandaBex.Services.API.Inicio;
 using LandaBex.Services.TorrentAPI;
-using LandaBex.Services.TorrentManager;
-using LandaBex.Views.Windows;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
@@ -26,7 +23,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using WinIU3_Dalletro_Launcher.Services;
 using WinIU3_Dalletro_Launcher.Services.Api;
 using WinIU3_Dalletro_Launcher.Services.Info;
 using WinUIEx;

@@ -7,7 +7,6 @@
 using System.ComponentModel;
 using CommunityToolkit.WinUI.UI.Controls;
 using LandaBex.Models;
-using LandaBex.Core;
 using LandaBex.Views.Popups;
 using Microsoft.UI;
 using Microsoft.UI.Xaml;

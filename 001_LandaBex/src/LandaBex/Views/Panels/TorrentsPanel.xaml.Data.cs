@@ -26,7 +26,7 @@ using WinRT.Interop;
 
 namespace LandaBex.Views.Panels;
 
-public sealed partial class TorrentsPanel : Page, INotifyPropertyChanged, IComponentConnector
+public sealed partial class TorrentsPanel : Page, INotifyPropertyChanged
 {
     private async void NuevoCategoriaUI(object sender, RoutedEventArgs e)
     {

@@ -9,7 +9,6 @@ using LandaBex.Services.ExternalCatalog;
 using LandaBex.Services.Http;
 using LandaBex.Services.TorrentAPI;
 using LandaBex.ViewModels;
-using LandaBex.Views.Dialog;
 using WinIU3_Dalletro_Launcher.Services.Api;
 using MonoTorrent;
 using MonoTorrent.Client;
