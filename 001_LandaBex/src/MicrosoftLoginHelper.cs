@@ -92,6 +92,26 @@ public class MicrosoftLoginHelper
         if (!string.Equals(returnedState, state, StringComparison.Ordinal))
             return (null, null, null);
 
+        var (email, nombre, imagen) = await ObtenerUsuarioDesdeGraphAsync(accessToken);
+
+        if (!string.IsNullOrEmpty(email))
+        {
+            LoginSessionManager.GuardarSesion(new SessionData
+            {
+                Provider = "Microsoft",
+                Email = email,
+                Nombre = nombre ?? "",
+                Token = accessToken
+            });
+        }
+        return (email, nombre, imagen);
+    }
+
+    /// <summary>
+    /// Lee el correo, el nombre y la foto de la cuenta de Microsoft Graph con el token de acceso.
+    /// </summary>
+    public async Task<(string? Email, string? Nombre, byte[]? Imagen)> ObtenerUsuarioDesdeGraphAsync(string accessToken)
+    {
         var client = new HttpClient();
         client.DefaultRequestHeaders.Authorization =
             new AuthenticationHeaderValue("Bearer", accessToken);
@@ -124,16 +144,6 @@ public class MicrosoftLoginHelper
         {
         }
 
-        if (!string.IsNullOrEmpty(email))
-        {
-            LoginSessionManager.GuardarSesion(new SessionData
-            {
-                Provider = "Microsoft",
-                Email = email,
-                Nombre = nombre ?? "",
-                Token = accessToken
-            });
-        }
         return (email, nombre, imagen);
     }
 }

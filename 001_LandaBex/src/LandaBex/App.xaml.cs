@@ -3,7 +3,6 @@ using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Navigation;
 using Microsoft.Web.WebView2.Core;
 using LandaBex.Helpers.MainWindow;
-using LandaBex.Backend.Inutil;
 using Microsoft.UI.Dispatching;
 using Newtonsoft.Json;
 using System;

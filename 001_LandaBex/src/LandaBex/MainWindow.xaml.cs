@@ -1,10 +1,8 @@
 using System.Runtime.InteropServices;
 using CommunityToolkit.WinUI.UI.Controls;
 using LandaBex.Domain.Users;
-using LandaBex.Helpers.FileOperations;
 using LandaBex.Helpers.GoogleAuth;
 using LandaBex.Helpers.MainWindow;
-using LandaBex.Helpers.TieneArguemnetosPorParametros;
 using LandaBex.Helpers.Tray;
 using LandaBex.Services;
 using WinIU3_Dalletro_Launcher.Services.Info;
@@ -18,6 +16,7 @@ using WinIU3_Dalletro_Launcher.Helpers.Auth;
 using Windows.ApplicationModel.Core;
 using Windows.Services.Store;
 using WinRT.Interop;
+using WinUIEx;
 
 namespace LandaBex
 {
@@ -572,7 +571,7 @@ namespace LandaBex
             try
             {
                 var settings = SettingsManager.Settings;
-                var behavior = settings?.CloseBehavior ?? CloseBehavior.Ask;
+                var behavior = ElegirCierre(settings);
 
                 switch (behavior)
                 {
@@ -634,11 +633,8 @@ namespace LandaBex
             try
             {
                 using HttpClient http = new HttpClient();
-                string remota = await http.GetStringAsync("https://launcher-files.example/files/LauncherVersion.txt");
-                string s = remota.Trim();
-                string actual = GetVersion();
 
-                if (EsVersionMayor(s, actual))
+                if (await HayVersionNuevaAsync(http))
                 {
                     UpdatePanel.Visibility = Visibility.Visible;
 
@@ -1034,12 +1030,12 @@ namespace LandaBex
         }
         private void Sidebar_Steam_Click(object sender, RoutedEventArgs e)
         {
-            MainContentFrame.Navigate(typeof(Views.Panels.GamesPlatformPanel));
+            MainContentFrame.Navigate(typeof(Views.Panels.SteamPanel));
         }
 
         private void Sidebar_Epic_Click(object sender, RoutedEventArgs e)
         {
-            MainContentFrame.Navigate(typeof(Views.Panels.GamesPlatformPanel));
+            MainContentFrame.Navigate(typeof(Views.Panels.EpicGamesPanel));
         }
 
         private void Sidebar_TV_Click(object sender, RoutedEventArgs e)
@@ -1060,7 +1056,7 @@ namespace LandaBex
         }
         private void Sidebar_PCGames_Click(object sender, RoutedEventArgs e)
         {
-            MainContentFrame.Navigate(typeof(Views.Panels.GamesPlatformPanel));
+            MainContentFrame.Navigate(typeof(Views.Panels.PCGamePanel));
         }
         private void Sidebar_Luna_Click(object sender, RoutedEventArgs e)
         {
@@ -1156,28 +1152,6 @@ namespace LandaBex
         }
 
 
-        public static string GetVersion()
-        {
-            var version = System.Reflection.Assembly
-                .GetExecutingAssembly()
-                .GetName()
-                .Version;
-
-            return version != null
-                ? $"{version.Major}.{version.Minor}.{version.Build}"
-                : "1.0.0";
-        }
-
-        private bool EsVersionMayor(string remota, string local)
-        {
-            try
-            {
-                Version vLocal = new Version(local);
-                Version vRemota = new Version(remota);
-                return vRemota > vLocal;
-            }
-            catch { return false; }
-        }
         private async void BT_Update_Click(object sender, RoutedEventArgs e)
         {
             try

@@ -267,6 +267,21 @@ namespace LandaBex.Helpers
             return Path.Combine(IconCacheDirEpic, Safe(keyId) + ".png");
         }
 
+        // ruta del icono en caché de un juego (la del escaneo, o lo extrae ahora de su exe); vacía si no hay icono
+        public static string EnsureIconPath(EpicGame game)
+        {
+            if (!string.IsNullOrWhiteSpace(game.IconPath) && File.Exists(game.IconPath))
+                return game.IconPath;
+            if (string.IsNullOrEmpty(game.ExePath) || !File.Exists(game.ExePath))
+                return string.Empty;
+
+            var cacheKey = !string.IsNullOrWhiteSpace(game.AppName) ? game.AppName : game.DisplayName;
+            using var icono = LoadEpicIconFromCacheOrExtract(game.ExePath, cacheKey, 128);
+            if (icono != null)
+                game.IconPath = GetEpicIconCachePath(cacheKey);
+            return game.IconPath ?? string.Empty;
+        }
+
         // carga/extrae y cachea (usa igual que Steam: AppName como id preferido)
         private static System.Drawing.Image? LoadEpicIconFromCacheOrExtract(string exePath, string keyId, int size = 128)
         {

@@ -1,5 +1,4 @@
 using System;
-using WinIU3_Dalletro_Launcher.Runtime;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;

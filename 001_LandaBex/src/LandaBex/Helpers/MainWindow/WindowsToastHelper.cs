@@ -8,7 +8,7 @@ namespace LandaBex.Helpers.MainWindow
 {
     public static class WindowsToastHelper
     {
-        private const string AppId = "Dalletro.WIU3.Launcher";
+        internal const string AppId = "Dalletro.WIU3.Launcher";
 
         public static void Inicializar()
         {

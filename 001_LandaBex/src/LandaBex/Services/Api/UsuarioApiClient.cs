@@ -103,6 +103,49 @@ namespace LandaBex.Services.Api
             }
         }
 
+        // crear en la BBDD el usuario que ha entrado con Google o Microsoft (con el gamertag elegido)
+        public Task<(bool ok, string message)> RegistrarUsuarioOAuthAsync(UserInfoDto user, string provider)
+            => EnviarUsuarioOAuthAsync(HttpMethod.Post, $"{BaseUrl}/oauth", user, provider);
+
+        // completar el gamertag de un usuario OAuth que ya existe en la BBDD
+        public Task<(bool ok, string message)> CompletarGamertagOAuthAsync(UserInfoDto user)
+            => EnviarUsuarioOAuthAsync(HttpMethod.Put, $"{BaseUrl}/oauth/gamertag", user, null);
+
+        private async Task<(bool ok, string message)> EnviarUsuarioOAuthAsync(HttpMethod metodo, string url, UserInfoDto user, string? provider)
+        {
+            try
+            {
+                var resp = await _client.SendAsync(new HttpRequestMessage(metodo, url)
+                {
+                    Content = JsonContent.Create(new { nombre = user.Nombre, email = user.Email, gamertag = user.Gamertag, imagenBase64 = user.ImagenBase64, provider })
+                });
+                string cuerpo = await resp.Content.ReadAsStringAsync();
+                return (resp.IsSuccessStatusCode, resp.IsSuccessStatusCode ? cuerpo : $"{(int)resp.StatusCode} {resp.ReasonPhrase}: {cuerpo}");
+            }
+            catch (Exception ex)
+            {
+                return (false, ex.Message);
+            }
+        }
+
+        // pedir un JWT nuevo para la sesión guardada; null si la API no lo renueva
+        public async Task<string?> RefrescarTokenSesionLocalAsync(SessionData session)
+        {
+            if (session == null || string.IsNullOrWhiteSpace(session.Email)) return null;
+
+            var resp = await _client.PostAsJsonAsync($"{BaseUrl}/token/refrescar",
+                new { provider = session.Provider, email = session.Email, gamertag = session.Gamertag, token = session.Token });
+            if (!resp.IsSuccessStatusCode) return null;
+
+            string cuerpo = (await resp.Content.ReadAsStringAsync()).Trim();
+            if (cuerpo.StartsWith("{"))
+            {
+                using var doc = JsonDocument.Parse(cuerpo);
+                return doc.RootElement.TryGetProperty("token", out var token) ? token.GetString() : null;
+            }
+            return string.IsNullOrWhiteSpace(cuerpo) ? null : cuerpo.Trim('"');
+        }
+
         // obtener la lista de usuarios con Gametag de comunidad para el combo de Game Station
         public async Task<List<UsuarioGamertagComunidadDto>> ObtenerGamertagComunidadAsync()
         {

@@ -61,7 +61,7 @@ namespace WinIU3_Dalletro_Launcher.Views.Dialogs
                 var picker = new FileOpenPicker();
                 var hwnd = WindowNative.GetWindowHandle(_parentWindow);
                 InitializeWithWindow.Initialize(picker, hwnd);
-                picker.SuggestedStartLocation = Windows.Storage.Pickers.PickerLocationId.PicturesLibrary;
+                picker.SuggestedStartLocation = PickerLocationId.PicturesLibrary;
                 picker.FileTypeFilter.Add(".png");
                 picker.FileTypeFilter.Add(".jpg");
                 picker.FileTypeFilter.Add(".jpeg");
