@@ -44,6 +44,11 @@ public static class EmulatorControlProfiles
         return Profiles.TryGetValue(normalized, out var profile) ? profile : Profiles["generic"];
     }
 
+    public static IReadOnlyList<EmulatorControlProfile> GetProfiles()
+    {
+        return new List<EmulatorControlProfile>(Profiles.Values);
+    }
+
     public static bool TryGet(string systemId, out EmulatorControlProfile profile)
     {
         profile = GetOrDefault(systemId);

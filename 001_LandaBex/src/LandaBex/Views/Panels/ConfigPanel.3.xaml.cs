@@ -161,6 +161,25 @@ namespace LandaBex.Views.Panels
             RefreshCalmezoPreview();
         }
 
+        private static async Task<string?> PickCalmezoImageAsync()
+        {
+            var picker = new Windows.Storage.Pickers.FileOpenPicker();
+            foreach (var ext in new[] { ".png", ".jpg", ".jpeg", ".bmp", ".ico", ".webp" })
+                picker.FileTypeFilter.Add(ext);
+            WinRT.Interop.InitializeWithWindow.Initialize(picker, WinRT.Interop.WindowNative.GetWindowHandle(App.MainAppWindow));
+            var file = await picker.PickSingleFileAsync();
+            return file?.Path;
+        }
+
+        private static async Task<string?> PickCalmezoFolderAsync()
+        {
+            var picker = new Windows.Storage.Pickers.FolderPicker();
+            picker.FileTypeFilter.Add("*");
+            WinRT.Interop.InitializeWithWindow.Initialize(picker, WinRT.Interop.WindowNative.GetWindowHandle(App.MainAppWindow));
+            var folder = await picker.PickSingleFolderAsync();
+            return folder?.Path;
+        }
+
         /// <summary>
         /// The text box receives the path of the stored copy, not the picked file, so the saved
         /// button never points at the original location.

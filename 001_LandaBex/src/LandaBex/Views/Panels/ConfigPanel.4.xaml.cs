@@ -191,9 +191,9 @@ namespace LandaBex.Views.Panels
                 // metadataTimeout bounds how long the converter may spend getting the torrent
                 // metadata for the magnet before the .torrent is written to RutaSalida.
                 await converter.ConvertAsync(
-                    magnetUri: item.MagnetLink,
+                    magnetLink: item.MagnetLink,
                     outputTorrentPath: item.RutaSalida,
-                    metadataTimeout: TimeSpan.FromSeconds(60)
+                    timeout: TimeSpan.FromSeconds(60)
                 );
 
                 item.Estado = TorrentGenerationStatus.Completado;
@@ -549,7 +549,7 @@ namespace LandaBex.Views.Panels
             if (!_dockPanelIsLoaded) return;
 
             var tag = ((CB_ColorTarget.SelectedItem as ComboBoxItem)?.Tag)?.ToString();
-            var s = Inutil_Launcher.SettingsManager.Settings;
+            var s = SettingsManager.Settings;
             // The picked color is stored as a hex string, which is the form the settings keep for
             // both dock colors.
             string hex = LandaBex.Helpers.ColorHelper.ToHex(args.NewColor);
@@ -565,7 +565,7 @@ namespace LandaBex.Views.Panels
                 CB_DockBackgroundTransparent.IsChecked = false;
             }
 
-            Inutil_Launcher.SettingsManager.Save(s);
+            SettingsManager.Save(s);
 
 
             MainWindow.Instance?.ActualizarDockDesdeSettings();

@@ -11,7 +11,7 @@ using LandaBex.Models.Emulator;
 
 namespace LandaBex.Views.Panels
 {
-    public sealed partial class ConfigPanel : global::Microsoft.UI.Xaml.Controls.Page, global::Microsoft.UI.Xaml.Markup.IComponentConnector
+    public sealed partial class ConfigPanel : global::Microsoft.UI.Xaml.Controls.Page
     {
         private void ReadSettingsFromUI()
         {
@@ -76,11 +76,11 @@ namespace LandaBex.Views.Panels
             {
                 var steamList = steamItems.ToList();
                 settings.EnabledGameCloseLauncher = steamList
-                    .Where(g => g.SteamCerrarLauncherDefaultEnabled)
-                    .Select(g => g.SteamAppId)
+                    .Where(g => g.IsEnabled)
+                    .Select(g => g.AppId)
                     .ToList();
                 global::Inutil_Launcher.helpers.SteamHelper.ActualizarManualEnCache(
-                    steamList.ToDictionary(g => g.SteamAppId, g => g.SteamCerrarLauncherDefaultEnabled));
+                    steamList.ToDictionary(g => g.AppId, g => g.IsEnabled));
             }
         
             settings.EpicLauncherPath = TB_GamesEpicLauncherPath.Text?.Trim();

@@ -48,6 +48,12 @@ namespace LandaBex.Views.Panels
         private ObservableCollection<ControllerMappingRow> _controllerMappingRows = new();
         private readonly ObservableCollection<CalmezoTopButtonSetting> _calmezoButtons = new();
         private readonly ObservableCollection<CalmezoTopButtonViewModel> _calmezoPreviewTop = new();
+        private ControllerMappingRow? _capturingControllerMapping;
+        private ControllerMappingRow? _capturingKeyboardMapping;
+        private bool _updatingControllerSelection;
+        private bool _loadingCalmezoEditor;
+        private Views.Calmezo.CalmezoPanelWindow? _calmezoWindow;
+        private const string ArcadeMetadataUrl = "https://arcade.gameservers.example/files/arcade-rom-metadata.json";
         /// <summary>
         /// Service instances live as long as this panel; _performanceMonitor supplies the GPU fan
         /// targets listed below.
