@@ -19,6 +19,12 @@ public static class Config
     public static int DownloadSpeedLimitKB { get; set; } = 0; // 0 = sin límite
     public static bool AutoResumeTorrents { get; set; } = false;
     public static bool SaveCategoriesOnExit { get; set; } = true;
+    /// <summary>Carpeta local de portadas de la comunidad.</summary>
+    public static string CarpetaCovers { get; set; } = System.IO.Path.Combine(
+        System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData),
+        "InutilLauncher", "covers");
+    /// <summary>Servidor base de la API de la comunidad; las portadas relativas cuelgan de él.</summary>
+    public const string LOGIN_BASE_BETA = "https://api.launcher.example:5001";
 
     public static void Load()
     {

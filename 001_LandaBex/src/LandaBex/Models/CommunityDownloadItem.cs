@@ -30,6 +30,10 @@ namespace LandaBex.Models
         public string NombreOriginal { get; set; }
         public string Categoria { get; set; } = string.Empty;
         public DateTime CreadoEn { get; set; }
+        /// <summary>
+        /// Ruta o URL de la portada tal como la da el servidor (absoluta o relativa a él).
+        /// </summary>
+        public string? ImagenUrl { get; set; }
 
         // ---- Imagen ----
         private BitmapImage? _imagen;
@@ -40,6 +44,17 @@ namespace LandaBex.Models
         {
             get => _imagen;
             set { _imagen = value; Notify(); }
+        }
+
+        /// <summary>
+        /// Carga la portada desde la URL, o usa el bitmap ya creado, decodificado al tamaño dado.
+        /// </summary>
+        public void CargarImagenDesdeUrl(string? url, BitmapImage? bitmap, int ancho, int alto)
+        {
+            bitmap ??= new BitmapImage(new Uri(url!));
+            bitmap.DecodePixelWidth = ancho;
+            bitmap.DecodePixelHeight = alto;
+            Imagen = bitmap;
         }
 
         // ---- Expansion (independiente por item) ----

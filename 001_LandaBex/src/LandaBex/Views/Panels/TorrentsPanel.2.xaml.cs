@@ -9,6 +9,8 @@
 using LandaBex.Models;
 using LandaBex.Services;
 using LandaBex.Services.TorrentAPI;
+using LandaBex.Helpers;
+using MonoTorrent.Client;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
@@ -18,6 +20,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -585,4 +588,380 @@ public sealed partial class TorrentsPanel : Page, INotifyPropertyChanged
     public event PropertyChangedEventHandler PropertyChanged;
 
     #endregion
+
+    /// <summary>
+    /// Monitor object for the static collections below. It is static, so a lock on it blocks across
+    /// every TorrentsPanel instance, not just one page. Dictionary and HashSet do no
+    /// synchronization of their own, so any code that reaches them from more than one thread needs
+    /// a shared lock like this.
+    /// </summary>
+    private static readonly object TopStateLock = new();
+    /// <summary>
+    /// Static string-to-string map, so its entries outlive any single page instance and a newly
+    /// created panel sees what earlier ones stored. Keys are unique: assigning through the indexer
+    /// to an existing key overwrites its value, while Add with the same key throws.
+    /// </summary>
+    private static readonly Dictionary<string, string> TopProcessingStates = new();
+    /// <summary>
+    /// Static set of string ids shared by all page instances. HashSet.Add returns false when the id
+    /// is already present, so a caller can use the return value to tell a first insertion from a
+    /// duplicate without a separate lookup.
+    /// </summary>
+    private static readonly HashSet<string> TopDownloadingIds = new();
+
+    /// <summary>
+    /// Backing registration for the PageInfoText caption. Using nameof ties the registered name to
+    /// the wrapper property, so renaming one renames the other. Until something assigns a value,
+    /// readers get the metadata default "Página 0 / 0". Because this is a dependency property,
+    /// bound targets are told about changes by the property system rather than by PropertyChanged.
+    /// </summary>
+    public static readonly DependencyProperty PageInfoTextProperty =
+        DependencyProperty.Register(
+            nameof(PageInfoText),
+            typeof(string),
+            typeof(TorrentsPanel),
+            new PropertyMetadata("Página 0 / 0"));
+
+    /// <summary>
+    /// Same pattern as PageInfoTextProperty, for the top-torrents paging caption, with the same
+    /// "Página 0 / 0" default. It is a separate registration, so the two paging captions can show
+    /// different pages at once.
+    /// </summary>
+    public static readonly DependencyProperty TopPageInfoTextProperty =
+        DependencyProperty.Register(
+            nameof(TopPageInfoText),
+            typeof(string),
+            typeof(TorrentsPanel),
+            new PropertyMetadata("Página 0 / 0"));
+
+    /// <summary>
+    /// Holds the Archive.org status line. Its default is the search prompt, which stays until code
+    /// assigns another string, for example during or after a search.
+    /// </summary>
+    public static readonly DependencyProperty ArchiveStatusTextProperty =
+        DependencyProperty.Register(
+            nameof(ArchiveStatusText),
+            typeof(string),
+            typeof(TorrentsPanel),
+            new PropertyMetadata("Busca software o juegos en Archive.org."));
+
+
+    internal static bool IsHttpUrl(global::System.String url) {
+        global::System.Uri uri;
+        return global::System.Uri.TryCreate(url, UriKind.Absolute, out uri)
+            && (uri.Scheme == global::System.Uri.UriSchemeHttp
+                || uri.Scheme == global::System.Uri.UriSchemeHttps);
+    }
+
+    /// <summary>
+    /// Stops and drops the timer so it stops reading TorrentService while the page is not shown;
+    /// Loaded builds a new one.
+    /// </summary>
+    private void TorrentsPanel_Unloaded(object sender, RoutedEventArgs e)
+    {
+        if (_timer != null)
+        {
+            _timer.Stop();
+            _timer.Tick -= Timer_Tick;
+            _timer = null;
+        }
+    }
+    /// <summary>
+    /// Uploads a local torrent to the community server as a base64 payload, with its image when one
+    /// exists on disk.
+    /// </summary>
+    private async Task<bool> Compartir(TorrentDownload item)
+    {
+        try
+        {
+            // The file is looked up by the item's Id, not by its title.
+            string torrentPath = TorrentPaths.GetTorrentFile(item.Id);
+
+            if (!File.Exists(torrentPath))
+            {
+                await MostrarError("❌ No se encontró el archivo .torrent.");
+                return false;
+            }
+            // Cargar el .torrent como bytes (igual que en NewsManagementWindow)
+            byte[] torrentBytes = await File.ReadAllBytesAsync(torrentPath);
+            string torrentBase64 = Convert.ToBase64String(torrentBytes);
+
+            string imageBase64 = "";
+            string imageName = "";
+
+            // Only an existing local file is attached; any other ImageUrl leaves the image fields
+            // as empty strings.
+            if (!string.IsNullOrWhiteSpace(item.ImageUrl) && File.Exists(item.ImageUrl))
+            {
+                // Imagen local
+                imageBase64 = Convert.ToBase64String(File.ReadAllBytes(item.ImageUrl));
+                imageName = Path.GetFileName(item.ImageUrl);
+            }
+            
+            var payload = new TorrentSharePayload
+            {
+                Title = item.Title,
+                EncryptedTorrentBase64 = torrentBase64,
+                TorrentFileName = Path.GetFileName(torrentPath),
+                ImageBase64 = imageBase64,
+                ImageFileName = imageName,
+                Categoria = item.Category,
+                ArchivoPadreId = item.ArchivoPadreId,
+                Tipo = item.Tipo,
+                Compartir = true
+
+            };
+            // Usar el mismo cliente que en NewsManagementWindow donde SI funciona
+            var api = new ArchivosApiClient(new HttpClient());
+            var result = await api.SubirAsync(payload);
+            // A null result is the only failure the API reports here; on success nothing is shown and
+            // true is returned.
+            if (result is null)
+            {
+                await MostrarError("❌ Error al compartir el torrent en la API.");
+                return false;
+            }
+            return true;
+        }
+        catch (Exception ex)
+        {
+            await MostrarError("❌ Error al compartir torrent: " + ex.Message);
+            return false;
+        }
+    }
+    /// <summary>
+    /// Runs every 500 ms on the UI thread and copies live values onto every master item, including
+    /// those hidden by the current filter.
+    /// </summary>
+    private void Timer_Tick(object sender, object e)
+    {
+        // Actualizar estados reales desde TorrentService
+        TorrentService.ActualizarEstados();
+
+        foreach (var uiItem in _torrentsMaster)
+        {
+            // Items are matched by Id, so the UI objects and TorrentService's own entries can be
+            // different instances.
+            var real = TorrentService.Descargas.FirstOrDefault(x => x.Id == uiItem.Id);
+            if (real != null)
+            {
+                uiItem.State = real.State;
+                uiItem.Progress = real.Progress;
+                uiItem.Seeds = real.Seeds;
+                uiItem.Peers = real.Peers;
+                uiItem.TimeRemaining = real.TimeRemaining;
+                uiItem.EstadoDescripcion = real.EstadoDescripcion;
+                uiItem.DownloadSpeed = real.DownloadSpeed;
+                // 🔥 ACCIÓN ENABLED AQUÍ
+                if (real.State == TorrentState.Stopping)
+                {
+                    // The action button stays disabled only while the torrent is stopping, so a
+                    // second start or pause cannot be sent during that step.
+                    uiItem.AccionEnabled = false;
+                }
+                else
+                {
+                    uiItem.AccionEnabled = true; 
+                }
+            }
+            else
+            {
+                // An item the service no longer tracks is shown as stopped, with a placeholder
+                // time remaining.
+                uiItem.State = TorrentState.Stopped;
+                uiItem.EstadoDescripcion = "Parado";
+                uiItem.TimeRemaining = "--:--:--";
+
+            }
+
+            // notificar cambios en UI
+            uiItem.NotifyUI();
+        }
+    }
+    // ⭐ Método para asignar categoría
+    private async Task AsignarCategoriaMaster(TorrentDownload torrent, string categoria)
+    {
+        // Looks the torrent up in the master list by Id so the instance that gets changed and
+        // saved is the one the rows show.
+        if (torrent == null) return;
+
+        var master = _torrentsMaster.FirstOrDefault(t => t.Id == torrent.Id);
+        if (master == null) return;
+
+        master.Category = categoria;
+
+        // Saving runs off the UI thread; the category is already set in memory before it starts.
+        await Task.Run(() =>
+        {
+            TorrentLocalStore.AsignarCategoriaTorrent(master);
+        });
+    }
+    /// <summary>
+    /// Rebuilds the visible list from the master list; null, blank or "Local Torrents" show
+    /// everything.
+    /// </summary>
+    private void AplicarFiltroCategoria(string Category)
+    {
+        _torrents.Clear();
+
+        // Only "Local Torrents" is special; "Descargando" and "Completado" pass through as plain
+        // names and show only torrents whose Category equals that text.
+        if (string.IsNullOrWhiteSpace(Category) || Category == "Local Torrents")
+        {
+            // Mostrar TODOS los torrents
+            foreach (var t in _torrentsMaster)
+                _torrents.Add(t);
+
+            return;
+        }
+
+        // Mostrar solo los de la categoría seleccionada
+        var filtrados = _torrentsMaster
+            .Where(t => string.Equals(t.Category, Category, StringComparison.OrdinalIgnoreCase))
+            .ToList();
+
+        foreach (var t in filtrados)
+            _torrents.Add(t);
+    }
+    /// <summary>
+    /// Choosing any category also leaves the community view and shows the local list.
+    /// </summary>
+    private void LV_Categorias_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    {
+        GRD_Compartidos.Visibility = Visibility.Collapsed;
+
+        SV_Torrents.Visibility = Visibility.Visible;
+        if (LV_Categorias.SelectedItem is TorrentCategory cat)
+        {
+            AplicarFiltroCategoria(cat.Name);
+        }
+        else
+        {
+            // Nada seleccionado → mostrar todos
+            AplicarFiltroCategoria(null);
+        }
+    }
+    private void Torrent_RightTapped(object sender, RightTappedRoutedEventArgs e)
+    {
+        if (sender is FrameworkElement fe &&
+            fe.DataContext is TorrentDownload torrent)
+        {
+            _torrentSeleccionado = torrent;
+        }
+    }
+    /// <summary>
+    /// The category submenu is rebuilt on every opening so it lists the current categories,
+    /// including the built-in ones.
+    /// </summary>
+    private void TorrentContextFlyout_Opening(object sender, object e)
+    {
+        if (sender is not MenuFlyout flyout)
+            return;
+
+        // Este valor ya fue guardado en Torrent_RightTapped
+        var torrent = _torrentSeleccionado;
+
+        // With no right-tapped torrent the submenu is left unchanged.
+        if (torrent is null)
+            return;
+
+        // Buscar el subitem
+        var subItem = flyout.Items.OfType<MenuFlyoutSubItem>().FirstOrDefault();
+        if (subItem is null)
+            return;
+
+        // Cleared first so entries from the previous opening do not pile up.
+        subItem.Items.Clear();
+
+        // ⭐ Opción: quitar categoría
+        var remove = new MenuFlyoutItem
+        {
+            Text = "Sin categoría",
+            Command = AsignarCategoriaCommand,
+            CommandParameter = ""
+        };
+        remove.Click += AsignarCategoria_Click;
+        subItem.Items.Add(remove);
+
+        // ⭐ Categorías disponibles
+        foreach (var cat in _categorias)
+        {
+            // Tag and DataContext carry the category and torrent for AsignarCategoria_Click; the
+            // command reads the category from CommandParameter instead.
+            var item = new MenuFlyoutItem
+            {
+                Text = cat.Name,
+                Tag = cat.Name,
+                DataContext = torrent
+            };
+
+            item.Command = AsignarCategoriaCommand;
+            item.CommandParameter = cat.Name;
+
+            subItem.Items.Add(item);
+        }
+    }
+    /// <summary>
+    /// Sets and saves the category taken from the item's Tag; a missing Tag clears it to an empty
+    /// string.
+    /// </summary>
+    private void AsignarCategoria_Click(object sender, RoutedEventArgs e)
+    {
+        if (sender is not MenuFlyoutItem item)
+            return;
+
+        var torrent = item.DataContext as TorrentDownload;
+        if (torrent == null)
+            return;
+
+        string categoria = item.Tag?.ToString() ?? "";
+        torrent.Category = categoria;
+
+        TorrentLocalStore.AsignarCategoriaTorrent(torrent);
+    }
+    /// <summary>
+    /// Command handler for the submenu entries: a null parameter becomes an empty category. The
+    /// visible list is not refiltered here, so a moved torrent stays on screen until the filter
+    /// next runs.
+    /// </summary>
+    private void AsignarCategoria_Executed(XamlUICommand sender, ExecuteRequestedEventArgs args)
+    {
+        if (_torrentSeleccionado == null)
+            return;
+
+        string categoria = args.Parameter?.ToString() ?? "";
+
+        _torrentSeleccionado.Category = categoria;
+        TorrentLocalStore.AsignarCategoriaTorrent(_torrentSeleccionado);
+    }
+    /// <summary>
+    /// Same flow as BTN_Compartidos_Click, but the category comes from the argument; after one
+    /// successful load, later calls only switch the view.
+    /// </summary>
+    private async Task CargarTorrents(string Categoria)
+    {
+        // Cambiar vista
+        SV_Torrents.Visibility = Visibility.Collapsed;
+        GRD_Compartidos.Visibility = Visibility.Visible;
+
+        if (!_compartidosCargados)
+        {
+            try
+            {
+                Debug.WriteLine("Cargando compartidos…");
+                await CargarCompartidosAsync(Categoria);
+
+                Debug.WriteLine($"Items cargados: {Archivos.Count}");
+                IR_Compartidos.ItemsSource = Archivos;
+
+                _compartidosCargados = true;
+
+                Debug.WriteLine("Asignado ItemsSource correctamente");
+            }
+            catch (Exception ex)
+            {
+                Debug.WriteLine("ERROR cargando: " + ex);
+            }
+        }
+    }
 }

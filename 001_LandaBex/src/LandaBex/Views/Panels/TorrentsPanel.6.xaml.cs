@@ -289,7 +289,7 @@ public sealed partial class TorrentsPanel : Page, INotifyPropertyChanged
             !string.IsNullOrEmpty(item.Tag?.ToString()))
         {
             // An id with no match in Archivos ends the handler before any dialog or API call.
-            var archivo = Archivos.FirstOrDefault(x => x.Id == item.Tag.ToString());
+            var archivo = Archivos.FirstOrDefault(x => x.Id.ToString() == item.Tag.ToString());
             if (archivo == null)
                 return;
 

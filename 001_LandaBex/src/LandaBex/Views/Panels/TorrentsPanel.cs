@@ -23,6 +23,14 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;
 using MonoTorrent.Client;
+using System.Diagnostics;
+using System.Threading;
+using LandaBex.Helpers.Cache;
+using LandaBex.Models.ExternalCatalog;
+using LandaBex.Services.Http;
+using Microsoft.UI.Xaml.Input;
+using Microsoft.UI.Xaml.Media.Imaging;
+using ColorHelper = Microsoft.UI.ColorHelper;
 namespace LandaBex.Views.Panels;
 
 public sealed partial class TorrentsPanel : global::Microsoft.UI.Xaml.Controls.Page, global::System.ComponentModel.INotifyPropertyChanged
@@ -212,5 +220,390 @@ public sealed partial class TorrentsPanel : global::Microsoft.UI.Xaml.Controls.P
             await DescargarTopPirateBayAsync(seleccion);
         else if (resultado == ContentDialogResult.Secondary)
             await CompartirTopPirateBayAsync(seleccion);
+    }
+    // ---- Top PirateBay: estado compartido entre páginas ----
+
+    /// <summary>
+    /// Clave de un item del top: su InfoHash en minúsculas o, sin él, su Id. Es también el Id del
+    /// torrent local que se crea desde ese item.
+    /// </summary>
+    static string ClaveTop(ServerTorrentItem item)
+        => (string.IsNullOrWhiteSpace(item.InfoHash) ? item.Id.ToString() : item.InfoHash).ToLowerInvariant();
+
+    private void SetTopProcessing(ServerTorrentItem item, bool procesando, string texto = "")
+    {
+        lock (TopStateLock)
+        {
+            if (procesando)
+                TopProcessingStates[ClaveTop(item)] = texto ?? "";
+            else
+                TopProcessingStates.Remove(ClaveTop(item));
+        }
+        item.ProcessingText = procesando ? texto ?? "" : "";
+        item.IsProcessing = procesando;
+    }
+
+    private void SetTopDownloading(ServerTorrentItem item, bool descargando)
+    {
+        lock (TopStateLock)
+        {
+            if (descargando)
+                TopDownloadingIds.Add(ClaveTop(item));
+            else
+                TopDownloadingIds.Remove(ClaveTop(item));
+        }
+        item.IsDownloading = descargando;
+    }
+
+    /// <summary>
+    /// Pone en el item el estado guardado en los conjuntos estáticos, así una tarjeta nueva muestra
+    /// lo que otra página ya estaba procesando o descargando.
+    /// </summary>
+    private Task AplicarEstadoTopPersistenteAsync(ServerTorrentItem item)
+    {
+        lock (TopStateLock)
+        {
+            item.ProcessingText = TopProcessingStates.TryGetValue(ClaveTop(item), out var texto) ? texto : "";
+            item.IsProcessing = texto != null;
+            item.IsDownloading = TopDownloadingIds.Contains(ClaveTop(item));
+        }
+        return Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// Un torrent local guardado con la clave de un item del top marca ese item como descargando.
+    /// </summary>
+    private Task SincronizarEstadoLocalDescargadoAsync(TorrentDownload torrent)
+    {
+        lock (TopStateLock)
+            TopDownloadingIds.Add(torrent.Id.ToLowerInvariant());
+        return Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// Genera el .torrent del item desde su magnet (con trackers públicos) y crea el torrent local
+    /// con la portada en caché. Solo una descarga se guarda en la lista local; para compartir basta
+    /// el .torrent. Devuelve null si falla.
+    /// </summary>
+    private async Task<TorrentDownload> CrearTorrentLocalDesdeTopAsync(ServerTorrentItem item, bool compartir)
+    {
+        try
+        {
+            string magnet = item.MagnetToOpen;
+            if (string.IsNullOrWhiteSpace(magnet))
+            {
+                await MostrarError("❌ Este torrent no tiene magnet.");
+                return null;
+            }
+            magnet = TorrentMagnetHelper.EnsurePublicTrackers(magnet);
+
+            string id = ClaveTop(item);
+            string torrentPath = TorrentPaths.GetTorrentFile(id);
+            if (!File.Exists(torrentPath))
+            {
+                using var conversor = new MagnetToTorrentConverter();
+                await conversor.ConvertAsync(magnet, torrentPath, TimeSpan.FromMinutes(2));
+            }
+
+            string imagen = string.IsNullOrWhiteSpace(item.CoverUrl)
+                ? PirateBayCoverCacheHelper.TryGetCachedPath(id)
+                : await PirateBayCoverCacheHelper.GetOrDownloadAsync(id, item.CoverUrl);
+
+            var torrent = new TorrentDownload
+            {
+                Id = id,
+                Title = item.DisplayName,
+                ImageUrl = imagen ?? "",
+                TorrentFilePath = torrentPath,
+                MagnetUri = magnet,
+                TimeRemaining = "--:--:--",
+                Category = ""
+            };
+
+            if (!compartir)
+            {
+                var meta = new TorrentMetadata
+                {
+                    Id = id,
+                    Title = torrent.Title,
+                    Image = torrent.ImageUrl,
+                    TorrentFile = Path.GetFileName(torrentPath),
+                    MagnetUri = magnet,
+                    Category = ""
+                };
+                File.WriteAllText(TorrentPaths.GetTorrentJson(id),
+                    JsonSerializer.Serialize(meta, new JsonSerializerOptions { WriteIndented = true }));
+            }
+            return torrent;
+        }
+        catch (Exception ex)
+        {
+            await MostrarError("❌ Error generando el torrent: " + ex.Message);
+            return null;
+        }
+    }
+
+    private async Task IniciarTopTorrentEnSegundoPlanoAsync(TorrentDownload torrent)
+    {
+        try
+        {
+            await TorrentService.IniciarDescargaAsync(torrent);
+        }
+        catch (Exception ex)
+        {
+            Debug.WriteLine($"Error iniciando {torrent.Title}: {ex.Message}");
+        }
+    }
+
+    private async Task CompartirTopGeneradoEnSegundoPlanoAsync(TorrentDownload torrent)
+    {
+        try
+        {
+            await Compartir(torrent);
+        }
+        catch (Exception ex)
+        {
+            Debug.WriteLine($"Error compartiendo {torrent.Title}: {ex.Message}");
+        }
+    }
+
+    private async Task CargarPortadaTopAsync(ServerTorrentItem item)
+    {
+        if (string.IsNullOrWhiteSpace(item.CoverUrl))
+            return;
+        try
+        {
+            var ruta = await PirateBayCoverCacheHelper.GetOrDownloadAsync(ClaveTop(item), item.CoverUrl);
+            if (!string.IsNullOrWhiteSpace(ruta))
+                item.CoverImage = new BitmapImage(new Uri(ruta)) { DecodePixelWidth = 200, DecodePixelHeight = 300 };
+        }
+        catch (Exception ex)
+        {
+            Debug.WriteLine($"Error portada top {item.DisplayName}: {ex.Message}");
+        }
+    }
+
+    private void MostrarPanelTop()
+    {
+        SV_Torrents.Visibility = Visibility.Collapsed;
+        GRD_Compartidos.Visibility = Visibility.Collapsed;
+        GRD_ArchiveOrg.Visibility = Visibility.Collapsed;
+        GRD_TopTorrents.Visibility = Visibility.Visible;
+    }
+
+    /// <summary>
+    /// Junta los torrents del mismo juego (mismo nombre limpio) en un solo item, el de mejor
+    /// puntuación, cuyas variantes son todo el grupo. Los grupos siguen el orden de llegada.
+    /// </summary>
+    private List<ServerTorrentItem> AgruparPirateBayPorJuego(List<ServerTorrentItem> items)
+    {
+        var grupos = new List<ServerTorrentItem>();
+        foreach (var grupo in items.GroupBy(x => x.DisplayName.Trim(), StringComparer.OrdinalIgnoreCase))
+        {
+            var variantes = grupo.OrderByDescending(CalcularPuntuacionVariantePirateBay).ToList();
+            var principal = variantes[0];
+            principal.Variants = variantes.Count > 1 ? variantes : new List<ServerTorrentItem>();
+            grupos.Add(principal);
+        }
+        return grupos;
+    }
+
+    /// <summary>
+    /// Confianza y actividad suben la nota; un posible fake la hunde.
+    /// </summary>
+    private double CalcularPuntuacionVariantePirateBay(ServerTorrentItem item)
+    {
+        double puntos = item.TrustScore + item.Seeders * 2 + item.Leechers + item.PriorityScore;
+        if (item.IsVip) puntos += 50;
+        if (item.IsTrusted) puntos += 25;
+        if (item.IsPossibleFake) puntos -= 1000;
+        return puntos;
+    }
+
+    private async Task CargarPaginaTopActualAsync(CancellationToken ct = default)
+    {
+        int version = ++_topPageVersion;
+        UpdateTopPageInfoText();
+        var pagina = _topAllItems.Skip(_topPaginaActual * TopPageSize).Take(TopPageSize).ToList();
+        foreach (var item in pagina)
+            await AplicarEstadoTopPersistenteAsync(item);
+
+        if (ct.IsCancellationRequested || version != _topPageVersion)
+            return;
+
+        TopTorrents.Clear();
+        foreach (var item in pagina)
+            TopTorrents.Add(item);
+        TopEmptyState.Visibility = pagina.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
+        SV_TopTorrents.ChangeView(null, 0, null, true);
+    }
+
+    private async void BTN_TopPrevPage_Click(object sender, RoutedEventArgs e)
+    {
+        if (_topPaginaActual <= 0) return;
+        _topPaginaActual--;
+        await CargarPaginaTopActualAsync(_topTorrentsCts?.Token ?? default);
+    }
+
+    private async void BTN_TopNextPage_Click(object sender, RoutedEventArgs e)
+    {
+        if (_topPaginaActual + 1 >= _topTotalPages) return;
+        _topPaginaActual++;
+        await CargarPaginaTopActualAsync(_topTorrentsCts?.Token ?? default);
+    }
+
+    /// <summary>
+    /// Títulos con los que buscar la ficha del juego: el nombre limpio primero y luego los nombres
+    /// en bruto, sin repetir ni vacíos.
+    /// </summary>
+    private static IEnumerable<string> CrearCandidatosBusquedaPortada(ServerTorrentItem item)
+        => new[] { item.DisplayName, ImageInternetHelper.CleanGameTitle(item.Title), item.NormalizedName, item.SearchableName, item.OriginalName, item.Name }
+            .Where(x => !string.IsNullOrWhiteSpace(x))
+            .Select(x => x.Trim())
+            .Distinct(StringComparer.OrdinalIgnoreCase);
+
+    // ---- Archive.org ----
+
+    private static bool IsUrl(string texto) => IsHttpUrl(texto);
+
+    private static void AbrirUrl(string url)
+    {
+        if (!IsUrl(url)) return;
+        Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+    }
+
+    private void BTN_ArchiveOrg_Click(object sender, RoutedEventArgs e)
+    {
+        SV_Torrents.Visibility = Visibility.Collapsed;
+        GRD_Compartidos.Visibility = Visibility.Collapsed;
+        GRD_TopTorrents.Visibility = Visibility.Collapsed;
+        GRD_ArchiveOrg.Visibility = Visibility.Visible;
+    }
+
+    private async void BTN_ArchiveSearch_Click(object sender, RoutedEventArgs e)
+    {
+        _archivePage = 1;
+        await BuscarArchiveOrgAsync();
+    }
+
+    private async void TB_ArchiveQuery_KeyDown(object sender, KeyRoutedEventArgs e)
+    {
+        if (e.Key != Windows.System.VirtualKey.Enter) return;
+        e.Handled = true;
+        _archivePage = 1;
+        await BuscarArchiveOrgAsync();
+    }
+
+    private async void BTN_ArchivePrevPage_Click(object sender, RoutedEventArgs e)
+    {
+        if (_archivePage <= 1) return;
+        _archivePage--;
+        await BuscarArchiveOrgAsync();
+    }
+
+    private async void BTN_ArchiveNextPage_Click(object sender, RoutedEventArgs e)
+    {
+        // Una página incompleta es la última.
+        if (ArchiveOrgResults.Count < ArchivePageSize) return;
+        _archivePage++;
+        await BuscarArchiveOrgAsync();
+    }
+
+    private void BTN_ArchiveOpen_Click(object sender, RoutedEventArgs e)
+    {
+        if ((sender as FrameworkElement)?.Tag is ExternalGameSearchResultDto result)
+            AbrirUrl(result.ExternalUrl);
+    }
+
+    /// <summary>
+    /// Busca la página actual en Archive.org; una búsqueda nueva cancela la anterior.
+    /// </summary>
+    private async Task BuscarArchiveOrgAsync()
+    {
+        string consulta = TB_ArchiveQuery.Text?.Trim() ?? "";
+        if (consulta.Length == 0)
+        {
+            ArchiveStatusText = "Escribe qué buscar.";
+            return;
+        }
+
+        _archiveSearchCts?.Cancel();
+        _archiveSearchCts = new CancellationTokenSource();
+        var ct = _archiveSearchCts.Token;
+        PR_ArchiveSearch.IsActive = true;
+        ArchiveStatusText = "Buscando...";
+        try
+        {
+            var resultados = await _archiveOrgSource.SearchAsync(consulta, _archivePage, ArchivePageSize, ct);
+            if (ct.IsCancellationRequested) return;
+            ArchiveOrgResults.Clear();
+            foreach (var r in resultados)
+                ArchiveOrgResults.Add(r);
+            ArchiveStatusText = resultados.Count == 0
+                ? "Sin resultados."
+                : $"Página {_archivePage}: {resultados.Count} resultados.";
+        }
+        catch (OperationCanceledException) { }
+        catch (Exception ex)
+        {
+            ArchiveStatusText = "Error buscando en Archive.org: " + ex.Message;
+        }
+        finally
+        {
+            if (!ct.IsCancellationRequested)
+                PR_ArchiveSearch.IsActive = false;
+        }
+    }
+
+    /// <summary>
+    /// Descarga el .torrent del resultado, lo añade a la lista local y empieza la descarga.
+    /// </summary>
+    private async Task DescargarArchiveOrgTorrentAsync(ExternalGameSearchResultDto result)
+    {
+        try
+        {
+            string id = "archive_" + result.ExternalId;
+            string torrentPath = TorrentPaths.GetTorrentFile(id);
+            var client = LauncherHttpClientFactory.Instance.CreateClient(LauncherHttpClientFactory.ArchiveOrgClientName);
+            Directory.CreateDirectory(Path.GetDirectoryName(torrentPath)!);
+            await File.WriteAllBytesAsync(torrentPath, await client.GetByteArrayAsync(result.TorrentUrl));
+
+            var meta = new TorrentMetadata { Id = id, Title = result.Title, TorrentFile = Path.GetFileName(torrentPath), Category = "" };
+            File.WriteAllText(TorrentPaths.GetTorrentJson(id),
+                JsonSerializer.Serialize(meta, new JsonSerializerOptions { WriteIndented = true }));
+
+            var torrent = new TorrentDownload
+            {
+                Id = id,
+                Title = result.Title,
+                TorrentFilePath = torrentPath,
+                TimeRemaining = "--:--:--",
+                Category = ""
+            };
+            if (!_torrentsMaster.Any(x => x.Id == id))
+            {
+                _torrents.Add(torrent);
+                _torrentsMaster.Add(torrent);
+            }
+            TorrentService.RegistrarTorrent(torrent);
+            _ = IniciarTopTorrentEnSegundoPlanoAsync(torrent);
+            ArchiveStatusText = $"Descargando \"{result.Title}\".";
+        }
+        catch (Exception ex)
+        {
+            await MostrarError("❌ Error descargando el .torrent de Archive.org: " + ex.Message);
+        }
+    }
+
+    /// <summary>
+    /// Pulsar una categoría, aunque ya esté seleccionada, vuelve a la lista local filtrada.
+    /// </summary>
+    private void LV_Categorias_Tapped(object sender, TappedRoutedEventArgs e)
+    {
+        GRD_Compartidos.Visibility = Visibility.Collapsed;
+        GRD_TopTorrents.Visibility = Visibility.Collapsed;
+        GRD_ArchiveOrg.Visibility = Visibility.Collapsed;
+        SV_Torrents.Visibility = Visibility.Visible;
+        AplicarFiltroCategoria((LV_Categorias.SelectedItem as TorrentCategory)?.Name);
     }
 }

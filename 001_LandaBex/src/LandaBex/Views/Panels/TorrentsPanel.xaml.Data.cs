@@ -114,14 +114,14 @@ public sealed partial class TorrentsPanel : Page, INotifyPropertyChanged
         string tipoSeleccionado = popup.TipoSeleccionado;
         string archivoPadreId = popup.ArchivoPadreId;
         bool noDescargar = popup.NoDescargar;
-        // The record keeps only file names for Image and Torrent, not full paths. Image is empty
+        // The record keeps only file names for Image and TorrentFile, not full paths. Image is empty
         // when no cover was given, and the "Sin categoría" choice is saved as an empty Category.
         var datos = new
         {
             Id = id,
             Title = popup.Titulo,
             Image = string.IsNullOrWhiteSpace(destinoImagen) ? "" : System.IO.Path.GetFileName(destinoImagen),
-            Torrent = System.IO.Path.GetFileName(destino),
+            TorrentFile = System.IO.Path.GetFileName(destino),
             Category = (popup.CategoriaSeleccionada == "Sin categoría") ? "" : popup.CategoriaSeleccionada,
             Tipo = popup.TipoSeleccionado,
             ArchivoPadreId = popup.ArchivoPadreId,

@@ -8,7 +8,6 @@ using LandaBex.Services.Api;
 using LandaBex.Services.ExternalCatalog;
 using LandaBex.Services.Http;
 using LandaBex.Services.TorrentAPI;
-using LandaBex.ViewModels;
 using WinIU3_Dalletro_Launcher.Services.Api;
 using MonoTorrent;
 using MonoTorrent.Client;

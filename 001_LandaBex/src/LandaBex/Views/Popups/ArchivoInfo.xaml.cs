@@ -18,7 +18,6 @@ using Windows.Storage;
 using WinIU3_Dalletro_Launcher.Services.Api;
 using WinUIEx;
 using static LandaBex.Helpers.GameInfoHelper;
-using static LandaBex.Message;
 
 namespace LandaBex.Views.Popups;
 
@@ -33,6 +32,16 @@ public sealed partial class ArchivoInfo : ContentDialog
         Closing += ArchivoInfo_Closing;
 
     }
+    /// <summary>
+    /// Ficha de un juego sin item de la comunidad: se busca por cada título candidato, en orden,
+    /// hasta que uno tiene metadatos.
+    /// </summary>
+    public ArchivoInfo(string titulo, List<string> candidatos)
+        : this(new CommunityDownloadItem { Titulo = titulo })
+    {
+        _candidatos = candidatos;
+    }
+    private readonly List<string> _candidatos = new();
     private void BTN_Close_Click(object sender, RoutedEventArgs e)
     {
         Hide();
@@ -45,6 +54,8 @@ public sealed partial class ArchivoInfo : ContentDialog
             var api = new GamesMetaDataApiClient(new HttpClient());
 
             var metadata = await api.GetByTituloAsync(_item.Titulo);
+            foreach (var candidato in _candidatos)
+                metadata ??= await api.GetByTituloAsync(candidato);
 
             if (metadata == null)
             {
