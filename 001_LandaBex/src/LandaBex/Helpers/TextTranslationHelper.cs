@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace LandaBex.Helpers
 {
-    public static class TextTranslationHelper
+    public static class TranslateHelper
     {
         private static readonly HttpClient Http = new HttpClient
         {
