@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace LandaBex.Services.Api;
 
 public sealed class VoipCommunityDetailDto : VoipCommunityListDto

@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using LandaBex.Helpers.ChatMessages;
+using LandaBex.Services.Api;
+using Xunit;
+
+namespace LandaBex.Tests
+{
+    public class VoipTests
+    {
+        [Fact]
+        public void ChatLinkParser_ExtraeCadaEnlaceComoItemDeTipoLinkEnOrden()
+        {
+            var items = ChatLinkParser.Extract("mira https://a.example/x?y=1 y http://b.example/z, adios");
+
+            Assert.Equal(new[] { "https://a.example/x?y=1", "http://b.example/z," }, items.Select(i => i.Url));
+            Assert.Equal(new[] { 0, 1 }, items.Select(i => i.Position));
+            Assert.All(items, i => Assert.Equal(1, i.ItemType));
+            Assert.Empty(ChatLinkParser.Extract("sin enlaces ni ftp://c.example"));
+            Assert.Empty(ChatLinkParser.Extract("  "));
+        }
+
+        [Fact]
+        public async Task Livekit_TokenSalasYParticipantesSinRepetir()
+        {
+            var handler = new Handler(req => req.RequestUri!.AbsolutePath.EndsWith("/token")
+                ? Json("{\"token\":\"abc\"}")
+                : Json("[{\"room\":\"A\",\"participants\":[{\"identity\":\"u1\"},{\"identity\":\"u2\"}]},{\"room\":\"B\",\"participants\":[{\"identity\":\"u1\"}]}]"));
+            var api = new LivekitApiClient(new HttpClient(handler));
+
+            Assert.Equal("abc", await api.ObtenerTokenAsync("ana luz", "sala 1"));
+            Assert.Contains("nick=ana%20luz&room=sala%201", handler.Peticiones[0].Req.RequestUri!.Query);
+            Assert.Equal("Bearer", handler.Peticiones[0].Req.Headers.Authorization!.Scheme);
+
+            var participantes = await api.GetActiveParticipantsAsync();
+            Assert.Equal(new[] { "u1", "u2" }, participantes.Select(p => p.Identity));
+        }
+
+        [Fact]
+        public async Task Livekit_FallosDevuelvenNuloVacioOFalse()
+        {
+            var handler = new Handler(_ => new HttpResponseMessage(HttpStatusCode.InternalServerError));
+            var api = new LivekitApiClient(new HttpClient(handler));
+
+            Assert.Null(await api.ObtenerTokenAsync("n", "r"));
+            Assert.Empty(await api.GetRoomsAsync());
+            Assert.Null(await api.CrearInvitacionAsync("n", "r", false, 30));
+            Assert.False(await api.ExpulsarParticipanteAsync("r", "u"));
+            // sin sala o identidad no se llama al servidor
+            int llamadas = handler.Peticiones.Count;
+            Assert.False(await api.ExpulsarParticipanteAsync(" ", "u"));
+            Assert.Equal(llamadas, handler.Peticiones.Count);
+        }
+
+        [Fact]
+        public async Task Livekit_InvitacionPermanenteNoEnviaDuracion()
+        {
+            var handler = new Handler(_ => Json("{\"url\":\"https://x.example/i\",\"room\":\"r\",\"nick\":\"n\",\"expiresAt\":null}"));
+            var api = new LivekitApiClient(new HttpClient(handler));
+
+            var invite = await api.CrearInvitacionAsync("n", "r", true, 30);
+            await api.CrearInvitacionAsync("n", "r", false, 30);
+
+            Assert.Equal("https://x.example/i", invite!.Url);
+            Assert.Null(invite.ExpiresAt);
+            Assert.Contains("\"ttlMinutes\":null", handler.Peticiones[0].Body);
+            Assert.Contains("\"ttlMinutes\":30", handler.Peticiones[1].Body);
+        }
+
+        [Fact]
+        public async Task Comunidades_ListaDetalleYCanales()
+        {
+            var handler = new Handler(req => req.RequestUri!.AbsolutePath.EndsWith("/communities")
+                ? Json("[{\"id\":7,\"name\":\"Clan\",\"isPrivate\":true,\"canManage\":true}]")
+                : req.RequestUri.AbsolutePath.EndsWith("/8")
+                    ? new HttpResponseMessage(HttpStatusCode.NotFound)
+                    : Json("{\"id\":7,\"name\":\"Clan\",\"channels\":[{\"id\":3,\"name\":\"General\",\"type\":\"Text\",\"roomKey\":\"c7-3\"}]}"));
+            var api = new VoipCommunitiesApiClient(new HttpClient(handler));
+
+            var lista = await api.ObtenerComunidadesAsync();
+            Assert.Equal(7, Assert.Single(lista).Id);
+            Assert.True(lista[0].IsPrivate && lista[0].CanManage);
+
+            var detalle = await api.ObtenerComunidadAsync(7);
+            Assert.Equal("c7-3", Assert.Single(detalle!.Channels).RoomKey);
+            Assert.Null(await api.ObtenerComunidadAsync(8));
+
+            await api.CrearCanalAsync(7, new CreateVoipChannelRequest { Name = "Voz", Type = "Voice" });
+            var crear = handler.Peticiones.Last();
+            Assert.Equal(HttpMethod.Post, crear.Req.Method);
+            Assert.EndsWith("/communities/7/channels", crear.Req.RequestUri!.AbsolutePath);
+            Assert.Contains("\"name\":\"Voz\"", crear.Body);
+        }
+
+        [Fact]
+        public async Task Comunidades_ErrorLlevaElTextoDelServidorOElCodigo()
+        {
+            var handler = new Handler(req => req.Method == HttpMethod.Post
+                ? new HttpResponseMessage(HttpStatusCode.Conflict) { Content = new StringContent("El gamertag ya es miembro") }
+                : new HttpResponseMessage(HttpStatusCode.Forbidden));
+            var api = new VoipCommunitiesApiClient(new HttpClient(handler));
+
+            var conTexto = await Assert.ThrowsAsync<InvalidOperationException>(() =>
+                api.AgregarMiembroComunidadAsync(7, new AddVoipCommunityMemberRequest { Gamertag = "ana" }));
+            Assert.Equal("El gamertag ya es miembro", conTexto.Message);
+
+            var sinTexto = await Assert.ThrowsAsync<InvalidOperationException>(() => api.ObtenerMiembrosComunidadAsync(7));
+            Assert.Contains("403", sinTexto.Message);
+            Assert.False(await api.BorrarComunidadAsync(7));
+        }
+
+        private sealed class Handler : HttpMessageHandler
+        {
+            private readonly Func<HttpRequestMessage, HttpResponseMessage> _responder;
+            public readonly List<(HttpRequestMessage Req, string Body)> Peticiones = new();
+            public Handler(Func<HttpRequestMessage, HttpResponseMessage> responder) => _responder = responder;
+
+            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken ct)
+            {
+                var body = request.Content == null ? null : await request.Content.ReadAsStringAsync(ct);
+                Peticiones.Add((request, body));
+                return _responder(request);
+            }
+        }
+
+        private static HttpResponseMessage Json(string json) =>
+            new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(json, Encoding.UTF8, "application/json") };
+    }
+}
