@@ -454,7 +454,7 @@ namespace LandaBex.Views.Panels
         private static IEnumerable<(TreeViewNode node, CanalInfo canal)> EnumerarNodosCanal(TreeViewNode node)
         {
             if (node.Content is CanalInfo info &&
-                info.Tipo != CanalTipo.Categoria &&
+                info.Tipo != CanalTipo.Grupo &&
                 !string.IsNullOrWhiteSpace(info.Key))
             {
                 yield return (node, info);
@@ -797,5 +797,37 @@ namespace LandaBex.Views.Panels
             return false;
         }
         #endregion
+
+        private async void VideoThumbnail_Tapped(object sender, PointerRoutedEventArgs e)
+        {
+            // Marking the tap handled keeps it from reaching parent elements, such as the message item
+            // underneath.
+            e.Handled = true;
+
+            // Once the thumbnail has been replaced by a player, later taps on it do nothing.
+            if (sender is not Border border || border.Child is WebView2)
+                return;
+
+            if (border.DataContext is not ChatMessageItemModel item || string.IsNullOrWhiteSpace(item.EmbedUrl))
+                return;
+
+            var webView = new WebView2
+            {
+                Width = border.Width,
+                Height = border.Height,
+                HorizontalAlignment = HorizontalAlignment.Stretch,
+                VerticalAlignment = VerticalAlignment.Stretch
+            };
+
+            // The WebView2 is attached to the tree before it is initialized, and its Source is set
+            // only after initialization finishes.
+            border.Child = webView;
+            await webView.EnsureCoreWebView2Async();
+            // The id is the text after the last "/embed/", cut at the first '?'. For example,
+            // ".../embed/abc123?start=5" gives "abc123". It is escaped before being placed in the
+            // query string.
+            var videoId = item.EmbedUrl.Split("/embed/").Last().Split('?')[0];
+            webView.Source = new Uri($"https://video-embed.example/ytb/ytplayer.html?id={Uri.EscapeDataString(videoId)}");
+        }
     }
 }

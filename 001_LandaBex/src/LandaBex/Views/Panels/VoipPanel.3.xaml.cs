@@ -23,11 +23,6 @@ namespace LandaBex.Views.Panels;
 
 public sealed partial class VoipPanel : Page
 {
-    /// <summary>
-    /// Grupo marks headers and placeholder rows in the tree. Voz and Texto mark entries that stand
-    /// for a real voice room or text channel.
-    /// </summary>
-    private enum CanalTipo { Grupo, Voz, Texto }
 
     /// <summary>
     /// Returns true only for a group node in a server community the user can manage. The type comes
@@ -130,7 +125,7 @@ public sealed partial class VoipPanel : Page
 
         discusionNode.Children.Add(new TreeViewNode
         {
-            Content = new CanalInfo("🍻 General", CanalTipo.Voz, RoomKey: "voz-general")
+            Content = new CanalInfo("🍻 General", CanalTipo.Voz, key: "voz-general")
         });
 
         var juegosNode = new TreeViewNode
@@ -141,19 +136,19 @@ public sealed partial class VoipPanel : Page
 
         juegosNode.Children.Add(new TreeViewNode
         {
-            Content = new CanalInfo("🔪 CS2", CanalTipo.Voz, RoomKey: "voz-cs2")
+            Content = new CanalInfo("🔪 CS2", CanalTipo.Voz, key: "voz-cs2")
         });
         juegosNode.Children.Add(new TreeViewNode
         {
-            Content = new CanalInfo("🃏 Escoba", CanalTipo.Voz, RoomKey: "voz-escoba")
+            Content = new CanalInfo("🃏 Escoba", CanalTipo.Voz, key: "voz-escoba")
         });
         juegosNode.Children.Add(new TreeViewNode
         {
-            Content = new CanalInfo("◼ Damas", CanalTipo.Voz, RoomKey: "voz-damas")
+            Content = new CanalInfo("◼ Damas", CanalTipo.Voz, key: "voz-damas")
         });
         juegosNode.Children.Add(new TreeViewNode
         {
-            Content = new CanalInfo("🎴 Mus 4P", CanalTipo.Voz, RoomKey: "voz-mus")
+            Content = new CanalInfo("🎴 Mus 4P", CanalTipo.Voz, key: "voz-mus")
         });
 
         vozNode.Children.Add(discusionNode);
@@ -167,7 +162,7 @@ public sealed partial class VoipPanel : Page
 
         staffNode.Children.Add(new TreeViewNode
         {
-            Content = new CanalInfo("🧙 Moderación", CanalTipo.Voz, RoomKey: "voz-moderacion")
+            Content = new CanalInfo("🧙 Moderación", CanalTipo.Voz, key: "voz-moderacion")
         });
 
         var textoNode = new TreeViewNode
@@ -178,22 +173,22 @@ public sealed partial class VoipPanel : Page
 
         textoNode.Children.Add(new TreeViewNode
         {
-            Content = new CanalInfo("💬 General", CanalTipo.Texto, RoomKey: "general", ChannelId: 1)
+            Content = new CanalInfo("💬 General", CanalTipo.Texto, key: "general", id: 1)
         });
 
         textoNode.Children.Add(new TreeViewNode
         {
-            Content = new CanalInfo("🎮 Juegos", CanalTipo.Texto, RoomKey: "juegos", ChannelId: 2)
+            Content = new CanalInfo("🎮 Juegos", CanalTipo.Texto, key: "juegos", id: 2)
         });
 
         textoNode.Children.Add(new TreeViewNode
         {
-            Content = new CanalInfo("📢 Anuncios", CanalTipo.Texto, RoomKey: "anuncios", ChannelId: 3)
+            Content = new CanalInfo("📢 Anuncios", CanalTipo.Texto, key: "anuncios", id: 3)
         });
 
         textoNode.Children.Add(new TreeViewNode
         {
-            Content = new CanalInfo("🤪 Chorradas", CanalTipo.Texto, RoomKey: "chorradas", ChannelId: 4)
+            Content = new CanalInfo("🤪 Chorradas", CanalTipo.Texto, key: "chorradas", id: 4)
         });
 
         TV_Canales.RootNodes.Add(vozNode);
@@ -463,9 +458,9 @@ public sealed partial class VoipPanel : Page
                 Content = new CanalInfo(
                     $"{icono} {channel.Name}",
                     tipo,
-                    RoomKey: channel.RoomKey,
-                    ChannelId: channel.Id,
-                    CanManage: channel.CanManage)
+                    key: channel.RoomKey,
+                    id: channel.Id,
+                    canManage: channel.CanManage)
             };
 
             // IsPrivate is tested first, so a private text channel ends up under STAFF rather than
@@ -821,7 +816,7 @@ public sealed partial class VoipPanel : Page
 
                 // In a desktop WinUI app the picker must be tied to the main window's handle
                 // before it can open.
-                var hwnd = WinRT.Interop.WindowNative.GetWindowHandle(App.MainWindow);
+                var hwnd = WinRT.Interop.WindowNative.GetWindowHandle(App.MainAppWindow);
                 WinRT.Interop.InitializeWithWindow.Initialize(picker, hwnd);
 
                 picker.ViewMode = PickerViewMode.Thumbnail;

@@ -554,7 +554,7 @@ namespace LandaBex.Views.Panels
             if (string.IsNullOrWhiteSpace(item.SavedPath))
                 return;
 
-            var folder = Path.GetDirectoryName(item.SavedPath);
+            var folder = System.IO.Path.GetDirectoryName(item.SavedPath);
 
             if (string.IsNullOrWhiteSpace(folder))
                 return;

@@ -158,7 +158,7 @@ public sealed partial class VoipPanel : Page
                 }
 
             case "voip-volume":
-                ActualizarNivelVolumen(level);
+                ActualizarNivelVolumen((int)level);
                 break;
 
             // The four stream cases only set flags; the buttons pick them up at the sync after the
@@ -266,8 +266,7 @@ public sealed partial class VoipPanel : Page
         item.Estado = "Aceptado";
         item.CanCancel = true;
 
-        // The disk save is started and not awaited, so it runs alongside the script call.
-        _ = GuardarChatPrivadoEnDisco(destinatario);
+        GuardarChatPrivadoEnDisco(destinatario);
 
         // Recipient and transfer id are serialized to JSON so they appear in the script as quoted
         // string literals.
@@ -329,7 +328,7 @@ public sealed partial class VoipPanel : Page
         RegistrarTransferenciaArchivo(transferId, destinatario, item);
         GuardarMensajeEnCache(destinatario, mensaje);
         ActualizarChatSiActivo(destinatario);
-        _ = GuardarChatPrivadoEnDisco(destinatario);
+        GuardarChatPrivadoEnDisco(destinatario);
 
         // The size is interpolated as a bare number, unlike the quoted string arguments.
         await LiveKitWebView.ExecuteScriptAsync($@"

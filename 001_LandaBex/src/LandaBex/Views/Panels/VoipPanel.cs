@@ -73,7 +73,7 @@ namespace LandaBex.Views.Panels
 {
     public sealed partial class VoipPanel : Page
     {
-        private void Window_Activated(object sender, WindowActivatedEventArgs e)
+        private void OnWindowActivated(object sender, WindowActivatedEventArgs e)
         {
             // Both activation states, by code and by pointer, count as focused, and only
             // Deactivated clears the flag.
@@ -81,7 +81,7 @@ namespace LandaBex.Views.Panels
                          WindowActivationState.Deactivated;
         }
 
-        private void VoipPanel_Unloaded(object sender, RoutedEventArgs e)
+        private void OnPageUnloaded(object sender, RoutedEventArgs e)
         {
             // The event is reached through the type, so it is static and would keep a reference to
             // this page after unload unless the handler is removed here.
@@ -93,7 +93,7 @@ namespace LandaBex.Views.Panels
         /// The selection lives in the text box's Tag rather than its Text, so typed text alone
         /// never counts as a choice.
         /// </summary>
-        private sealed class UserSearchPicker
+        private sealed partial class UserSearchPicker
         {
             private readonly TextBox _input;
             private readonly ListView _results;

@@ -56,6 +56,7 @@ using WinIU3_Dalletro_Launcher.Services.Info;
 using Windows.ApplicationModel.Chat;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
+using Windows.Devices.Enumeration;
 using Windows.Graphics.Imaging;
 using Windows.Media.Capture;
 using Windows.Media.MediaProperties;
@@ -228,7 +229,7 @@ namespace LandaBex.Views.Panels
             // while they have not yet been loaded; the presence tree is then repainted from the
             // latest snapshot.
             await CargarAvatarVoipAsync();
-            await CargarComunidadesServidorAsync(forzar: !_serverCommunitiesLoaded);
+            await CargarComunidadesServidorAsync(forceReload: !_serverCommunitiesLoaded);
             RepintarPresenciaActual();
         }
 
@@ -534,6 +535,78 @@ $@"    window.lkPlaySound(
         {volume}
     );"
             );
+        }
+
+        private async Task<string?> EvalJsAsync(string script)
+        {
+            if (LiveKitWebView?.CoreWebView2 == null)
+                return null;
+
+            // WebView2 returns the script result JSON-encoded, so a string comes back wrapped in
+            // quotes.
+            return await LiveKitWebView.CoreWebView2.ExecuteScriptAsync(script);
+        }
+
+        private async Task ExecJsAsync(string script)
+        {
+            if (LiveKitWebView?.CoreWebView2 == null)
+                return;
+
+            await LiveKitWebView.CoreWebView2.ExecuteScriptAsync(script);
+        }
+
+        public static async Task<string?> GetWebCamDeviceNameFromId(string deviceId)
+        {
+            // A blank ID and the literal "default" both return "default" without enumerating devices.
+            if (string.IsNullOrWhiteSpace(deviceId) || deviceId == "default") return "default";
+
+            try
+            {
+                var devices = await DeviceInformation.FindAllAsync(DeviceClass.VideoCapture);
+
+                if (devices != null)
+                {
+                    foreach (var d in devices)
+                    {
+                        // IDs are compared case-insensitively, and the first matching capture device
+                        // supplies the name.
+                        if (d.Id.Equals(deviceId, StringComparison.OrdinalIgnoreCase)) return d.Name;
+                    }
+                }
+            }
+            catch
+            {
+               
+            }
+
+            // When no device matches or enumeration throws, the raw ID is returned, so "abc" comes
+            // back as "abc".
+            return deviceId;
+        }
+
+        private async void InicializarWebView()
+        {
+            // CoreWebView2 is null until this await completes, so the mappings and handlers below
+            // depend on it.
+            await LiveKitWebView.EnsureCoreWebView2Async();
+
+            var webAssetsFolder = System.IO.Path.Combine(AppContext.BaseDirectory, "Assets");
+            // Pages can request files from the app's Assets folder under the "appassets" host name.
+            LiveKitWebView.CoreWebView2.SetVirtualHostNameToFolderMapping(
+                "appassets",
+                webAssetsFolder,
+                CoreWebView2HostResourceAccessKind.Allow);
+
+            // EnsureStorage is called before RootFolder is mapped to the "calmezodata" host.
+            CalmezoStorageService.EnsureStorage();
+            LiveKitWebView.CoreWebView2.SetVirtualHostNameToFolderMapping(
+                "calmezodata",
+                CalmezoStorageService.RootFolder,
+                CoreWebView2HostResourceAccessKind.Allow);
+
+            LiveKitWebView.CoreWebView2.WebMessageReceived += CoreWebView2_WebMessageReceived;
+            LiveKitWebView.CoreWebView2.PermissionRequested += CoreWebView2_PermissionRequested;
+            LiveKitWebView.NavigationCompleted += LiveKitWebView_NavigationCompleted;
         }
     }
 }
