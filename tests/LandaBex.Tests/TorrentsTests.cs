@@ -161,5 +161,77 @@ namespace LandaBex.Tests
             Assert.Equal(Colors.Red, ColorDe(TorrentGenerationStatus.Fallido));
             Assert.Equal(Colors.Gray, ColorDe(null));
         }
+            private sealed class ApiMetadatos : HttpMessageHandler
+        {
+            public readonly System.Collections.Concurrent.ConcurrentQueue<(string Metodo, string Url, string Cuerpo)> Peticiones = new();
+            public Func<string, string> Respuesta = _ => null;
+
+            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken ct)
+            {
+                var url = Uri.UnescapeDataString(request.RequestUri.PathAndQuery);
+                Peticiones.Enqueue((request.Method.Method, url, request.Content == null ? null : await request.Content.ReadAsStringAsync(ct)));
+                var json = request.Method == HttpMethod.Get ? Respuesta(url) : "{}";
+                return json == null
+                    ? new HttpResponseMessage(HttpStatusCode.NotFound)
+                    : new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(json) };
+            }
+        }
+
+        [Fact]
+        public async Task TorrentCache_BuscaEnCacheLuegoApiPorTituloLuegoCargador()
+        {
+            var api = new ApiMetadatos
+            {
+                Respuesta = url => url.EndsWith("titulo=Halo")
+                    ? "{\"id\":701,\"titulo\":\"Halo\",\"descripcionEs\":\"Es\",\"screenshots\":[{\"imageUrl\":\"b\",\"orden\":2},{\"imageUrl\":\"a\",\"orden\":1}]}"
+                    : null
+            };
+            var cliente = new WinIU3_Dalletro_Launcher.Services.Api.GamesMetaDataApiClient(new HttpClient(api));
+            int cargas = 0;
+            Func<Task<TorrentCacheItem>> cargador(TorrentCacheItem r) => () => { cargas++; return Task.FromResult(r); };
+
+            var deApi = await Services.Torrents.TorrentCacheService.GetOrLoadAsync("701", "Halo", cargador(null), cliente);
+            Assert.Equal(new[] { "a", "b" }, deApi.Screenshots);
+            Assert.Equal("Es", deApi.DescripcionEs);
+            Assert.Same(deApi, await Services.Torrents.TorrentCacheService.GetOrLoadAsync("701", "Halo", cargador(null), cliente));
+            Assert.Single(api.Peticiones);
+            Assert.Equal(0, cargas);
+
+            var local = await Services.Torrents.TorrentCacheService.GetOrLoadAsync("702", "Nada", cargador(new TorrentCacheItem { Id = "702", Titulo = "Nada" }), cliente);
+            Assert.Equal("Nada", local.Titulo);
+            Assert.NotEqual(default, Services.Torrents.TorrentCacheService.Get("702").CachedAt);
+            Assert.Null(await Services.Torrents.TorrentCacheService.GetOrLoadAsync("703", "Nada", cargador(null), cliente));
+            Assert.Null(Services.Torrents.TorrentCacheService.Get("703"));
+            Assert.Equal(2, cargas);
+            Assert.Contains("701", File.ReadAllText(Path.Combine(TestEnvironment.LocalAppData, "Inutil_Launcher", "cache", "torrents_cache.json")));
+        }
+
+        [Fact]
+        public async Task TorrentCache_SoloSubeALaApiLoQueNoVieneDeElla()
+        {
+            var api = new ApiMetadatos { Respuesta = url => url.EndsWith("/801") ? "{\"id\":801,\"titulo\":\"Quake\"}" : null };
+            Services.Torrents.TorrentCacheService.ApiClient = new WinIU3_Dalletro_Launcher.Services.Api.GamesMetaDataApiClient(new HttpClient(api));
+            try
+            {
+                var deApi = await Services.Torrents.TorrentCacheService.GetOrCreateAsync("801", () => throw new InvalidOperationException());
+                Assert.True(deApi.FromApi);
+
+                var creado = await Services.Torrents.TorrentCacheService.GetOrCreateAsync("802",
+                    () => Task.FromResult(new TorrentCacheItem { Id = "802", Titulo = "Doom", Screenshots = { "s0", "s1" } }));
+                Assert.False(creado.FromApi);
+
+                for (int i = 0; i < 100 && !api.Peticiones.Any(p => p.Metodo == "POST"); i++)
+                    await Task.Delay(20);
+                var subida = Assert.Single(api.Peticiones, p => p.Metodo == "POST");
+                using var cuerpo = JsonDocument.Parse(subida.Cuerpo);
+                var juego = cuerpo.RootElement.GetProperty("Juego");
+                Assert.Equal(802, juego.GetProperty("Id").GetInt64());
+                Assert.Equal(1, juego.GetProperty("Screenshots")[1].GetProperty("Orden").GetInt32());
+            }
+            finally
+            {
+                Services.Torrents.TorrentCacheService.ApiClient = null;
+            }
+        }
     }
 }
