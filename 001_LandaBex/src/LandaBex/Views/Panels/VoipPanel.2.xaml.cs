@@ -714,14 +714,14 @@ namespace LandaBex.Views.Panels
                 var addChannelItem = new MenuFlyoutItem { Text = "Añadir canal" };
                 // The handlers capture the node and channel found at tap time, not whatever is
                 // selected when the item is clicked.
-                addChannelItem.Click += async (_, _) => await CrearCanalAsync(rightTappedNode, newChannelType);
+                addChannelItem.Click += async (_, _) => await MostrarCrearCanalDialogAsync(newChannelType);
                 flyout.Items.Add(addChannelItem);
             }
 
             if (canal.Tipo == CanalTipo.Voz && !string.IsNullOrWhiteSpace(canal.Key))
             {
                 var createInviteItem = new MenuFlyoutItem { Text = "Crear invite" };
-                createInviteItem.Click += async (_, _) => await CrearInviteAsync(canal);
+                createInviteItem.Click += async (_, _) => await MostrarInviteDialogAsync(canal);
                 flyout.Items.Add(createInviteItem);
             }
 

@@ -342,7 +342,7 @@ public sealed partial class VoipPanel : Page
         };
         addUserItem.Click += async (_, _) =>
         {
-            await MostrarAnadirUsuarioDialogAsync(community);
+            await MostrarInvitarUsuarioComunidadDialogAsync(community);
         };
         menu.Items.Add(addUserItem);
 
@@ -352,7 +352,7 @@ public sealed partial class VoipPanel : Page
         };
         manageUsersItem.Click += async (_, _) =>
         {
-            await MostrarGestionarUsuariosDialogAsync(community);
+            await MostrarGestionMiembrosComunidadDialogAsync(community);
         };
         menu.Items.Add(manageUsersItem);
 

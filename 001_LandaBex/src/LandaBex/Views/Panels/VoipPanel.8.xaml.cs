@@ -378,7 +378,7 @@ namespace LandaBex.Views.Panels
 
             // The list reloads only after a confirmed deletion, so the sidebar drops the removed
             // community.
-            await ReloadCommunitiesAsync();
+            await CargarComunidadesServidorAsync(forceReload: true);
         }
 
         private async void IconFileButton_Click(object sender, RoutedEventArgs e)
