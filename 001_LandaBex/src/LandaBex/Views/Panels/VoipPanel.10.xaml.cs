@@ -22,7 +22,6 @@ using LandaBex.Helpers.Voip;
 using LandaBex.Models.ChatMessages;
 using LandaBex.Models.Voip;
 using LandaBex.Services.Api;
-using BribedexLiveKitLauncher_WIU.Helpers;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;

@@ -4,8 +4,6 @@ using LandaBex.Helpers.p2p;
 using LandaBex.Models;
 using LandaBex.Models.ChatMessages;
 using LandaBex.Models.Voip;
-using LandaBex.Services.Voip;
-using LandaBex.Services.Voip.Models;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
@@ -33,9 +31,6 @@ using Windows.System;
 using Windows.Win32;
 using WinIU3_Dalletro_Launcher.Services;
 using WinIU3_Dalletro_Launcher.Services.Info;
-using WinIU3_Dalletro_Launcher.Services.Session;
-using WinIU3_Dalletro_Launcher.Services.Storage;
-using WinIU3_Dalletro_Launcher.Services.Users;
 using static LandaBex.Services.Core.ReportsProvider;
 
 namespace LandaBex.Views.Panels;
@@ -449,7 +444,7 @@ public sealed partial class VoipPanel : Page
                         ActualizarTransferenciaArchivo(transferId, m =>
                         {
                             m.Estado = "Completado";
-                            m.LocalPath = path;
+                            m.SavedPath = path;
                         });
 
                         System.Diagnostics.Debug.WriteLine($"📁 Archivo guardado en: {path}");

@@ -8,7 +8,6 @@
  */
 using LandaBex.Services;
 using LandaBex.Services.Api;
-using LandaBex.Views.Panels.Voip;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
@@ -16,7 +15,6 @@ using System.Net.Http;
 using System.Text.Json;
 using VoipCommunityDto = LandaBex.Services.Api.VoipCommunityDetailDto;
 using VoipChannelDto = LandaBex.Services.Api.VoipChannelDto;
-using VoipRoundedImageBrush = LandaBex.Controls.VoipRoundedImageBrush;
 using UWPApp = Microsoft.UI.Xaml.Application;
 using Windows.System;
 

@@ -8,20 +8,11 @@
  * and a rebuild is skipped when the new sorted list equals the stored one. _isConnected and
  * _localConnectedRoomKey decide whether the local gamertag is forced into a room's list.
  */
-using InutilPanel.Activities;
-using InutilPanel.Models.Activities;
-using LandaBex.DTO.Voip;
-using LandaBex.Helpers.Minecraft;
 using LandaBex.Helpers.Voip;
 using LandaBex.Models.ChatMessages;
-using LandaBex.Models.Minecraft;
 using LandaBex.Models.Voip;
 using LandaBex.Services;
 using LandaBex.Services.ChatMessages;
-using LandaBex.Services.Login;
-using LandaBex.Services.Voip;
-using LandaBex.Views.Dialogs;
-using LandaBex.Views.Minecraft;
 using Microsoft.UI;
 using Microsoft.UI.Input;
 using Microsoft.UI.Xaml;
@@ -42,7 +33,6 @@ using System.Threading.Tasks;
 using Windows.Media.Core;
 using Windows.System;
 using WinIU3_Dalletro_Launcher.Services.Info;
-using WinIU3_Dalletro_Launcher.Views.Dialogs;
 using System.Security.Cryptography;
 using WinIU3_Dalletro_Launcher.Helpers;
 using CheckBox = Microsoft.UI.Xaml.Controls.CheckBox;
@@ -52,7 +42,6 @@ using DataPackage = Windows.ApplicationModel.DataTransfer.DataPackage;
 using Slider = Microsoft.UI.Xaml.Controls.Slider;
 using TextBox = Microsoft.UI.Xaml.Controls.TextBox;
 using HttpClient = System.Net.Http.HttpClient;
-using LandaBex.Views.Voip;
 
 namespace LandaBex.Views.Panels
 {

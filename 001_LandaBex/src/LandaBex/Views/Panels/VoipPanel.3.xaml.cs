@@ -15,7 +15,6 @@ using Windows.Storage.Pickers;
 using LandaBex.Models;
 using LandaBex.Models.Voip;
 using LandaBex.Services.Api;
-using LandaBex.Views.Dialogs;
 using System.Diagnostics;
 using Windows.Media.SpeechSynthesis;
 

@@ -1,10 +1,7 @@
 using CommunityToolkit.WinUI.UI.Controls;
-using LandaBex.Helpers.Chat;
 using LandaBex.Helpers.Voip;
-using LandaBex.Logic;
 using LandaBex.Models;
 using LandaBex.Models.ChatMessages;
-using LandaBex.Models.Notifications;
 using LandaBex.Models.Voip;
 using Microsoft.UI;
 using Microsoft.UI.Dispatching;

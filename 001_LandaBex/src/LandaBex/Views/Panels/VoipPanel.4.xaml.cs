@@ -9,14 +9,12 @@
  * counts as read or triggers a notification.
  */
 using LandaBex.Domain.DTOs.ChatMessages;
-using LandaBex.Enums;
 using LandaBex.Helpers;
 using LandaBex.Helpers.MainWindow;
 using LandaBex.Helpers.p2p;
 using LandaBex.Helpers.Voip;
 using LandaBex.Models.ChatMessages;
 using LandaBex.Models.Voip;
-using LandaBex.Services.Chat;
 using Microsoft.UI;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml;
@@ -42,7 +40,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Windows.ApplicationModel.DataTransfer;
 using Windows.Storage;
-using WinIU3_Dalletro_Launcher.Services.Comunicacion;
 using WinIU3_Dalletro_Launcher.Services.Info;
 using Point = System.Drawing.Point;
 using Session = WinIU3_Dalletro_Launcher.Services.Info.Session;

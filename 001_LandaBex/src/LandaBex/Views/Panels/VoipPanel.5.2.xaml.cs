@@ -24,7 +24,6 @@ using Microsoft.UI.Xaml.Media;
 using Microsoft.Web.WebView2.Core;
 using WinIU3_Dalletro_Launcher.Helpers;
 using WinIU3_Dalletro_Launcher.Services;
-using WinIU3_Dalletro_Launcher.Services.Chat;
 using WinIU3_Dalletro_Launcher.Services.Info;
 using WinRT.Interop;
 

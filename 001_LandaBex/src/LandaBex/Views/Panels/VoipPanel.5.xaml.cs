@@ -31,12 +31,9 @@ using System.Collections.Concurrent;
 using System.Runtime.InteropServices.JavaScript;
 using System.Text.Json;
 using Windows.UI;
-using WinIU.AudioManager;
-using WinIU3_Dalletro_Launcher.Core;
 using WinIU3_Dalletro_Launcher.Services.Api;
 using Windows.Storage.Pickers;
 using WinUIEx;
-using static LandaBex.Views.Minecraft.MinecraftHomePanel;
 
 namespace LandaBex.Views.Panels;
 

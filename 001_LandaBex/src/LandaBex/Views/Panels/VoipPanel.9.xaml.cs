@@ -10,17 +10,9 @@
  */
 using LandaBex.Helpers;
 using LandaBex.Helpers.p2p;
-using LandaBex.Helpers.Paths;
 using LandaBex.Helpers.Voip;
 using LandaBex.Models.ChatMessages;
-using LandaBex.Models.Gamertag;
-using LandaBex.Models.Resources.Clan;
 using LandaBex.Models.Voip;
-using LandaBex.Services.Launchers.Clan;
-using LandaBex.Services.Resources.Elements.Avatars;
-using LandaBex.Services.Resources.Elements.Badges;
-using LandaBex.Views.Dialogs;
-using LandaBex.Views.Dialogs.Panels;
 using Microsoft.UI;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
@@ -45,14 +37,12 @@ using System.Net.Http;
 using Windows.Storage.Pickers;
 using Windows.Storage;
 using Windows.Security.Authentication.Web.Provider;
-using LandaBex.Services.Resources.Elements.Backgrounds;
 using Windows.UI.Popups;
 using Microsoft.UI.Xaml.Media;
 using System.Security.Principal;
 using HtmlAgilityPack;
 using Windows.Foundation;
 using Microsoft.UI.Input;
-using Inutil_Panel.Models.Activities;
 using Windows.UI.Text;
 namespace LandaBex.Views.Panels;
 public sealed partial class VoipPanel : Page

@@ -1,16 +1,7 @@
-using LandaBex.Helpers.Files;
-using LandaBex.Helpers.Images;
-using LandaBex.Helpers.ImGui;
-using LandaBex.Helpers.Json;
-using LandaBex.Helpers.Minecraft;
 using LandaBex.Helpers.p2p;
-using LandaBex.Helpers.Profile;
-using LandaBex.Helpers.System;
 using LandaBex.Helpers.Voip;
 using LandaBex.Models.ChatMessages;
-using LandaBex.Models.Profile;
 using LandaBex.Models.Voip;
-using LandaBex.Services.Notificaciones;
 using Microsoft.UI;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;

@@ -7,26 +7,13 @@
  */
 #pragma warning disable CA1416
 
-using LandaBex.Controls.RichTextBox;
-using LandaBex.Domain.Comunidades;
-using LandaBex.Domain.Logs;
-using LandaBex.Domain.Logs.Enums;
 using LandaBex.Domain.Users;
 using LandaBex.Models;
 using LandaBex.Models.ChatMessages;
 using LandaBex.Models.Voip;
 using LandaBex.Services;
 using LandaBex.Services.Api;
-using LandaBex.Services.Controllers;
-using LandaBex.Services.Discord;
 using LandaBex.Services.Calmezo;
-using LandaBex.Services.Epic;
-using LandaBex.Services.LmStudio;
-using LandaBex.Services.Ofertas;
-using LandaBex.Services.Settings;
-using LandaBex.Services.TvHistory;
-using LandaBex.Utils;
-using LandaBex.Utils.Locations;
 using LandaBex.Views;
 using InutilDock;
 using Microsoft.UI.Dispatching;
@@ -67,7 +54,6 @@ using Windows.System;
 using Windows.UI;
 using Windows.UI.Popups;
 using WinRT.Interop;
-using WinUI3Localizer;
 
 namespace LandaBex.Views.Panels
 {
