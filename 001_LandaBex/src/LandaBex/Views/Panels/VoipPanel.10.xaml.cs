@@ -91,7 +91,7 @@ window.p2pSendMessage({JsonSerializer.Serialize(_destinatarioPrivado)}, {JsonSer
             // it was delivered.
             var nuevoMensaje = new ChatMessageModel
             {
-                AuthorGamertag = Info.Session.Usuario?.Gamertag,
+                AuthorGamertag = WinIU3_Dalletro_Launcher.Services.Info.Session.Usuario?.Gamertag,
                 Content = mensaje,
                 CreatedAt = DateTimeOffset.Now,
                 IsRead = true

@@ -79,7 +79,7 @@ namespace LandaBex.Views.Panels
         /// The selection lives in the text box's Tag rather than its Text, so typed text alone
         /// never counts as a choice.
         /// </summary>
-        private sealed partial class UserSearchPicker
+        private sealed class UserSearchPicker
         {
             private readonly TextBox _input;
             private readonly ListView _results;
