@@ -540,4 +540,15 @@ public sealed partial class VoipPanel : Page
             }
         });
     }
+
+    // Los ajustes por participante y la lista de usuarios del canal siguen al array
+    // "participants" de la página de LiveKit; un mensaje sin ese array no cambia nada.
+    private void LlenarDesdeJsonParticipantes(JsonElement participants)
+    {
+        if (participants.ValueKind != JsonValueKind.Array)
+            return;
+
+        AsegurarParticipantesEnConfig(participants);
+        ActualizarListaUsuarios(participants);
+    }
 }
