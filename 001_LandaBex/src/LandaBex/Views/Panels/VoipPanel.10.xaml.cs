@@ -22,7 +22,6 @@ using LandaBex.Helpers.Voip;
 using LandaBex.Models.ChatMessages;
 using LandaBex.Models.Voip;
 using LandaBex.Services.Api;
-using BribedexLiveKitLauncher_WIU.Helpers;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;
@@ -92,7 +91,7 @@ window.p2pSendMessage({JsonSerializer.Serialize(_destinatarioPrivado)}, {JsonSer
             // it was delivered.
             var nuevoMensaje = new ChatMessageModel
             {
-                AuthorGamertag = Info.Session.Usuario?.Gamertag,
+                AuthorGamertag = WinIU3_Dalletro_Launcher.Services.Info.Session.Usuario?.Gamertag,
                 Content = mensaje,
                 CreatedAt = DateTimeOffset.Now,
                 IsRead = true

@@ -15,7 +15,6 @@ using Windows.Storage.Pickers;
 using LandaBex.Models;
 using LandaBex.Models.Voip;
 using LandaBex.Services.Api;
-using LandaBex.Views.Dialogs;
 using System.Diagnostics;
 using Windows.Media.SpeechSynthesis;
 
@@ -342,7 +341,7 @@ public sealed partial class VoipPanel : Page
         };
         addUserItem.Click += async (_, _) =>
         {
-            await MostrarAnadirUsuarioDialogAsync(community);
+            await MostrarInvitarUsuarioComunidadDialogAsync(community);
         };
         menu.Items.Add(addUserItem);
 
@@ -352,7 +351,7 @@ public sealed partial class VoipPanel : Page
         };
         manageUsersItem.Click += async (_, _) =>
         {
-            await MostrarGestionarUsuariosDialogAsync(community);
+            await MostrarGestionMiembrosComunidadDialogAsync(community);
         };
         menu.Items.Add(manageUsersItem);
 
