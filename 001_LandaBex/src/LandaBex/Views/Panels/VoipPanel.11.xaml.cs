@@ -31,7 +31,6 @@ using Windows.System;
 using Windows.Win32;
 using WinIU3_Dalletro_Launcher.Services;
 using WinIU3_Dalletro_Launcher.Services.Info;
-using static LandaBex.Services.Core.ReportsProvider;
 
 namespace LandaBex.Views.Panels;
 public sealed partial class VoipPanel : Page
@@ -550,5 +549,19 @@ public sealed partial class VoipPanel : Page
 
         AsegurarParticipantesEnConfig(participants);
         ActualizarListaUsuarios(participants);
+    }
+
+    private async Task EnviarAvataresAlWebView()
+    {
+        var clientes = new Dictionary<string, string>();
+
+        foreach (var nodo in TV_Canales.RootNodes)
+        {
+            RecorrerNodo(nodo, clientes);
+        }
+
+        string avatarJson = System.Text.Json.JsonSerializer.Serialize(clientes);
+
+        await LiveKitWebView.ExecuteScriptAsync($"window.lkApplyAvatars({avatarJson});");
     }
 }

@@ -480,38 +480,31 @@ namespace LandaBex.Views.Panels
 
                 try
                 {
-                    // The duration is sent in seconds, and text that won't parse falls back to 60
-                    // minutes. For example, "90" gives 5400, "abc" gives 3600, and a fixed invite
-                    // gives 0. Self-hosted communities pass null instead of "public".
-                    var response = await ApiClient.Instance.CreateServerInviteAsync(
-                        canal.Id,
+                    // The duration is sent in minutes, and text that won't parse falls back to 60;
+                    // a fixed invite sends none. When the channel has no Key, its Titulo is sent.
+                    var response = await _livekitApi.CrearInvitacionAsync(
                         nickBox.Text,
+                        canal.Key ?? canal.Titulo,
                         permanentCheck.IsChecked == true,
-                        IsSelfHostedCommunity(canal) ? null : "public",
-                        (int.TryParse(minutesBox.Text, out var parsedMinutes) ? parsedMinutes : 60) * 60,
-                        1);
+                        int.TryParse(minutesBox.Text, out var parsedMinutes) ? parsedMinutes : 60);
 
-                    // Success is compared with true, so a null flag counts as failure. A success with
-                    // an empty URL also falls through to the error text.
-                    if (response.Success == true && !string.IsNullOrWhiteSpace(response.InviteUrl))
+                    // A null result or a blank Url counts as failure.
+                    if (response != null && !string.IsNullOrWhiteSpace(response.Url))
                     {
-                        urlBox.Text = response.InviteUrl;
+                        urlBox.Text = response.Url;
                         urlBox.Visibility = Visibility.Visible;
                         copyButton.IsEnabled = true;
                         statusText.Text = "Invite generado correctamente.";
                     }
                     else
                     {
-                        statusText.Text = string.IsNullOrWhiteSpace(response.Message)
-                            ? "No se pudo generar el invite."
-                            : response.Message;
+                        statusText.Text = "No se pudo generar el invite.";
                     }
                 }
                 catch (Exception ex)
                 {
                     // The exception details go only to the log, and the user sees the generic message.
-                    Logger.Log("[VOIP]: Error generando invite.");
-                    Logger.LogException(ex);
+                    System.Diagnostics.Trace.WriteLine("[VOIP]: Error generando invite. " + ex);
                     statusText.Text = "No se pudo generar el invite.";
                 }
                 finally

@@ -529,7 +529,7 @@ public sealed partial class VoipPanel : Page
     {
         if (_arcadeCatalogLoaded)
         {
-            await EnviarEstadoArcadeAlHtmlAsync(estado: null, isError: false);
+            await EnviarEstadoArcadeAlHtmlAsync(message: null, isError: false);
             return;
         }
 

@@ -8,9 +8,9 @@
  * `ActualizarDisponibilidadArcade` has seen an arcade participant in the channel.
  * `VoipPanel_Unloaded` detaches the input handlers.
  */
+using LandaBex.Models.Devices;
 using LandaBex.Models.Emulator;
 using LandaBex.Services.Api;
-using LandaBex.Services.Audio;
 using LandaBex.Services.Emulator;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
@@ -311,6 +311,10 @@ public sealed partial class VoipPanel : Page
 
         return await _livekitApi.ExpulsarParticipanteAsync(_canalSeleccionado.Key, identity);
     }
+
+    // El botón arcade vive en la página de LiveKit: tras conectar, desconectar o cambiar los
+    // participantes se le vuelve a mandar el estado arcade completo.
+    private Task ActualizarEstadoBotonArcade() => EnviarEstadoArcadeAlHtmlAsync();
 
     /// <summary>
     /// Builds a full snapshot of the arcade state and passes it to `lkSetArcadeState`. Every arcade
@@ -864,5 +868,154 @@ public sealed partial class VoipPanel : Page
                string.Equals(mapping.InputCode, input.InputCode, StringComparison.OrdinalIgnoreCase) ||
                IsPreferredControllerInputMatch(mapping.ControllerInputCode, input) ||
                IsPreferredControllerInputMatch(mapping.InputCode, input);
+    }
+
+    // ════════════════════════════════════════════════════════════
+    // MANDOS Y TECLADO → BOTONES ARCADE
+    // ════════════════════════════════════════════════════════════
+
+    private static bool IsPreferredControllerInputMatch(
+        string mappingCode,
+        ControllerInputEvent input)
+    {
+        // A mapping code only takes part in this match when it carries this prefix, in any
+        // letter case; the rest of the code is the display name to compare.
+        const string prefix = "Preferred:";
+
+        if (string.IsNullOrWhiteSpace(mappingCode) ||
+            !mappingCode.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
+            return false;
+
+        // For example, "Preferred:Xbox Controller" leaves "Xbox Controller", which matches a
+        // DisplayName of "xbox-controller" through the normalized comparison below.
+        string preferred = mappingCode.Substring(prefix.Length);
+
+        // Tries an exact case-insensitive match first, then a looser one with spaces, hyphens
+        // and underscores removed. A null DisplayName normalizes to "", so it still matches a
+        // code that is just "Preferred:".
+        return string.Equals(preferred, input.DisplayName, StringComparison.OrdinalIgnoreCase) ||
+               string.Equals(
+                   NormalizeControllerDisplay(preferred),
+                   NormalizeControllerDisplay(input.DisplayName),
+                   StringComparison.OrdinalIgnoreCase);
+    }
+
+    private static string NormalizeControllerDisplay(string value)
+    {
+        // Returns "" for null or blank input, so callers can compare the result without null
+        // checks.
+        if (string.IsNullOrWhiteSpace(value))
+            return string.Empty;
+
+        return value
+            .Replace(" ", string.Empty)
+            .Replace("-", string.Empty)
+            .Replace("_", string.Empty);
+    }
+
+    private static string KeyboardToInputCode(string keyboardKey)
+    {
+        if (string.IsNullOrWhiteSpace(keyboardKey))
+            return string.Empty;
+
+        // The key is trimmed and lower-cased first, so "  Up Arrow " and "up arrow" give the
+        // same code.
+        string key = keyboardKey.Trim().ToLowerInvariant();
+
+        // Named keys map to fixed codes, and a single letter or digit is upper-cased ("a"
+        // gives "Key:A"). Any other text is upper-cased whole, so "f1" gives "Key:F1" and
+        // "page down" gives "Key:PAGE DOWN", keeping its space.
+        return key switch
+        {
+            "up arrow" => "Key:Up",
+            "down arrow" => "Key:Down",
+            "left arrow" => "Key:Left",
+            "right arrow" => "Key:Right",
+            "enter" => "Key:Enter",
+            "tab" => "Key:Tab",
+            "space" => "Key:Space",
+            _ when key.Length == 1 && char.IsLetterOrDigit(key[0])
+                => $"Key:{char.ToUpperInvariant(key[0])}",
+            _ => "Key:" + key.ToUpperInvariant()
+        };
+    }
+
+    private Task EnviarPulsacionArcadeAsync(
+        ControllerButtonMapping mapping,
+        ControllerInputEvent input)
+    {
+        // One payload carries both the press state and the source device, so the page gets
+        // press and release events alike. buttonCode is null for actions with no numeric code
+        // and is serialized as JSON null.
+        var payload = new
+        {
+            action = mapping.ActionId,
+            button = ToArcadeButton(mapping.ActionId),
+            buttonCode = ToEmulatorJsButtonCode(mapping.ActionId),
+            label = mapping.Label,
+            input = input.InputCode,
+            inputLabel = input.DisplayName,
+            pressed = input.IsPressed,
+            deviceId = input.DeviceId,
+            deviceName = input.DeviceName
+        };
+
+        // The serialized object is inserted directly as a JavaScript object literal in the
+        // call below.
+        string json = JsonSerializer.Serialize(payload);
+
+        return ExecJsAsync(
+            "window.lkSendArcadeInput && window.lkSendArcadeInput(" + json + ");"
+        );
+    }
+
+    private static string ToArcadeButton(string actionId)
+    {
+        // Matching is case-insensitive, and the result is always upper case; an unknown action
+        // is passed through upper-cased ("a" gives "A"). Null or empty gives "", and COIN is
+        // sent as SELECT.
+        return actionId?.ToUpperInvariant() switch
+        {
+            null or "" => string.Empty,
+            "DPAD_UP" => "UP",
+            "DPAD_DOWN" => "DOWN",
+            "DPAD_LEFT" => "LEFT",
+            "DPAD_RIGHT" => "RIGHT",
+            "COIN" => "SELECT",
+            var other => other
+        };
+    }
+
+    private static int? ToEmulatorJsButtonCode(string actionId)
+    {
+        // Unknown or null actions give null rather than a default code. COIN and SELECT share
+        // one code, consistent with ToArcadeButton sending COIN as SELECT.
+        return actionId?.ToUpperInvariant() switch
+        {
+            "B" => 8,
+            "A" => 0,
+            "Y" => 9,
+            "X" => 1,
+            "L" => 10,
+            "R" => 11,
+            "L2" => 12,
+            "R2" => 13,
+            "SELECT" => 2,
+            "COIN" => 2,
+            "START" => 3,
+            "DPAD_UP" => 4,
+            "DPAD_DOWN" => 5,
+            "DPAD_LEFT" => 6,
+            "DPAD_RIGHT" => 7,
+            "LEFT_STICK_RIGHT" => 16,
+            "LEFT_STICK_LEFT" => 17,
+            "LEFT_STICK_DOWN" => 18,
+            "LEFT_STICK_UP" => 19,
+            "RIGHT_STICK_RIGHT" => 20,
+            "RIGHT_STICK_LEFT" => 21,
+            "RIGHT_STICK_DOWN" => 22,
+            "RIGHT_STICK_UP" => 23,
+            _ => null
+        };
     }
 }
