@@ -5,21 +5,12 @@ using System.Text;
 using LandaBex.Services.Api;
 using WinIU3_Dalletro_Launcher.Services.Info;
 using Xunit;
+using static LandaBex.Tests.HandlerGrabador;
 
 namespace LandaBex.Tests;
 
 public class MinecraftServerApiClientTests : IDisposable
 {
-    private sealed class Handler(Func<HttpRequestMessage, HttpResponseMessage> respond) : HttpMessageHandler
-    {
-        public List<(HttpRequestMessage Request, string Body)> Requests { get; } = new();
-        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken ct)
-        {
-            Requests.Add((request, request.Content is null ? null : await request.Content.ReadAsStringAsync(ct)));
-            return respond(request);
-        }
-    }
-
     private readonly string _dir = Directory.CreateTempSubdirectory("mc-tests").FullName;
 
     public void Dispose()
@@ -27,9 +18,6 @@ public class MinecraftServerApiClientTests : IDisposable
         Session.Token = null;
         Directory.Delete(_dir, true);
     }
-
-    private static HttpResponseMessage Json(string json, HttpStatusCode status = HttpStatusCode.OK) =>
-        new(status) { Content = new StringContent(json, Encoding.UTF8, "application/json") };
 
     private static HttpResponseMessage Jar(byte[] bytes, string fileName = null)
     {
@@ -43,14 +31,14 @@ public class MinecraftServerApiClientTests : IDisposable
     [Fact]
     public async Task GetServerModsAsync_ReadsTheServersModListAndReportsApiErrors()
     {
-        var handler = new Handler(r => r.RequestUri!.AbsolutePath.EndsWith("/mods")
+        var handler = new HandlerGrabador(r => r.RequestUri!.AbsolutePath.EndsWith("/mods")
             ? Json("""[{"fileName":"jei.jar","displayName":"JEI","modId":"238222","length":2048,"sha256":"abc"}]""")
             : Json("""{"error":"El servidor no existe."}""", HttpStatusCode.NotFound));
         var api = new MinecraftServerApiClient(new HttpClient(handler));
 
         var mods = await api.GetServerModsAsync("Mi server");
 
-        Assert.Equal("https://minecraft-api.example:5001/api/minecraft/servers/Mi%20server/mods", handler.Requests[0].Request.RequestUri!.AbsoluteUri);
+        Assert.Equal("https://minecraft-api.example:5001/api/minecraft/servers/Mi%20server/mods", handler.Peticiones[0].Peticion.RequestUri!.AbsoluteUri);
         var mod = Assert.Single(mods);
         Assert.Equal(("jei.jar", "JEI", "238222", 2048L, "abc"), (mod.FileName, mod.DisplayName, mod.ModId, mod.Length, mod.Sha256));
         var error = await Assert.ThrowsAsync<HttpRequestException>(() => api.GetServerAsync("otro"));
@@ -60,7 +48,7 @@ public class MinecraftServerApiClientTests : IDisposable
     [Fact]
     public async Task AdminCalls_NeedASessionTokenAndSendItAsBearer()
     {
-        var handler = new Handler(r => r.RequestUri!.AbsolutePath.EndsWith("/removal-plan")
+        var handler = new HandlerGrabador(r => r.RequestUri!.AbsolutePath.EndsWith("/removal-plan")
             ? Json("""[{"fileName":"addon.jar","displayName":"Addon"}]""")
             : Json(""));
         var api = new MinecraftServerApiClient(new HttpClient(handler));
@@ -68,13 +56,13 @@ public class MinecraftServerApiClientTests : IDisposable
         await Assert.ThrowsAsync<UnauthorizedAccessException>(() => api.DeleteServerModAsync("s", "jei.jar"));
         Session.Token = "token-admin";
         await Assert.ThrowsAsync<InvalidDataException>(() => api.DeleteServerModAsync("s", "../jei.jar"));
-        Assert.Empty(handler.Requests);
+        Assert.Empty(handler.Peticiones);
 
         var plan = await api.GetServerModRemovalPlanAsync("s", "jei.jar");
         await api.DeleteServerModAsync("s", "jei.jar", includeDependants: true);
 
         Assert.Equal("Addon", Assert.Single(plan).DisplayName);
-        var (delete, _) = handler.Requests[1];
+        var (delete, _) = handler.Peticiones[1];
         Assert.Equal(HttpMethod.Delete, delete.Method);
         Assert.Equal("/api/minecraft/servers/s/mods/jei.jar?includeDependants=true", delete.RequestUri!.PathAndQuery);
         Assert.Equal("token-admin", delete.Headers.Authorization!.Parameter);
@@ -84,12 +72,12 @@ public class MinecraftServerApiClientTests : IDisposable
     public async Task CreateNeoForgeAsync_PostsTypeAndDistributionVersion()
     {
         Session.Token = "t";
-        var handler = new Handler(_ => Json("""{"name":"s","type":"NeoForge","minecraftVersion":"1.21.1","status":"Installing","runtimeState":"Stopped","runtimeProcessId":null}"""));
+        var handler = new HandlerGrabador(_ => Json("""{"name":"s","type":"NeoForge","minecraftVersion":"1.21.1","status":"Installing","runtimeState":"Stopped","runtimeProcessId":null}"""));
         var api = new MinecraftServerApiClient(new HttpClient(handler));
 
         var server = await api.CreateNeoForgeAsync("s", "1.21.1", "21.1.77", 25565);
 
-        Assert.Equal("""{"name":"s","type":1,"minecraftVersion":"1.21.1","distributionVersion":"21.1.77","port":25565}""", handler.Requests[0].Body);
+        Assert.Equal("""{"name":"s","type":1,"minecraftVersion":"1.21.1","distributionVersion":"21.1.77","port":25565}""", handler.Peticiones[0].Cuerpo);
         Assert.Equal(("NeoForge", "Stopped", null), (server.Type, server.RuntimeState, server.RuntimeProcessId));
     }
 
@@ -98,14 +86,14 @@ public class MinecraftServerApiClientTests : IDisposable
     {
         string path = Path.Combine(_dir, "plugins.zip");
         File.WriteAllBytes(path, [1, 2, 3]);
-        var handler = new Handler(_ => Json("""{"installed":["a.jar"]}"""));
+        var handler = new HandlerGrabador(_ => Json("""{"installed":["a.jar"]}"""));
         var api = new MinecraftServerApiClient(new HttpClient(handler));
         await Assert.ThrowsAsync<UnauthorizedAccessException>(() => api.UploadPaperPluginArchiveAsync("p", path));
         Session.Token = "t";
 
         string reply = await api.UploadPaperPluginArchiveAsync("p", path);
 
-        var (request, body) = Assert.Single(handler.Requests);
+        var (request, body) = Assert.Single(handler.Peticiones);
         Assert.Equal("https://minecraft-api.example:5001/api/minecraft/hangar/servers/p/plugins/upload", request.RequestUri!.AbsoluteUri);
         Assert.Contains("name=file; filename=plugins.zip", body);
         Assert.Equal("""{"installed":["a.jar"]}""", reply);
@@ -115,14 +103,14 @@ public class MinecraftServerApiClientTests : IDisposable
     public async Task DownloadCurseForgeModToClientAsync_SavesTheNamedJarAndRejectsAWrongHash()
     {
         byte[] jar = [7, 7, 7];
-        var handler = new Handler(_ => Jar(jar, "\"../skins.jar\""));
+        var handler = new HandlerGrabador(_ => Jar(jar, "\"../skins.jar\""));
         var api = new MinecraftServerApiClient(new HttpClient(handler));
 
         await Assert.ThrowsAsync<InvalidDataException>(() => api.DownloadCurseForgeModToClientAsync(286924, 5, "1.21.1", _dir, "00"));
         Assert.Empty(Directory.GetFiles(Path.Combine(_dir, "mods")));
         string name = await api.DownloadCurseForgeModToClientAsync(286924, 5, "1.21.1", _dir, Convert.ToHexString(SHA1.HashData(jar)));
 
-        Assert.Equal("/api/minecraft/curseforge/mods/286924/files/5/content?minecraftVersion=1.21.1", handler.Requests[0].Request.RequestUri!.PathAndQuery);
+        Assert.Equal("/api/minecraft/curseforge/mods/286924/files/5/content?minecraftVersion=1.21.1", handler.Peticiones[0].Peticion.RequestUri!.PathAndQuery);
         Assert.Equal("skins.jar", name);
         Assert.Equal(jar, File.ReadAllBytes(Path.Combine(_dir, "mods", "skins.jar")));
     }
@@ -135,7 +123,7 @@ public class MinecraftServerApiClientTests : IDisposable
         File.WriteAllBytes(Path.Combine(mods, "b.jar"), oldJar);
         File.WriteAllBytes(Path.Combine(mods, "gone.jar"), removedJar);
         File.WriteAllBytes(Path.Combine(mods, "edited.jar"), editedJar);
-        var handler = new Handler(r => r.RequestUri!.AbsolutePath switch
+        var handler = new HandlerGrabador(r => r.RequestUri!.AbsolutePath switch
         {
             var p when p.EndsWith("/mods") => Json($$"""[{"fileName":"a.jar","sha256":"{{Sha256(newJar)}}"},{"fileName":"b.jar","sha256":"{{Sha256(newJar)}}"}]"""),
             var p when p.EndsWith("/mods/removed") => Json($$"""[{"fileName":"gone.jar","sha256":"{{Sha256(removedJar)}}"},{"fileName":"edited.jar","sha256":"{{Sha256(removedJar)}}"}]"""),

@@ -14,25 +14,6 @@ using Xunit;
 
 namespace LandaBex.Tests
 {
-    // Answers every request with the responder's reply and keeps each request with its body read.
-    internal sealed class HandlerGrabador : HttpMessageHandler
-    {
-        private readonly Func<HttpRequestMessage, HttpResponseMessage> _responder;
-        public List<(HttpRequestMessage Peticion, string Cuerpo)> Peticiones { get; } = new();
-
-        public HandlerGrabador(Func<HttpRequestMessage, HttpResponseMessage> responder) => _responder = responder;
-
-        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken ct)
-        {
-            var cuerpo = request.Content == null ? null : await request.Content.ReadAsStringAsync(ct);
-            Peticiones.Add((request, cuerpo));
-            return _responder(request);
-        }
-
-        public static HttpResponseMessage Json(string json, HttpStatusCode estado = HttpStatusCode.OK) =>
-            new(estado) { Content = new StringContent(json, Encoding.UTF8, "application/json") };
-    }
-
     public class CrearServerApiClientTests
     {
         [Fact]

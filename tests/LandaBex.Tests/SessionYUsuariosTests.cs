@@ -9,6 +9,7 @@ using LandaBex.Domain.Users;
 using LandaBex.Services.Api;
 using WinIU3_Dalletro_Launcher.Services.Info;
 using Xunit;
+using static LandaBex.Tests.HandlerGrabador;
 
 namespace LandaBex.Tests
 {
@@ -70,32 +71,17 @@ namespace LandaBex.Tests
 
     public class UsuarioApiClientTests
     {
-        private sealed class Handler : HttpMessageHandler
-        {
-            private readonly Func<HttpRequestMessage, HttpResponseMessage> _responder;
-            public readonly List<(HttpRequestMessage Req, string Body)> Peticiones = new();
-            public Handler(Func<HttpRequestMessage, HttpResponseMessage> responder) => _responder = responder;
 
-            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken ct)
-            {
-                var body = request.Content == null ? null : await request.Content.ReadAsStringAsync(ct);
-                Peticiones.Add((request, body));
-                return _responder(request);
-            }
-        }
-
-        private static HttpResponseMessage Json(string json, HttpStatusCode code = HttpStatusCode.OK) =>
-            new HttpResponseMessage(code) { Content = new StringContent(json, Encoding.UTF8, "application/json") };
 
         [Fact]
         public async Task ObtenerUsuarioPorEmail_PideLaUrlYLeeLosAlias()
         {
-            var h = new Handler(_ => Json("{\"nombre\":\"Ana\",\"gamertag\":\"ana1\",\"imagenPerfil\":\"QUJD\",\"steamPerfilPublico\":true}"));
+            var h = new HandlerGrabador(_ => Json("{\"nombre\":\"Ana\",\"gamertag\":\"ana1\",\"imagenPerfil\":\"QUJD\",\"steamPerfilPublico\":true}"));
             var api = new UsuarioApiClient(new HttpClient(h));
 
             var u = await api.ObtenerUsuarioPorEmailAsync("ana+1@x.es");
 
-            var req = Assert.Single(h.Peticiones).Req;
+            var req = Assert.Single(h.Peticiones).Peticion;
             Assert.Equal(HttpMethod.Get, req.Method);
             Assert.EndsWith("/api/usuario/email/ana%2B1%40x.es", req.RequestUri.AbsoluteUri);
             Assert.Equal("Bearer", req.Headers.Authorization.Scheme);
@@ -105,21 +91,21 @@ namespace LandaBex.Tests
         [Fact]
         public async Task Errores_DanNullOGamertagOcupado()
         {
-            var api = new UsuarioApiClient(new HttpClient(new Handler(_ => Json("", HttpStatusCode.InternalServerError))));
+            var api = new UsuarioApiClient(new HttpClient(new HandlerGrabador(_ => Json("", HttpStatusCode.InternalServerError))));
             Assert.Null(await api.ObtenerUsuarioPorEmailAsync("a@b.c"));
             Assert.Null(await api.ObtenerUsuarioPorEmailAsync(" "));
             Assert.True(await api.ExisteGamertagAsync("ana1"));
             Assert.Empty(await api.ObtenerGamertagComunidadAsync());
             Assert.False(await api.ActualizarDatosUsuarioAsync(new UsuarioUpdateDto()));
 
-            var libre = new UsuarioApiClient(new HttpClient(new Handler(_ => Json("false"))));
+            var libre = new UsuarioApiClient(new HttpClient(new HandlerGrabador(_ => Json("false"))));
             Assert.False(await libre.ExisteGamertagAsync("ana1"));
         }
 
         [Fact]
         public async Task ActualizarDatosYComunidad_EnvianYLeenJson()
         {
-            var h = new Handler(r => r.Method == HttpMethod.Put
+            var h = new HandlerGrabador(r => r.Method == HttpMethod.Put
                 ? new HttpResponseMessage(HttpStatusCode.OK)
                 : Json("[{\"gamertag\":\"ana1\",\"ComunidadAutonoma\":\"Galicia\"}]"));
             var api = new UsuarioApiClient(new HttpClient(h));
@@ -129,13 +115,13 @@ namespace LandaBex.Tests
             Assert.True(await api.ActualizarUsuarioAsync(new UsuarioDto { GamerTag = "ana1" }));
 
             var put = h.Peticiones[0];
-            Assert.Equal(HttpMethod.Put, put.Req.Method);
-            Assert.EndsWith("/api/usuario", put.Req.RequestUri.AbsoluteUri);
-            Assert.Contains("\"nombre\":\"Ana\"", put.Body);
-            Assert.Contains("\"machineName\":\"PC1\"", put.Body);
-            Assert.EndsWith("/api/usuario/gamertag-comunidad", h.Peticiones[1].Req.RequestUri.AbsoluteUri);
+            Assert.Equal(HttpMethod.Put, put.Peticion.Method);
+            Assert.EndsWith("/api/usuario", put.Peticion.RequestUri.AbsoluteUri);
+            Assert.Contains("\"nombre\":\"Ana\"", put.Cuerpo);
+            Assert.Contains("\"machineName\":\"PC1\"", put.Cuerpo);
+            Assert.EndsWith("/api/usuario/gamertag-comunidad", h.Peticiones[1].Peticion.RequestUri.AbsoluteUri);
             Assert.Equal(("ana1", "Galicia"), (lista[0].gamertag, lista[0].ComunidadAutonoma));
-            Assert.Contains("\"gamertag\":\"ana1\"", h.Peticiones[2].Body);
+            Assert.Contains("\"gamertag\":\"ana1\"", h.Peticiones[2].Cuerpo);
         }
     }
 }

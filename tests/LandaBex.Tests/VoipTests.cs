@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using LandaBex.Helpers.ChatMessages;
 using LandaBex.Services.Api;
 using Xunit;
+using static LandaBex.Tests.HandlerGrabador;
 
 namespace LandaBex.Tests
 {
@@ -29,14 +30,14 @@ namespace LandaBex.Tests
         [Fact]
         public async Task Livekit_TokenSalasYParticipantesSinRepetir()
         {
-            var handler = new Handler(req => req.RequestUri!.AbsolutePath.EndsWith("/token")
+            var handler = new HandlerGrabador(req => req.RequestUri!.AbsolutePath.EndsWith("/token")
                 ? Json("{\"token\":\"abc\"}")
                 : Json("[{\"room\":\"A\",\"participants\":[{\"identity\":\"u1\"},{\"identity\":\"u2\"}]},{\"room\":\"B\",\"participants\":[{\"identity\":\"u1\"}]}]"));
             var api = new LivekitApiClient(new HttpClient(handler));
 
             Assert.Equal("abc", await api.ObtenerTokenAsync("ana luz", "sala 1"));
-            Assert.Contains("nick=ana%20luz&room=sala%201", handler.Peticiones[0].Req.RequestUri!.Query);
-            Assert.Equal("Bearer", handler.Peticiones[0].Req.Headers.Authorization!.Scheme);
+            Assert.Contains("nick=ana%20luz&room=sala%201", handler.Peticiones[0].Peticion.RequestUri!.Query);
+            Assert.Equal("Bearer", handler.Peticiones[0].Peticion.Headers.Authorization!.Scheme);
 
             var participantes = await api.GetActiveParticipantsAsync();
             Assert.Equal(new[] { "u1", "u2" }, participantes.Select(p => p.Identity));
@@ -45,7 +46,7 @@ namespace LandaBex.Tests
         [Fact]
         public async Task Livekit_FallosDevuelvenNuloVacioOFalse()
         {
-            var handler = new Handler(_ => new HttpResponseMessage(HttpStatusCode.InternalServerError));
+            var handler = new HandlerGrabador(_ => new HttpResponseMessage(HttpStatusCode.InternalServerError));
             var api = new LivekitApiClient(new HttpClient(handler));
 
             Assert.Null(await api.ObtenerTokenAsync("n", "r"));
@@ -61,7 +62,7 @@ namespace LandaBex.Tests
         [Fact]
         public async Task Livekit_InvitacionPermanenteNoEnviaDuracion()
         {
-            var handler = new Handler(_ => Json("{\"url\":\"https://x.example/i\",\"room\":\"r\",\"nick\":\"n\",\"expiresAt\":null}"));
+            var handler = new HandlerGrabador(_ => Json("{\"url\":\"https://x.example/i\",\"room\":\"r\",\"nick\":\"n\",\"expiresAt\":null}"));
             var api = new LivekitApiClient(new HttpClient(handler));
 
             var invite = await api.CrearInvitacionAsync("n", "r", true, 30);
@@ -69,14 +70,14 @@ namespace LandaBex.Tests
 
             Assert.Equal("https://x.example/i", invite!.Url);
             Assert.Null(invite.ExpiresAt);
-            Assert.Contains("\"ttlMinutes\":null", handler.Peticiones[0].Body);
-            Assert.Contains("\"ttlMinutes\":30", handler.Peticiones[1].Body);
+            Assert.Contains("\"ttlMinutes\":null", handler.Peticiones[0].Cuerpo);
+            Assert.Contains("\"ttlMinutes\":30", handler.Peticiones[1].Cuerpo);
         }
 
         [Fact]
         public async Task Comunidades_ListaDetalleYCanales()
         {
-            var handler = new Handler(req => req.RequestUri!.AbsolutePath.EndsWith("/communities")
+            var handler = new HandlerGrabador(req => req.RequestUri!.AbsolutePath.EndsWith("/communities")
                 ? Json("[{\"id\":7,\"name\":\"Clan\",\"isPrivate\":true,\"canManage\":true}]")
                 : req.RequestUri.AbsolutePath.EndsWith("/8")
                     ? new HttpResponseMessage(HttpStatusCode.NotFound)
@@ -93,15 +94,15 @@ namespace LandaBex.Tests
 
             await api.CrearCanalAsync(7, new CreateVoipChannelRequest { Name = "Voz", Type = "Voice" });
             var crear = handler.Peticiones.Last();
-            Assert.Equal(HttpMethod.Post, crear.Req.Method);
-            Assert.EndsWith("/communities/7/channels", crear.Req.RequestUri!.AbsolutePath);
-            Assert.Contains("\"name\":\"Voz\"", crear.Body);
+            Assert.Equal(HttpMethod.Post, crear.Peticion.Method);
+            Assert.EndsWith("/communities/7/channels", crear.Peticion.RequestUri!.AbsolutePath);
+            Assert.Contains("\"name\":\"Voz\"", crear.Cuerpo);
         }
 
         [Fact]
         public async Task Comunidades_ErrorLlevaElTextoDelServidorOElCodigo()
         {
-            var handler = new Handler(req => req.Method == HttpMethod.Post
+            var handler = new HandlerGrabador(req => req.Method == HttpMethod.Post
                 ? new HttpResponseMessage(HttpStatusCode.Conflict) { Content = new StringContent("El gamertag ya es miembro") }
                 : new HttpResponseMessage(HttpStatusCode.Forbidden));
             var api = new VoipCommunitiesApiClient(new HttpClient(handler));
@@ -115,21 +116,6 @@ namespace LandaBex.Tests
             Assert.False(await api.BorrarComunidadAsync(7));
         }
 
-        private sealed class Handler : HttpMessageHandler
-        {
-            private readonly Func<HttpRequestMessage, HttpResponseMessage> _responder;
-            public readonly List<(HttpRequestMessage Req, string Body)> Peticiones = new();
-            public Handler(Func<HttpRequestMessage, HttpResponseMessage> responder) => _responder = responder;
 
-            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken ct)
-            {
-                var body = request.Content == null ? null : await request.Content.ReadAsStringAsync(ct);
-                Peticiones.Add((request, body));
-                return _responder(request);
-            }
-        }
-
-        private static HttpResponseMessage Json(string json) =>
-            new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(json, Encoding.UTF8, "application/json") };
     }
 }
