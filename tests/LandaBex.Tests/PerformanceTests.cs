@@ -137,7 +137,7 @@ namespace LandaBex.Tests
         }
 
         [Fact]
-        public void PerfilDeJuego_SeAplicaAlProcesoYSeRestauraAlParar()
+        public void PerfilDeJuego_SigueAplicadoTrasDisposeYSeRestauraAlParar()
         {
             // Copia propia del ejecutable, para que ningun otro proceso del equipo coincida con el perfil.
             var exe = System.IO.Path.Combine(TestEnvironment.LocalAppData, "juegoprueba");
@@ -149,13 +149,15 @@ namespace LandaBex.Tests
                 var perfil = new GameOptimizationProfile { Name = "juegoprueba", Path = exe, Mode = "Equilibrado", HighPriority = true };
                 var original = juego.PriorityClass;
 
-                using (var servicio = new GameOptimizationService())
+                var servicio = new GameOptimizationService();
+                using (servicio)
                 {
                     Assert.Equal(1, servicio.ApplyProfileNow(perfil));
-                    juego.Refresh();
-                    Assert.Equal(ProcessPriorityClass.High, juego.PriorityClass);
                 }
 
+                juego.Refresh();
+                Assert.Equal(ProcessPriorityClass.High, juego.PriorityClass);
+                servicio.Stop();
                 juego.Refresh();
                 Assert.Equal(original, juego.PriorityClass);
             }

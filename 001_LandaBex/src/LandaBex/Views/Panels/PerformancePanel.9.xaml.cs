@@ -205,13 +205,14 @@ namespace LandaBex.Views.Panels
             var item = (sender as FrameworkElement)?.DataContext as LandaBex.Models.Performance.StartupProgramModel;
             if (toggle == null || item == null) return;
 
+            var isOn = toggle.IsOn;
             try
             {
                 await System.Threading.Tasks.Task.Run(delegate
                 {
                     // The new state passed to the service is whatever the switch reports through
                     // IsOn.
-                    LandaBex.Services.Performance.StartupManagerService.SetStartupItemEnabled(item, toggle.IsOn);
+                    LandaBex.Services.Performance.StartupManagerService.SetStartupItemEnabled(item, isOn);
                 });
 
                 TB_StartupStatus.Text = $"{item.Name}: {(toggle.IsOn ? "activado" : "desactivado")} para el inicio.";
