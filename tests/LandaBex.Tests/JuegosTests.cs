@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Inutil_Launcher.helpers;
+using LandaBex.Helpers;
 using LandaBex.Models;
 using Xunit;
 
@@ -72,6 +73,23 @@ namespace LandaBex.Tests
             Assert.True(SteamHelper.LooksLikeBlacklistedExe("setup_x64.exe", "game"));
             Assert.True(SteamHelper.LooksLikeBlacklistedExe("ds.exe", "ds"));
             Assert.False(SteamHelper.LooksLikeBlacklistedExe("DarkSaga3.exe", "darksaga3"));
+        }
+
+        [Fact]
+        public void PCGames_SeccionCambiadaSobreviveAGuardarYRecargar()
+        {
+            var secciones = PCGameHelper.CargarSeccionesJuegos();
+            var juego = new JuegoIndividual { Nombre = "Juego movido", RutaEjecutable = "/juego.exe" };
+            PCGameHelper.AñadirJuego(juego, "Origen");
+
+            // El diálogo de edición cambia la sección y guarda
+            juego.Seccion = "Destino";
+            PCGameHelper.GuardarCambiosPublico();
+
+            // La recarga rellena la misma colección que tiene la página
+            Assert.Same(secciones, PCGameHelper.CargarSeccionesJuegos());
+            Assert.Empty(secciones.Single(s => s.Nombre == "Origen").Juegos);
+            Assert.Equal("Destino", secciones.Single(s => s.Nombre == "Destino").Juegos.Single(j => j.Nombre == "Juego movido").Seccion);
         }
     }
 }

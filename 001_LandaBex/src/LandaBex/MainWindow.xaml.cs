@@ -847,6 +847,7 @@ namespace LandaBex
         {
             ActualizarEstadoSidebar(false);
             Session.CerrarSesion();
+            LoginSessionManager.BorrarSesion();
 
             IMG_User.Source = null;
             TB_UserName.Text = string.Empty;
@@ -1030,12 +1031,12 @@ namespace LandaBex
         }
         private void Sidebar_Steam_Click(object sender, RoutedEventArgs e)
         {
-            MainContentFrame.Navigate(typeof(Views.Panels.SteamPanel));
+            MainContentFrame.Navigate(typeof(Views.Panels.GamesPlatformPanel));
         }
 
         private void Sidebar_Epic_Click(object sender, RoutedEventArgs e)
         {
-            MainContentFrame.Navigate(typeof(Views.Panels.EpicGamesPanel));
+            MainContentFrame.Navigate(typeof(Views.Panels.GamesPlatformPanel));
         }
 
         private void Sidebar_TV_Click(object sender, RoutedEventArgs e)
@@ -1056,7 +1057,7 @@ namespace LandaBex
         }
         private void Sidebar_PCGames_Click(object sender, RoutedEventArgs e)
         {
-            MainContentFrame.Navigate(typeof(Views.Panels.PCGamePanel));
+            MainContentFrame.Navigate(typeof(Views.Panels.GamesPlatformPanel));
         }
         private void Sidebar_Luna_Click(object sender, RoutedEventArgs e)
         {

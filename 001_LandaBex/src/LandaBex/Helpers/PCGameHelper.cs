@@ -37,9 +37,10 @@ namespace LandaBex.Helpers
 
         public static ObservableCollection<SeccionJuegos> CargarSeccionesJuegos()
         {
-            var secciones = new ObservableCollection<SeccionJuegos>();
+            var secciones = Secciones;
             lock (_lock)
             {
+                secciones.Clear();
                 try
                 {
                     if (File.Exists(SeccionesPath))
@@ -59,7 +60,6 @@ namespace LandaBex.Helpers
                 }
             }
 
-            Secciones = secciones;
             _cargado = true;
             return secciones;
         }
@@ -106,6 +106,14 @@ namespace LandaBex.Helpers
 
         public static void GuardarCambiosPublico()
         {
+            // Un juego cuya Seccion se ha cambiado (diálogo de edición) pasa a esa sección
+            foreach (var seccion in Secciones.ToList())
+                foreach (var juego in seccion.Juegos.Where(j => !string.IsNullOrWhiteSpace(j.Seccion) && !string.Equals(j.Seccion.Trim(), seccion.Nombre, StringComparison.OrdinalIgnoreCase)).ToList())
+                {
+                    seccion.Juegos.Remove(juego);
+                    ObtenerOCrearSeccion(juego.Seccion.Trim()).Juegos.Add(juego);
+                }
+
             lock (_lock)
             {
                 try
