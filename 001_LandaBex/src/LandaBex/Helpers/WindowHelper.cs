@@ -10,8 +10,14 @@ namespace LandaBex.Helpers
     {
         public static void EnableDrag(Window window, UIElement dragArea)
         {
-            window.ExtendsContentIntoTitleBar = true;
-            window.SetTitleBar(dragArea);
+            // Los botones marcan su pulsación como manejada: solo llega aquí la que empieza sobre la
+            // propia barra, y esa mueve la ventana como si fuera la barra de título.
+            dragArea.PointerPressed += (s, e) =>
+            {
+                if (!e.GetCurrentPoint(dragArea).Properties.IsLeftButtonPressed) return;
+                NativeMethods.ReleaseCapture();
+                NativeMethods.SendMessage(WinRT.Interop.WindowNative.GetWindowHandle(window), NativeMethods.WM_NCLBUTTONDOWN, NativeMethods.HTCAPTION, 0);
+            };
         }
     }
 }
