@@ -31,6 +31,10 @@ namespace LandaBex.Tests
         public void LocalStore_CargaRutasCompletasYAsignaCategoriaNormalizada()
         {
             string root = NuevaCarpeta();
+            // Instalación nueva: la carpeta de descargas de los ajustes está vacía
+            string descargas = TorrentPaths.DownloadsRoot;
+            TorrentPaths.DownloadsRoot = "";
+            Assert.Equal(descargas, TorrentPaths.DownloadsRoot);
             Directory.CreateDirectory(root);
             const string magnet = "magnet:?xt=urn:btih:0123456789abcdef0123456789abcdef01234567&dn=Juego";
             File.WriteAllText(TorrentPaths.GetTorrentJson("a1"), JsonSerializer.Serialize(new TorrentMetadata

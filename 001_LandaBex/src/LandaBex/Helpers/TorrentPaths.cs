@@ -15,9 +15,16 @@ namespace LandaBex.Helpers
 
         public static string ImagesRoot => Path.Combine(RootFolder, "images");
 
-        public static string DownloadsRoot { get; set; } = Path.Combine(
+        private static string _downloadsRoot = Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.UserProfile),
             "Downloads", "Inutil_Launcher");
+
+        // Una carpeta de descargas en blanco en los ajustes deja la de por defecto
+        public static string DownloadsRoot
+        {
+            get => _downloadsRoot;
+            set { if (!string.IsNullOrWhiteSpace(value)) _downloadsRoot = value; }
+        }
 
         public static string GetTorrentFile(string id) => Path.Combine(RootFolder, id + ".torrent");
 

@@ -123,6 +123,20 @@ namespace LandaBex.Views.GamePanels
             }
         }
 
+        private async void BT_CrearCuenta_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                LB_Info.Text = "⚙️ Creando tu cuenta en el servidor Mangos...";
+                await _client.CrearCuentaMangos(Session.Usuario.Gamertag, PB_Password.Password);
+                await CargarPersonajes();
+            }
+            catch (Exception ex)
+            {
+                LB_Info.Text = $"❌ Error al crear la cuenta: {ex.Message}";
+            }
+        }
+
         private async void DG_Personajes_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
             try
