@@ -504,6 +504,7 @@ public sealed partial class VoipPanel : Page
                 }
         }
 
+        ProcesarMensajeWebView(type, room, participants, level, externalUrl, privateFrom, privateText, root, p2pFrom);
         DispatcherQueue.TryEnqueue(() =>
         {
             LlenarDesdeJsonParticipantes(participants);
