@@ -291,11 +291,10 @@ namespace LandaBex.Views.Panels
             async Task removeMemberAsync(long userId) =>
                 await _voipCommunitiesApi.QuitarMiembroComunidadAsync(community.Id, userId);
 
-            var dialog = new ContentDialog
+            var dialog = new VoipCommunityUsersPopup(community.Name, await _usuarioApiClient.ObtenerGamertagComunidadAsync(), loadMembersAsync, addMemberAsync, removeMemberAsync)
             {
                 Title = "Miembros de comunidad",
                 CloseButtonText = "Cerrar",
-                Content = new Grid()
             };
             // XamlRoot has to be set before ShowAsync, or WinUI 3 has no tree to place the dialog
             // in.

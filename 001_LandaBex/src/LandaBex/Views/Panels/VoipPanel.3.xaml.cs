@@ -614,7 +614,7 @@ public sealed partial class VoipPanel : Page
         };
 
         input.TextChanged += (_, _) => RefreshUserSearchResults(input.Text);
-        // When a row is picked, its gamertag fills the input, the row goes into the input's Tag,
+        // When a row is picked, its gamertag fills the input and goes into the input's Tag,
         // the list closes and the status shows the row's community.
         results.SelectionChanged += (_, _) =>
         {
@@ -622,7 +622,7 @@ public sealed partial class VoipPanel : Page
                 return;
 
             input.Text = row.Gamertag;
-            input.Tag = row;
+            input.Tag = row.Gamertag;
             results.Visibility = Visibility.Collapsed;
             status.Text = $"Creador: {row.ComunidadDisplay}";
         };
