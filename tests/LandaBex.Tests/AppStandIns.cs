@@ -3,6 +3,9 @@
 // ComentarioViewModel, whose file (Models/Comunidad/ChatPanel.xaml.cs) needs WinUI.
 namespace Microsoft.UI.Dispatching { }
 namespace System.Windows.Forms { }
+// ChatMessageFileItemModel.2.cs names these two the same way.
+namespace Microsoft.UI.Text { }
+namespace Microsoft.UI.Xaml.Controls { }
 
 namespace LandaBex.Models.Comunidad
 {

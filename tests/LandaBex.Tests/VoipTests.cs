@@ -7,6 +7,9 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using LandaBex.Helpers.ChatMessages;
+using LandaBex.Helpers.Voip;
+using LandaBex.Models.ChatMessages;
+using LandaBex.Models.Voip;
 using LandaBex.Services.Api;
 using Xunit;
 using static LandaBex.Tests.HandlerGrabador;
@@ -114,6 +117,16 @@ namespace LandaBex.Tests
             var sinTexto = await Assert.ThrowsAsync<InvalidOperationException>(() => api.ObtenerMiembrosComunidadAsync(7));
             Assert.Contains("403", sinTexto.Message);
             Assert.False(await api.BorrarComunidadAsync(7));
+        }
+
+        [Fact]
+        public void ChatPrivado_UnArchivoVuelveConSusCamposTrasGuardarYCargar()
+        {
+            var archivo = new ChatMessageFileItemModel { FileName = "a.zip", SavedPath = "/t/a.zip", TransferId = "t1", Estado = "Completado" };
+            PrivateChatStorageHelper.Save("ana", new List<ChatMessageModel> { new() { AuthorGamertag = "ana", Items = { archivo } } });
+
+            var item = Assert.IsType<ChatMessageFileItemModel>(Assert.Single(Assert.Single(PrivateChatStorageHelper.Load("ana")).Items));
+            Assert.Equal(("a.zip", "/t/a.zip", "t1", "Completado"), (item.FileName, item.SavedPath, item.TransferId, item.Estado));
         }
 
 

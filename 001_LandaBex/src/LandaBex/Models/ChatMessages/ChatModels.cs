@@ -54,6 +54,7 @@ namespace LandaBex.Models.ChatMessages
         public List<ChatMessageItemModel> Items { get; set; } = new();
     }
 
+    [System.Text.Json.Serialization.JsonDerivedType(typeof(LandaBex.Models.Voip.ChatMessageFileItemModel), "file")]
     public class ChatMessageItemModel
     {
         public long Id { get; set; }
