@@ -294,6 +294,7 @@ namespace LandaBex.Views.Panels
             {
                 ColorPicker_DockColor.Color = ColorHelper.FromHex(settings.DockBackgroundHex);
             }
+            SelectComboBoxByTag(CB_ColorTarget, settings.DockApplyColorTo ?? "fondo");
 
             CB_DockBackgroundTransparent.IsChecked = settings.DockBackgroundTransparent;
             CB_DockAutoSizeFondo.IsChecked = settings.DockFondoAutoSize;
