@@ -33,7 +33,7 @@ namespace LandaBex.Helpers
             PropertyNameCaseInsensitive = true
         };
 
-        public static ObservableCollection<SeccionJuegos> Secciones { get; private set; } = new();
+        public static ObservableCollection<SeccionJuegos> Secciones { get; } = new();
 
         public static ObservableCollection<SeccionJuegos> CargarSeccionesJuegos()
         {
