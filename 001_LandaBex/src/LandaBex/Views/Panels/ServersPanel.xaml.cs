@@ -216,7 +216,7 @@ namespace LandaBex.Views.Panels
 
             if (activos.Count == 0)
             {
-                ActiveServersRepeater.ItemsSource = new List<TextBlock>
+                ActiveServersScroll.Content = new StackPanel { Children =
                 {
                     new TextBlock
                     {
@@ -226,10 +226,11 @@ namespace LandaBex.Views.Panels
                         HorizontalAlignment = HorizontalAlignment.Center,
                         Margin = new Thickness(20)
                     }
-                };
+                } };
             }
             else
             {
+                ActiveServersScroll.Content = ActiveServersRepeater;
                 ActiveServersRepeater.ItemsSource = activos;
             }
         }
