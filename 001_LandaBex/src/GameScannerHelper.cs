@@ -151,8 +151,9 @@ public static class GameScannerHelper
     {
         try
         {
-            return Directory.GetFiles(ruta, "*.*", SearchOption.AllDirectories)
-                            .Sum(f => new FileInfo(f).Length);
+            var opciones = new EnumerationOptions { RecurseSubdirectories = true, IgnoreInaccessible = true, AttributesToSkip = 0 };
+            return Directory.EnumerateFiles(ruta, "*", opciones)
+                            .Sum(f => { try { return new FileInfo(f).Length; } catch { return 0L; } });
         }
         catch { return 0; }
     }
