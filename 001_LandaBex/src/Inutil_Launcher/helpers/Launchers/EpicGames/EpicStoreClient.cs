@@ -122,8 +122,9 @@ namespace Inutil_Launcher.Helpers.Launchers.EpicGames
 
                         // Imagen y URL de tienda
                         var imgUrl = item.GetProperty("keyImages").EnumerateArray()
-                            .FirstOrDefault(i => i.TryGetProperty("type", out var t) && t.GetString() == "OfferImageWide")
-                            .GetPropertyOrNull("url")?.GetString()
+                            .Where(i => i.TryGetProperty("type", out var t) && t.GetString() == "OfferImageWide")
+                            .Select(i => i.GetPropertyOrNull("url")?.GetString())
+                            .FirstOrDefault()
                             ?? item.GetProperty("keyImages").EnumerateArray().First().GetProperty("url").GetString();
 
                         string? storeUrl = null;
