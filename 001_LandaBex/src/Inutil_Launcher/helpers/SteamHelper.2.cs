@@ -92,15 +92,12 @@ public static class SteamHelper
         try
         {
             _juegos = await ObtenerJuegosInstaladosAsync();
+            GuardarEnCache();
         }
         catch (Exception ex)
         {
             Debug.WriteLine($"[SteamHelper] Error recargando Steam: {ex.Message}");
             _juegos = new();
-        }
-        finally
-        {
-            GuardarEnCache();
         }
     }
 
@@ -215,7 +212,7 @@ public static class SteamHelper
             }
 
             // (1) Extrae el icono en alta resolución con PrivateExtractIcons.
-            var highIcon = ExtraerIconoComoImageAltaCalidad(exePath, index: 0, size: size);
+            using var highIcon = ExtraerIconoComoImageAltaCalidad(exePath, index: 0, size: size);
             if (highIcon != null)
             {
                 // (2) Guarda a cache como PNG
@@ -244,6 +241,7 @@ public static class SteamHelper
     public static async Task<List<SteamGame>> ObtenerJuegosInstaladosAsync()
     {
         var juegos = new List<SteamGame>();
+        var iconTasks = new List<Task>();
 
         await Task.Run(() =>
         {
@@ -267,7 +265,7 @@ public static class SteamHelper
                         juego.ExePath = BuscarExeJuego(juego); // <<< BUSCAR EXE
 
                         // Carga/extrae icono en background sin bloquear:
-                        Task.Run(() =>
+                        iconTasks.Add(Task.Run(() =>
                         {
                             try
                             {
@@ -283,7 +281,7 @@ public static class SteamHelper
                             {
                                 Debug.WriteLine($"⚠️ Error icono {juego.Name}: {ex.Message}");
                             }
-                        });
+                        }));
 
                         juegos.Add(juego);
                         JuegoEncontrado?.Invoke(juego); // se dispara en cuanto se encuentra y se procesa el juego
@@ -291,6 +289,8 @@ public static class SteamHelper
                 }
             }
         });
+
+        await Task.WhenAll(iconTasks);
 
         return juegos;
     }
@@ -389,7 +389,7 @@ public static class SteamHelper
     /// </summary>
     public static bool EstaCorriendo(SteamGame juego)
     {
-        return ComprobarSiEstaCorriendo(juego.Name, juego.InstallDir);
+        return ComprobarSiEstaCorriendo(juego.Name, juego.InstallFullPath);
     }
 
 
@@ -398,9 +398,10 @@ public static class SteamHelper
     /// </summary>
     private static bool ComprobarSiEstaCorriendo(string nombreJuego, string installDir)
     {
+        Process[] procesos = Array.Empty<Process>();
         try
         {
-            var procesos = Process.GetProcesses();
+            procesos = Process.GetProcesses();
 
             foreach (var p in procesos)
             {
@@ -408,7 +409,7 @@ public static class SteamHelper
 
                 // Coincidencia por nombre del juego
                 if (nombreJuego != null &&
-                    nombreJuego.ToLower().Contains(nombreProceso.ToLower()))
+                    Normalize(nombreJuego) == Normalize(nombreProceso))
                     return true;
 
                 // O por ruta de instalación
@@ -431,6 +432,10 @@ public static class SteamHelper
         catch
         {
             // En caso de denegación por permisos u otro error, ignorar
+        }
+        finally
+        {
+            foreach (var proc in procesos) proc.Dispose();
         }
 
         return false;
@@ -651,11 +656,11 @@ public static class SteamHelper
             if (!int.TryParse(m.Groups["id"].Value, out int appId)) continue;
             var nameFound = WebUtility.HtmlDecode(m.Groups["name"].Value).Trim();
 
-            if (nameFound.Contains("DLC", StringComparison.OrdinalIgnoreCase) ||
-                nameFound.Contains("Soundtrack", StringComparison.OrdinalIgnoreCase) ||
-                nameFound.Contains("OST", StringComparison.OrdinalIgnoreCase) ||
-                nameFound.Contains("Pack", StringComparison.OrdinalIgnoreCase) ||
-                nameFound.Contains("Bundle", StringComparison.OrdinalIgnoreCase))
+            if (Regex.IsMatch(nameFound, @"\bDLC\b", RegexOptions.IgnoreCase) ||
+                Regex.IsMatch(nameFound, @"\bSoundtrack\b", RegexOptions.IgnoreCase) ||
+                Regex.IsMatch(nameFound, @"\bOST\b", RegexOptions.IgnoreCase) ||
+                Regex.IsMatch(nameFound, @"\bPack\b", RegexOptions.IgnoreCase) ||
+                Regex.IsMatch(nameFound, @"\bBundle\b", RegexOptions.IgnoreCase))
             {
                 continue;
             }
