@@ -59,7 +59,10 @@ public static class Config
             var json = System.Text.Json.JsonSerializer.Serialize(data, new JsonSerializerOptions { WriteIndented = true });
             System.IO.File.WriteAllText(_configPath, json);
         }
-        catch { }
+        catch
+        {
+            throw;
+        }
     }
 
     private class ConfigData
