@@ -55,7 +55,13 @@ namespace LandaBex.Helpers.Comunidad
             if (string.Equals(post.LinkUrl, url, StringComparison.OrdinalIgnoreCase))
                 return;
 
-            var host = new Uri(url).Host.ToLowerInvariant();
+            if (!Uri.TryCreate(url, UriKind.Absolute, out var uri))
+            {
+                LimpiarLink(post);
+                return;
+            }
+
+            var host = uri.Host.ToLowerInvariant();
 
             // 4️⃣ Instagram → preview manual elegante
             if (host.Contains("instagram.com"))
@@ -121,7 +127,7 @@ namespace LandaBex.Helpers.Comunidad
         {
             try
             {
-                // If the download or parse fails, the catch leaves every preview field as it was.
+                // If the download or parse fails, the catch clears every preview field.
                 var html = await _http.GetStringAsync(new Uri(url));
                 var doc = new HtmlDocument();
                 doc.LoadHtml(html);
@@ -147,6 +153,7 @@ namespace LandaBex.Helpers.Comunidad
             catch
             {
                 // silencioso a propósito
+                LimpiarLink(post);
             }
         }
 
