@@ -98,7 +98,7 @@ namespace LandaBex.Helpers
                 else
                 {
                     // ♻️ Formato viejo → mapear manual a EpicGame
-                    var viejos = JsonSerializer.Deserialize<List<Models.JuegoBase>>(json) ?? new();
+                    var viejos = JsonSerializer.Deserialize<List<Models.JuegoBase>>(json, CacheJsonOptions) ?? new();
                     _games = viejos.Select(j => new LandaBex.Models.EpicGame
                     {
                         DisplayName = j.Nombre,
@@ -303,7 +303,7 @@ namespace LandaBex.Helpers
                 }
 
                 // extraer (tu nuevo método con tamaño)
-                var img2 = ExtraerIconoComoImageAltaCalidad(exePath, 0, size);
+                using var img2 = ExtraerIconoComoImageAltaCalidad(exePath, 0, size);
                 if (img2 != null)
                 {
                     // escribir atómico: guardar temporal y mover
