@@ -417,12 +417,13 @@ namespace LandaBex.Helpers
             b = b.ToLower();
 
             int match = 0;
-            // Only the first len characters of b are examined, and len is the shorter length. With
-            // a 300-character context and a title, len is the title length.
-            int len = Math.Min(a.Length, b.Length);
+            // Measures the longest run of b that appears unbroken in a, as a share of b's length.
+            int len = b.Length;
+            if (len == 0) return 0;
 
             for (int i = 0; i < len; i++)
-                if (a.Contains(b[i])) match++;
+                for (int j = len; j > i + match; j--)
+                    if (a.Contains(b.Substring(i, j - i))) { match = j - i; break; }
 
             return (double)match / len;
         }
