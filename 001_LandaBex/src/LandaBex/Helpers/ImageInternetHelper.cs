@@ -1,5 +1,6 @@
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml.Controls;
+using Microsoft.Web.WebView2.Core;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -117,7 +118,15 @@ namespace LandaBex.Helpers
                 {
                     string url = "https://api.qwant.com/v3/search/images?count=50&offset=0&locale=es_ES&q=" +
                                  Uri.EscapeDataString(text);
-                    _webView.Source = new Uri(url);
+                    var navTcs = new TaskCompletionSource<bool>();
+                    void OnNavigationCompleted(WebView2 s, CoreWebView2NavigationCompletedEventArgs e)
+                    {
+                        navTcs.TrySetResult(e.IsSuccess);
+                    }
+                    _webView.NavigationCompleted += OnNavigationCompleted;
+                    _webView.CoreWebView2.Navigate(url);
+                    await navTcs.Task;
+                    _webView.NavigationCompleted -= OnNavigationCompleted;
 
                     await Task.Delay(1200);
 
@@ -127,7 +136,7 @@ namespace LandaBex.Helpers
 
                     jsonString = System.Text.Json.JsonSerializer.Deserialize<string>(jsonString);
 
-                    var doc = System.Text.Json.JsonDocument.Parse(jsonString);
+                    using var doc = System.Text.Json.JsonDocument.Parse(jsonString);
 
                     if (doc.RootElement.TryGetProperty("data", out var data) &&
                         data.TryGetProperty("result", out var result) &&
@@ -229,7 +238,9 @@ namespace LandaBex.Helpers
 
             using var streamOut = new InMemoryRandomAccessStream();
 
-            var encoder = await BitmapEncoder.CreateForTranscodingAsync(streamOut, decoder);
+            var softwareBitmap = await decoder.GetSoftwareBitmapAsync(BitmapPixelFormat.Bgra8, BitmapAlphaMode.Premultiplied);
+            var encoder = await BitmapEncoder.CreateAsync(BitmapEncoder.PngEncoderId, streamOut);
+            encoder.SetSoftwareBitmap(softwareBitmap);
 
             encoder.BitmapTransform.ScaledWidth = (uint)width;
             encoder.BitmapTransform.ScaledHeight = (uint)height;
