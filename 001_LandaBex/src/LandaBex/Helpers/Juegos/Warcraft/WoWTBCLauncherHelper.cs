@@ -246,6 +246,7 @@ namespace LandaBex.Helpers.Juegos.Warcraft
                 await _dispatcher.EnqueueAsync(() =>
                 {
                     _labelInfo.Text = "❌ Error: " + ex.Message;
+                    _progressBar.IsIndeterminate = false;
                     _progressBar.Visibility = Visibility.Visible;
                 });
                 return false;
