@@ -31,7 +31,7 @@ namespace LandaBex.Helpers.MainWindow
 
             if (!string.IsNullOrWhiteSpace(rutaImagen) && System.IO.File.Exists(rutaImagen))
             {
-                builder.AddAppLogoOverride(new Uri(rutaImagen), ToastGenericAppLogoCrop.Circle);
+                builder.AddAppLogoOverride(new Uri(System.IO.Path.GetFullPath(rutaImagen)), ToastGenericAppLogoCrop.Circle);
             }
 
             builder.Show();
@@ -81,7 +81,9 @@ namespace LandaBex.Helpers.MainWindow
                 if (!System.IO.Directory.Exists(folder))
                     System.IO.Directory.CreateDirectory(folder);
 
-                string fileName = $"avatar_{Guid.NewGuid()}.png";
+                string fileName;
+                using (var sha = System.Security.Cryptography.SHA256.Create())
+                    fileName = $"avatar_{BitConverter.ToString(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(url))).Replace("-", "")}.png";
                 string path = System.IO.Path.Combine(folder, fileName);
 
                 using (var http = new HttpClient())
