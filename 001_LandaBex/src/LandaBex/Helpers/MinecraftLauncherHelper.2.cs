@@ -128,7 +128,7 @@ namespace LandaBex.Helpers
                 bool InstalacionOk = await InstalacionCompletaMinecraft();
                 if (!InstalacionOk)
                 {
-                    bool boradotodo = await BorrarCarpetaProgresivamenteAsync(rutaMinecraft);
+                    return false;
                 }
             }
 
@@ -303,7 +303,7 @@ namespace LandaBex.Helpers
 
                 await Task.Delay(3000); // Espera 3 segundos antes de buscar java.exe
 
-                javaProceso = EsperarProcesoJava();
+                javaProceso = await Task.Run(() => EsperarProcesoJava());
 
 
                 if (javaProceso != null)
@@ -442,7 +442,8 @@ namespace LandaBex.Helpers
                 Directory.CreateDirectory(rutaBase);
 
                 // ☕ Comprobar o descargar Java
-                await VerificarYPrepararJavaAsync();
+                if (!await VerificarYPrepararJavaAsync())
+                    return;
 
                 // ✅ Instalar versión base si no existe                
                 if (!VerificarVersionInstalada(_versionMinecraft))
@@ -610,6 +611,7 @@ namespace LandaBex.Helpers
                     });
 
                     Console.WriteLine(ex);
+                    throw;
                 }
                 finally
                 {
@@ -1119,6 +1121,7 @@ namespace LandaBex.Helpers
                     };
                     await dialog.ShowAsync();
                 }));
+                throw;
             }
             finally
             {
@@ -1195,7 +1198,7 @@ namespace LandaBex.Helpers
                 // Usar la imagen cargada en el Image de la UI para pack.png
                 string rutaPackPng = Path.Combine(carpetaTemp, "pack.png");
                 var bmpImage = skinImage.Source as Microsoft.UI.Xaml.Media.Imaging.BitmapImage;
-                if (bmpImage != null)
+                if (bmpImage != null && bmpImage.UriSource != null)
                 {
                     // Si el Source es BitmapImage, se descarga por su URI
                     using (var client = new HttpClient())
