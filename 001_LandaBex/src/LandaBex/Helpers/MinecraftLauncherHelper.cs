@@ -194,8 +194,9 @@ namespace LandaBex.Helpers
             Console.WriteLine($"⚠️ No se pudo eliminar carpeta raíz: {ex.Message}");
         }
 
-        Console.WriteLine("✅ Carpeta eliminada completamente.");
-        return true;
+        bool eliminada = !Directory.Exists(rutaObjetivo);
+        Console.WriteLine(eliminada ? "✅ Carpeta eliminada completamente." : "⚠️ La carpeta no se eliminó por completo.");
+        return eliminada;
     }
     catch (Exception ex)
     {
@@ -587,8 +588,9 @@ namespace LandaBex.Helpers
                     using var response = await http.GetAsync(new NeoForgeVersion(neoForgeVersion).NeoForgeUrl, HttpCompletionOption.ResponseHeadersRead);
                     response.EnsureSuccessStatusCode();
                     await using var source = await response.Content.ReadAsStreamAsync();
-                    await using var destination = new FileStream(installerPath, FileMode.Create, FileAccess.Write, FileShare.None, 81920, true);
-                    await source.CopyToAsync(destination);
+                    await using (var destination = new FileStream(installerPath + ".part", FileMode.Create, FileAccess.Write, FileShare.None, 81920, true))
+                        await source.CopyToAsync(destination);
+                    File.Move(installerPath + ".part", installerPath, true);
                 }
 
                 string launcherProfilesPath = Path.Combine(gameDirectory, "launcher_profiles.json");
@@ -633,6 +635,7 @@ namespace LandaBex.Helpers
                 {
                     string details;
                     lock (installerOutputLock) details = installerOutput.ToString();
+                    File.Delete(installerPath);
                     throw new InvalidOperationException($"El instalador NeoForge terminó con código {process.ExitCode}. {details.Trim()}");
                 }
 
@@ -1047,7 +1050,7 @@ namespace LandaBex.Helpers
                 
                 await Task.Delay(3000); // Espera máxima por seguridad
 
-                var javaProceso = EsperarProcesoJava(10000); // Espera hasta 10 s
+                var javaProceso = await Task.Run(() => EsperarProcesoJava(10000)); // Espera hasta 10 s
 
                 if (javaProceso != null)
                 {
@@ -1297,7 +1300,7 @@ namespace LandaBex.Helpers
             
             try
             {
-                string gamerTag = Session.Usuario.Gamertag;
+                string gamerTag = GetOfflineMinecraftUsername();
                 string skinOrigen = Path.Combine(AppContext.BaseDirectory, "Resources", ".minecraft", "Skins", "default.png");
                 string destino = Path.Combine(carpetaCSL, "LocalSkin", "skins", $"{gamerTag}.png");
                 Directory.CreateDirectory(Path.GetDirectoryName(destino)!);
@@ -1423,6 +1426,7 @@ namespace LandaBex.Helpers
                     };
                     await dialog.ShowAsync();
                 });
+                throw;
             }
             finally
             {
@@ -1495,7 +1499,7 @@ namespace LandaBex.Helpers
                 string rutaPackPng = Path.Combine(carpetaTemp, "pack.png");
 
                 // Descargar la imagen de vista previa
-                if (skinImage.Source is BitmapImage bmpImage)
+                if (skinImage.Source is BitmapImage bmpImage && bmpImage.UriSource != null)
                 {
                     using var client = new HttpClient();
                     var buffer = await client.GetByteArrayAsync(bmpImage.UriSource);
