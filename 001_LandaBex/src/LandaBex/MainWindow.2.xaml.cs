@@ -171,15 +171,14 @@ public sealed partial class MainWindow : WindowEx
     {
         _forzarCierre = true;
         EjecutarTareasDeCierre();
-        Close();
     }
 
-    private void EjecutarTareasDeCierre()
+    private async void EjecutarTareasDeCierre()
     {
         try
         {
             _comunidadNovedadesService?.Stop();
-            TorrentService.PararTodoAsync();
+            await TorrentService.PararTodoAsync();
             Close();
         }
         catch (Exception ex)
@@ -298,7 +297,8 @@ public sealed partial class MainWindow : WindowEx
                 return true;
             }
             catch (System.Runtime.InteropServices.COMException ex)
-                when (ex.Message.Contains("Another dialog is already open", StringComparison.OrdinalIgnoreCase))
+                when (ex.Message.Contains("Another dialog is already open", StringComparison.OrdinalIgnoreCase)
+                      || ex.Message.Contains("single ContentDialog", StringComparison.OrdinalIgnoreCase))
             {
                 await Task.Delay(500);
             }
