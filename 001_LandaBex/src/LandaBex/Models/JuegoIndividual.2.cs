@@ -40,7 +40,7 @@ namespace LandaBex.Models
 
                 if (!string.IsNullOrEmpty(RutaEjecutable) && File.Exists(RutaEjecutable))
                 {
-                    Icon icono = Icon.ExtractAssociatedIcon(RutaEjecutable);
+                    using Icon icono = Icon.ExtractAssociatedIcon(RutaEjecutable);
                     if (icono != null)
                         return icono.ToBitmap();
                 }
