@@ -55,13 +55,14 @@ namespace LandaBex.Models
                 if (!string.IsNullOrEmpty(IconPath) && File.Exists(IconPath))
                 {
                     using var stream = new FileStream(IconPath, FileMode.Open, FileAccess.Read);
-                    return System.Drawing.Image.FromStream(stream);
+                    using var imagen = System.Drawing.Image.FromStream(stream);
+                    return new System.Drawing.Bitmap(imagen);
                 }
 
                 // Si no hay icono en PNG, extrae del exe
                 if (!string.IsNullOrEmpty(RutaEjecutable) && File.Exists(RutaEjecutable))
                 {
-                    var icon = System.Drawing.Icon.ExtractAssociatedIcon(RutaEjecutable);
+                    using var icon = System.Drawing.Icon.ExtractAssociatedIcon(RutaEjecutable);
                     if (icon != null)
                         return icon.ToBitmap();
                 }
