@@ -69,7 +69,7 @@ namespace LandaBex.Services.Api
         {
             try
             {
-                string url = $"{BaseUrl}/posts?page={page}";
+                string url = $"{BaseUrl}/posts?page={page}&pageSize={pageSize}";
                 var response = await _http.GetAsync(url, ct);
                 response.EnsureSuccessStatusCode();
 
@@ -108,7 +108,7 @@ namespace LandaBex.Services.Api
                 // The gamertag comes from the session, not from a parameter, and goes into the
                 // query string as gametag; the body carries only the text, serialized as an object
                 // with a single texto property.
-                string url = $"{BaseUrl}/post/{postId}/comentario?gametag={gamertag}";
+                string url = $"{BaseUrl}/post/{postId}/comentario?gametag={Uri.EscapeDataString(gamertag ?? string.Empty)}";
 
                 var response = await _http.PostAsync(url, content, ct);
                 // Only the status code is checked and the response body is ignored; any exception,
