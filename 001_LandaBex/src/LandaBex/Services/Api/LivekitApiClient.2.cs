@@ -29,14 +29,14 @@ namespace LandaBex.Services.Api
 
         public async Task<string?> ObtenerTokenAsync(string nick, string room, CancellationToken ct = default)
         {
-            string url = $"{BaseUrl}/token?nick={nick}&room={room}";
+            string url = $"{BaseUrl}/token?nick={System.Uri.EscapeDataString(nick)}&room={System.Uri.EscapeDataString(room)}";
             var response = await _http.GetAsync(url, ct);
 
             if (!response.IsSuccessStatusCode)
                 return null;
 
             string json = await response.Content.ReadAsStringAsync(ct);
-            var doc = JsonDocument.Parse(json);
+            using var doc = JsonDocument.Parse(json);
             // Only the token property of the response is read; a body without it makes GetProperty
             // throw KeyNotFoundException.
             return doc.RootElement.GetProperty("token").GetString();
