@@ -49,7 +49,7 @@ public class LivekitApiClient
 
         var json = await response.Content.ReadAsStringAsync(ct);
 
-        var doc = JsonDocument.Parse(json);
+        using var doc = JsonDocument.Parse(json);
 
         return doc.RootElement.GetProperty("token").GetString();
     }
