@@ -99,28 +99,32 @@ namespace LandaBex.Services.Api
         public async Task<string> CambiarNombreAsync(string characterName, CancellationToken ct = default)
         {
             var url = $"https://launcher-api.example:5001/api/mangos/rename";
-            var resp = await _httpClient.PostAsJsonAsync(url, new { characterName }, ct);
+            using var resp = await _httpClient.PostAsJsonAsync(url, new { characterName }, ct);
+            resp.EnsureSuccessStatusCode();
             return await resp.Content.ReadAsStringAsync(ct);
         }
 
         public async Task<string> RevivirAsync(string characterName, CancellationToken ct = default)
         {
             var url = $"https://launcher-api.example:5001/api/mangos/revive";
-            var resp = await _httpClient.PostAsJsonAsync(url, new { characterName }, ct);
+            using var resp = await _httpClient.PostAsJsonAsync(url, new { characterName }, ct);
+            resp.EnsureSuccessStatusCode();
             return await resp.Content.ReadAsStringAsync(ct);
         }
 
         public async Task<string> TeletransportarAsync(string characterName, string destino, CancellationToken ct = default)
         {
             var url = $"https://launcher-api.example:5001/api/mangos/teleport";
-            var resp = await _httpClient.PostAsJsonAsync(url, new { characterName, destino }, ct);
+            using var resp = await _httpClient.PostAsJsonAsync(url, new { characterName, destino }, ct);
+            resp.EnsureSuccessStatusCode();
             return await resp.Content.ReadAsStringAsync(ct);
         }
 
         public async Task<string> SubirNivelAsync(string characterName, int level, CancellationToken ct = default)
         {
             var url = $"https://launcher-api.example:5001/api/mangos/levelup";
-            var resp = await _httpClient.PostAsJsonAsync(url, new { characterName, level }, ct);
+            using var resp = await _httpClient.PostAsJsonAsync(url, new { characterName, level }, ct);
+            resp.EnsureSuccessStatusCode();
             return await resp.Content.ReadAsStringAsync(ct);
         }
 
@@ -128,7 +132,7 @@ namespace LandaBex.Services.Api
         {
                 var url = "https://launcher-api.example:5001/api/Mangos/account";
 
-                var resp = await _httpClient.PostAsJsonAsync(
+                using var resp = await _httpClient.PostAsJsonAsync(
                     url,
                     new
                     {
@@ -140,6 +144,7 @@ namespace LandaBex.Services.Api
                     ct
                 );
 
+                resp.EnsureSuccessStatusCode();
                 return await resp.Content.ReadAsStringAsync(ct);
             }
 
