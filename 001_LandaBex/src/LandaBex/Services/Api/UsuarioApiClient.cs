@@ -52,14 +52,21 @@ namespace LandaBex.Services.Api
                 if (!resp.IsSuccessStatusCode) return false;
 
                 // Actualización opcional del cache local
-                var session = LoginSessionManager.CargarSesion();
-                if (session != null)
+                try
                 {
-                    session.Nombre = dto.Nombre ?? session.Nombre;
-                    if (!string.IsNullOrWhiteSpace(dto.ImagenBase64))
-                        session.ImagenBase64 = dto.ImagenBase64;
+                    var session = LoginSessionManager.CargarSesion();
+                    if (session != null)
+                    {
+                        session.Nombre = dto.Nombre ?? session.Nombre;
+                        if (!string.IsNullOrWhiteSpace(dto.ImagenBase64))
+                            session.ImagenBase64 = dto.ImagenBase64;
 
-                    LoginSessionManager.GuardarSesion(session);
+                        LoginSessionManager.GuardarSesion(session);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("❌ Error al guardar la sesión local en ActualizarUsuarioAsync: " + ex.Message);
                 }
 
                 return true;
