@@ -34,6 +34,7 @@ namespace LandaBex.Services
         public static void Save(LauncherSettings settings)
         {
             string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Inutil_Launcher");
+            Directory.CreateDirectory(folder);
             string path = Path.Combine(folder, SettingsFileName);
             string json = JsonSerializer.Serialize(settings, new JsonSerializerOptions { WriteIndented = true });
             File.WriteAllText(path, json);
