@@ -39,14 +39,24 @@ namespace LandaBex.Services.Calmezo
             {
                 var mmDevice = GetRenderDevice(deviceId);
                 var reader = new AudioFileReader(filePath);
-                // A null device, which comes from "default" or an unmatched ID, falls back to the
-                // system default output. Both branches use shared mode, no event sync and 80 ms
-                // latency.
-                var player = mmDevice == null
-                    ? new WasapiOut(AudioClientShareMode.Shared, false, 80)
-                    : new WasapiOut(mmDevice, AudioClientShareMode.Shared, false, 80);
+                WasapiOut? player = null;
+                try
+                {
+                    // A null device, which comes from "default" or an unmatched ID, falls back to the
+                    // system default output. Both branches use shared mode, no event sync and 80 ms
+                    // latency.
+                    player = mmDevice == null
+                        ? new WasapiOut(AudioClientShareMode.Shared, false, 80)
+                        : new WasapiOut(mmDevice, AudioClientShareMode.Shared, false, 80);
 
-                player.Init(reader);
+                    player.Init(reader);
+                }
+                catch
+                {
+                    player?.Dispose();
+                    reader.Dispose();
+                    throw;
+                }
                 player.PlaybackStopped += (_, _) =>
                 {
                     player.Dispose();
