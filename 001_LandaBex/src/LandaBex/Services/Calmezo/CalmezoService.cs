@@ -287,18 +287,18 @@ public sealed class CalmezoService
 
     private static ObservableCollection<CalmezoButtonViewModel> BuildEpicChildren()
     {
-        // Games are grouped on AppName, or DisplayName when AppName is null, ignoring case. An
+        // Games are grouped on AppName, or DisplayName when AppName is blank, ignoring case. An
         // entry with no AppName becomes a "file" button on its ExePath, or on an empty path that
         // Execute then ignores.
         var games = EpicGamesService.Games
             .Where(game => !string.IsNullOrWhiteSpace(game.DisplayName))
-            .GroupBy(game => game.AppName ?? game.DisplayName, StringComparer.OrdinalIgnoreCase)
+            .GroupBy(game => string.IsNullOrWhiteSpace(game.AppName) ? game.DisplayName : game.AppName, StringComparer.OrdinalIgnoreCase)
             .Select(group => group.First())
             .OrderBy(game => game.DisplayName)
             .Take(48)
             .Select(game => new CalmezoButtonViewModel
             {
-                Id = game.AppName ?? game.DisplayName,
+                Id = string.IsNullOrWhiteSpace(game.AppName) ? game.DisplayName : game.AppName,
                 Title = game.DisplayName,
                 IconPath = ResolveIcon(EpicGamesService.EnsureIconPath(game)),
                 TargetPath = string.IsNullOrWhiteSpace(game.AppName) ? game.ExePath ?? string.Empty : game.AppName,
