@@ -134,7 +134,7 @@ public static class CalmezoStorageService
     private static void CopyBundledSoundsToAppData()
     {
         string bundledSoundsFolder =
-            Path.GetFullPath("Assets/Sonidos");
+            Path.Combine(AppContext.BaseDirectory, "Assets", "Sonidos");
 
         CopySoundFolderToStorage(bundledSoundsFolder);
     }
@@ -254,7 +254,11 @@ public static class CalmezoStorageService
             FileInfo a = new FileInfo(left);
             FileInfo b = new FileInfo(right);
 
-            return a.Length == b.Length;
+            if (a.Length != b.Length)
+                return false;
+
+            return File.ReadAllBytes(left).AsSpan()
+                .SequenceEqual(File.ReadAllBytes(right));
         }
         catch
         {
