@@ -203,9 +203,30 @@ namespace LandaBex.Services.Input
                 ? "unknown"
                 : controller.DisplayName.Trim();
 
+            var position = 0;
+            foreach (var other in RawGameController.RawGameControllers)
+            {
+                if (string.Equals(other.NonRoamableId, controller.NonRoamableId, StringComparison.Ordinal))
+                {
+                    break;
+                }
+
+                var otherName = string.IsNullOrWhiteSpace(other.DisplayName)
+                    ? "unknown"
+                    : other.DisplayName.Trim();
+                if (other.HardwareVendorId == controller.HardwareVendorId
+                    && other.HardwareProductId == controller.HardwareProductId
+                    && string.Equals(otherName, index, StringComparison.Ordinal))
+                {
+                    position++;
+                }
+            }
+
             // Example: vendor 10, product 255 and name " Pad " give "000A:00FF:Pad"; a blank name
-            // gives "unknown" in the last field.
-            return $"{controller.HardwareVendorId:X4}:{controller.HardwareProductId:X4}:{index}";
+            // gives "unknown" in the last field. A second connected controller of the same model
+            // gets ":2" appended, a third ":3", and so on.
+            var id = $"{controller.HardwareVendorId:X4}:{controller.HardwareProductId:X4}:{index}";
+            return position > 0 ? $"{id}:{position + 1}" : id;
         }
 
         private async Task PollAsync(CancellationToken token)
