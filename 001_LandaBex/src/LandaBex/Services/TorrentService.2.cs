@@ -55,7 +55,7 @@ namespace LandaBex.Services
                     {
                         try
                         {
-                            _ = IniciarDescargaAsync(item);
+                            await IniciarDescargaAsync(item);
                         }
                         catch
                         {
@@ -228,7 +228,7 @@ namespace LandaBex.Services
                         long bytesReceibidos = 0;
                         try
                         {
-                            bytesReceibidos = m.Monitor.DataBytesReceived;
+                            bytesReceibidos = (long)(tamanoTotal * (m.Progress / 100.0));
                         }
                         catch { }
 
@@ -237,7 +237,8 @@ namespace LandaBex.Services
                         if (bytesPorSegundo > 0 && bytesRestantes > 0)
                         {
                             long segundosRestantes = bytesRestantes / bytesPorSegundo;
-                            torrent.TimeRemaining = TimeSpan.FromSeconds(segundosRestantes).ToString(@"hh\:mm\:ss");
+                            var ts = TimeSpan.FromSeconds(segundosRestantes);
+                            torrent.TimeRemaining = $"{(long)ts.TotalHours:00}:{ts.Minutes:00}:{ts.Seconds:00}";
                         }
                         else
                         {
@@ -505,14 +506,21 @@ namespace LandaBex.Services
                 // Ahora hacemos el GUARDADO uno por uno con su JSON individual
                 foreach (var m in lista)
                 {
-                    string rutaJson = TorrentPaths.GetTorrentJson(m.Id);
+                    try
+                    {
+                        string rutaJson = TorrentPaths.GetTorrentJson(m.Id);
 
-                    string json = JsonSerializer.Serialize(
-                        m,
-                        new JsonSerializerOptions { WriteIndented = true }
-                    );
+                        string json = JsonSerializer.Serialize(
+                            m,
+                            new JsonSerializerOptions { WriteIndented = true }
+                        );
 
-                    await File.WriteAllTextAsync(rutaJson, json);
+                        await File.WriteAllTextAsync(rutaJson, json);
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine($"❌ Error guardando {m.Id}: {ex.Message}");
+                    }
                 }
 
             }
@@ -595,8 +603,9 @@ namespace LandaBex.Services
                     var nombre = Path.GetFileName(carpeta);
                     var destino = Path.Combine(newPath, nombre);
 
-                    // Si ya existe destino → merge
-                    if (Directory.Exists(destino))
+                    // Si ya existe destino o está en otra unidad → copiar y borrar
+                    if (Directory.Exists(destino) ||
+                        !string.Equals(Path.GetPathRoot(Path.GetFullPath(carpeta)), Path.GetPathRoot(Path.GetFullPath(destino)), StringComparison.OrdinalIgnoreCase))
                     {
                         foreach (var f in Directory.GetFiles(carpeta, "*.*", SearchOption.AllDirectories))
                         {
