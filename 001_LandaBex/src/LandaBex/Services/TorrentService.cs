@@ -71,14 +71,14 @@ namespace LandaBex.Services
             // Reanudar
             if (settings != null && settings.TorrentAutoResume)
             {
-                // Missing settings disable auto-resume. Each unfinished item is started without
-                // awaiting, so all starts are fired at once, and the surrounding try only catches
-                // errors raised before the first await inside IniciarDescargaAsync.
+                // Missing settings disable auto-resume. Each unfinished item is started in turn and
+                // awaited, so the concurrency limit sees managers already attached, and a failed
+                // start leaves that item with an error description.
                 foreach (var d in Descargas)
                 {
                     if (!d.IsCompleted)
                     {
-                        try { _ = IniciarDescargaAsync(d); } catch { }
+                        try { await IniciarDescargaAsync(d); } catch { d.EstadoDescripcion = "Error"; }
                     }
                 }
             }
@@ -277,8 +277,8 @@ namespace LandaBex.Services
                             // NotificadoCompletado makes the toast fire once per item object: the
                             // first refresh that sees Seeding at full progress sets it. The cover
                             // is used only when ImageUrl is an existing local file. A URL or a
-                            // missing file falls back to the torrent icon, whose path GetFullPath
-                            // resolves against the process's current directory.
+                            // missing file falls back to the torrent icon, whose path is resolved
+                            // against the application's base directory.
                             item.NotificadoCompletado = true;
                             // Toast con imagen (miniatura si existe, si no icono de torrent)
                             WindowsToastHelper.Enviar(
@@ -286,7 +286,7 @@ namespace LandaBex.Services
                                 mensaje: $"El torrent \"{item.Title}\" ha finalizado.",
                                 rutaImagen: !string.IsNullOrWhiteSpace(item.ImageUrl) && System.IO.File.Exists(item.ImageUrl)
                                     ? item.ImageUrl
-                                    : System.IO.Path.GetFullPath("Assets/Icons/torrent.png")
+                                    : System.IO.Path.Combine(AppContext.BaseDirectory, "Assets/Icons/torrent.png")
                             );
                         }
 
@@ -322,7 +322,7 @@ namespace LandaBex.Services
                         long descargado = 0;
                         try
                         {
-                            descargado = mgr.Monitor.DataBytesReceived;
+                            descargado = (long)(totalSize * (mgr.PartialProgress / 100.0));
                         }
                         catch { }
 
@@ -335,8 +335,8 @@ namespace LandaBex.Services
                         if (bytesPorSegundo > 0 && bytesRestantes > 0)
                         {
                             long segundosRestantes = bytesRestantes / bytesPorSegundo;
-                            item.TimeRemaining = TimeSpan.FromSeconds(segundosRestantes)
-                                                        .ToString(@"hh\:mm\:ss");
+                            var ts = TimeSpan.FromSeconds(segundosRestantes);
+                            item.TimeRemaining = $@"{(long)ts.TotalHours:00}:{ts:mm\:ss}";
                         }
                         else
                         {
@@ -514,12 +514,12 @@ namespace LandaBex.Services
         {
             if (_engine == null) return;
 
-            // Iterates a snapshot from Descargas and stops only Downloading or Seeding managers.
+            // Iterates a snapshot from Descargas and stops every manager not already stopped or stopping.
             // Afterwards every registered item, running or not, has its JSON rewritten.
             foreach (var item in Descargas)
             {
                 if (item.Manager != null &&
-                    (item.Manager.State == TorrentState.Downloading || item.Manager.State == TorrentState.Seeding))
+                    item.Manager.State != TorrentState.Stopped && item.Manager.State != TorrentState.Stopping)
                 {
                     await item.Manager.StopAsync();
                 }
