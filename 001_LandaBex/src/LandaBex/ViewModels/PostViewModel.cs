@@ -56,6 +56,9 @@ namespace LandaBex.ViewModels
 
                 foreach (Match match in matches)
                 {
+                    if (!Uri.TryCreate(match.Value, UriKind.Absolute, out var uri))
+                        continue;
+
                     // Texto antes del link
                     if (match.Index > lastIndex)
                     {
@@ -68,7 +71,7 @@ namespace LandaBex.ViewModels
                     // Link clickable usando Hyperlink
                     var link = new Hyperlink
                     {
-                        NavigateUri = new Uri(match.Value)
+                        NavigateUri = uri
                     };
 
                     link.Inlines.Add(new Run
