@@ -59,7 +59,7 @@ namespace LandaBex.Views.GamePanels
             {
                 await _helper.LanzarMinecraft();
 
-                Process procesoJava = _helper.EsperarProcesoJava(15000);
+                using Process procesoJava = _helper.EsperarProcesoJava(15000);
 
                 if (procesoJava == null)
                 {
@@ -142,6 +142,7 @@ namespace LandaBex.Views.GamePanels
                 TXT_Progreso.Text = "⚠️ Minecraft no encontrado. Instálalo para continuar.";
             }
 
+            BT_InstalarIniciar.Click -= BT_InstalarIniciar_Click;
             BT_InstalarIniciar.Click += BT_InstalarIniciar_Click;
         }
 
@@ -173,7 +174,9 @@ namespace LandaBex.Views.GamePanels
                 await stream.WriteAsync(bytes.AsBuffer());
                 stream.Seek(0);
 
-                _skinBitmap = await CanvasBitmap.LoadAsync(SkinCanvas, stream);
+                var bitmap = await CanvasBitmap.LoadAsync(SkinCanvas, stream);
+                if (url != _skins[_indiceActual]) return;
+                _skinBitmap = bitmap;
                 SkinCanvas.Invalidate();
             }
             catch (Exception)
