@@ -1425,8 +1425,8 @@ namespace LandaBex.Views.GamePanels
 
         /// <summary>
         /// Row buttons carry their server as DataContext. If that row is already selected,
-        /// SelectionChanged won't fire, so the handler is called directly to refresh the options
-        /// before the action runs.
+        /// SelectionChanged won't fire, and the options on screen, edited or not, are kept for
+        /// the action that follows.
         /// </summary>
         private void SelectClientServerFromRow(object sender)
         {
@@ -1436,7 +1436,7 @@ namespace LandaBex.Views.GamePanels
                 return;
             if (!ReferenceEquals(ClientServerCombo.SelectedItem, server))
                 ClientServerCombo.SelectedItem = server;
-            else
+            else if (!ReferenceEquals(_selectedClientServer, server))
                 ClientServerCombo_SelectionChanged(ClientServerCombo, null);
         }
 
@@ -2393,8 +2393,8 @@ namespace LandaBex.Views.GamePanels
         }
 
         /// <summary>
-        /// A request made while another one is loading is dropped, not queued. Download or decode
-        /// errors leave the previous preview in place.
+        /// A request made while another one is loading is started when that one ends, if its URL
+        /// is still the selected one. Download or decode errors leave the previous preview in place.
         /// </summary>
         private async void CargarSkin(string url)
         {
@@ -2409,6 +2409,11 @@ namespace LandaBex.Views.GamePanels
                 await stream.WriteAsync(bytes.AsBuffer());
                 stream.Seek(0);
                 var bitmap = await CanvasBitmap.LoadAsync(SkinCanvas, stream);
+                if (!string.Equals(_selectedSkinUrl, url, StringComparison.Ordinal))
+                {
+                    bitmap.Dispose();
+                    return;
+                }
                 _skinBitmap?.Dispose();
                 _skinBitmap = bitmap;
                 SkinCanvas.Invalidate();
@@ -2419,6 +2424,9 @@ namespace LandaBex.Views.GamePanels
             finally
             {
                 _skinLoadInProgress = false;
+                if (!string.IsNullOrWhiteSpace(_selectedSkinUrl)
+                    && !string.Equals(_selectedSkinUrl, url, StringComparison.Ordinal))
+                    CargarSkin(_selectedSkinUrl);
             }
         }
 
