@@ -177,8 +177,8 @@ namespace LandaBex.Views.Panels
                 UsersComunidadList.ItemsSource = usuariosVm;
 
             }
-            catch (Exception) {
-                throw;
+            catch (Exception ex) {
+                Console.WriteLine("❌ Error al cargar usuarios de la comunidad: " + ex.Message);
             }
         }
 
