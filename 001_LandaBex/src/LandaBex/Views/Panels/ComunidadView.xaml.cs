@@ -262,8 +262,8 @@ namespace LandaBex.Views.Panels
 
         /// <summary>
         /// Sorts by region, then gamertag, so members appear grouped by region. The region is shown
-        /// in parentheses and mapped to a flag path. Exceptions are not handled here; they
-        /// propagate to the caller.
+        /// in parentheses and mapped to a flag path. Failures are logged and leave the list as it
+        /// was.
         /// </summary>
         private async Task CargarUsuariosComunidad()
         {
@@ -285,9 +285,9 @@ namespace LandaBex.Views.Panels
 
                 UsersComunidadList.ItemsSource = usuariosVm;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                throw;
+                Console.WriteLine("❌ Error al cargar usuarios de la comunidad: " + ex.Message);
             }
         }
 
