@@ -184,7 +184,14 @@ public sealed partial class ConfigPanel : WinPage
         var item = (sender as FrameworkElement)?.DataContext as TorrentGenerationItem;
         if (item != null && !string.IsNullOrWhiteSpace(item.RutaSalida) && File.Exists(item.RutaSalida))
         {
-            await AbrirAddTorrentDialogConRutaAsync(item.RutaSalida);
+            try
+            {
+                await AbrirAddTorrentDialogConRutaAsync(item.RutaSalida);
+            }
+            catch (Exception ex)
+            {
+                System.Windows.Forms.MessageBox.Show(ex.Message);
+            }
         }
     }
 
@@ -242,8 +249,8 @@ public sealed partial class ConfigPanel : WinPage
 
             var bmp = new BitmapImage();
             // The preview is decoded from a second read stream of the same file.
-            var fs = await file.OpenAsync(FileAccessMode.Read);
-            bmp.SetSource(fs);
+            using var fs = await file.OpenAsync(FileAccessMode.Read);
+            await bmp.SetSourceAsync(fs);
             IMG_UserAvatar.Source = bmp;
 
 
