@@ -99,7 +99,7 @@ namespace LandaBex.Views.Panels
 
             // HSV: cargar color según objetivo seleccionado
             var targetTag = (CB_ColorTarget.SelectedItem as Microsoft.UI.Xaml.Controls.ComboBoxItem)?.Tag?.ToString();
-            if (targetTag == "Icono")
+            if (targetTag == "iconos")
                 ColorPicker_DockColor.Color = ColorHelper.FromHex(s.DockIconBackgroundHex);
             else
                 ColorPicker_DockColor.Color = ColorHelper.FromHex(s.DockBackgroundHex);
@@ -118,7 +118,7 @@ namespace LandaBex.Views.Panels
             if (settings == null) return;
 
             // General
-            settings.HomePageMode = ((ComboBoxItem)CB_HomePagePreset.SelectedItem).Content.ToString();
+            settings.HomePageMode = ((ComboBoxItem)CB_HomePagePreset.SelectedItem).Tag?.ToString();
             settings.CustomHomePageUrl = TB_CustomHomePage.Text?.Trim();
             var selectedFilter = (ComboBoxItem)CB_EpicFilterMode.SelectedItem;
             settings.EpicFilterMode = selectedFilter?.Tag?.ToString();
@@ -225,7 +225,8 @@ namespace LandaBex.Views.Panels
             settings.DockAutoHideSegundos   = (int)SL_DockAutoHideSegundos.Value;
 
             // HSV color
-            settings.DockBackgroundHex = ColorHelper.ToHex(ColorPicker_DockColor.Color);
+            if ((CB_ColorTarget.SelectedItem as ComboBoxItem)?.Tag?.ToString() != "iconos")
+                settings.DockBackgroundHex = ColorHelper.ToHex(ColorPicker_DockColor.Color);
             settings.DockBackgroundTransparent   = CB_DockBackgroundTransparent.IsChecked ?? false;
             settings.DockFondoAutoSize           = CB_DockAutoSizeFondo.IsChecked ?? false;
             settings.DockFondoHeight             = (int)SL_DockFondoHeight.Value;
@@ -256,7 +257,7 @@ namespace LandaBex.Views.Panels
 
                 // Actualizamos los datos cacheados
                 sesion.Fecha = DateTime.Now;
-                sesion.ImagenBase64 = _avatarBase64;
+                if (_avatarBase64 != null) sesion.ImagenBase64 = _avatarBase64;
 
                 // Guardamos el cache nuevo cargado con datos de perfil.
                 LoginSessionManager.GuardarSesion(sesion);
@@ -273,6 +274,7 @@ namespace LandaBex.Views.Panels
 
         private void SelectComboBoxByTag(ComboBox cb, string tag)
         {
+            if (tag == null) return;
             foreach (ComboBoxItem item in cb.Items)
             {
                 if (tag.Contains("(")) tag = "steam"; // Quitamos el texto de la propiedad IEnumeradora
