@@ -673,6 +673,9 @@ public sealed partial class ConfigPanel
         if (resultado == null)
             return;
 
+        var fuenteAnterior = IMG_UserAvatar.Source;
+        var avatarAnterior = _avatarBase64;
+
         // Mostrar
         IMG_UserAvatar.Source = resultado.Preview;
         _avatarBase64 = resultado.Base64;
@@ -713,6 +716,15 @@ public sealed partial class ConfigPanel
         catch (HttpRequestException ex)
         {
             System.Diagnostics.Debug.WriteLine("API Error: " + ex.Message);
+
+            IMG_UserAvatar.Source = fuenteAnterior;
+            _avatarBase64 = avatarAnterior;
+
+            var avatarRestaurado = avatarAnterior ?? _originalAvatarBase64;
+            if (!string.IsNullOrWhiteSpace(avatarRestaurado))
+                WinIU3_Dalletro_Launcher.Services.Info.Session.NotificarAvatarCambiado(avatarRestaurado);
+
+            await MostrarError("❌ No se pudo guardar la foto de perfil: " + ex.Message);
             return;
         }
     }
