@@ -344,7 +344,7 @@ namespace LandaBex.Views.Panels
             // starts.
             await Task.Delay(100);
 
-            _detectedPCGames.Clear();
+            _detectedPCGames = new List<PCGameDetected>();
 
             // Keeps one entry per executable across all folders, ignoring case. If C:\Games and
             // C:\Games\Sub both report the same .exe, the second Add returns false and that entry
