@@ -86,16 +86,19 @@ public sealed partial class ConfigPanel : Page
             Name = "Usar dispositivo por defecto de Windows"
         });
 
-        var enumerator = new MMDeviceEnumerator();
+        using var enumerator = new MMDeviceEnumerator();
         var input = enumerator.EnumerateAudioEndPoints(DataFlow.Capture, DeviceState.Active);
 
         foreach (var dev in input)
         {
-            devices.Add(new VoipDeviceItem
+            using (dev)
             {
-                Id = dev.ID,
-                Name = dev.FriendlyName
-            });
+                devices.Add(new VoipDeviceItem
+                {
+                    Id = dev.ID,
+                    Name = dev.FriendlyName
+                });
+            }
         }
 
         CB_MicrophoneDevices.DisplayMemberPath = "Name";
@@ -114,16 +117,19 @@ public sealed partial class ConfigPanel : Page
             Name = "Usar dispositivo por defecto de Windows"
         });
 
-        var enumerator = new MMDeviceEnumerator();
+        using var enumerator = new MMDeviceEnumerator();
         var output = enumerator.EnumerateAudioEndPoints(DataFlow.Render, DeviceState.Active);
 
         foreach (var dev in output)
         {
-            devices.Add(new VoipDeviceItem
+            using (dev)
             {
-                Id = dev.ID,
-                Name = dev.FriendlyName
-            });
+                devices.Add(new VoipDeviceItem
+                {
+                    Id = dev.ID,
+                    Name = dev.FriendlyName
+                });
+            }
         }
 
         CB_OutputDevices.DisplayMemberPath = "Name";
