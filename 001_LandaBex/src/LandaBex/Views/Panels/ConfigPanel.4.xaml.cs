@@ -610,10 +610,10 @@ namespace LandaBex.Views.Panels
 
         private void BTN_ClearCacheJuegos_Click(object sender, RoutedEventArgs e)
         {
-            // The toast icon path is resolved against the process's current working directory, not
-            // the executable's folder.
+            // The toast icon path is resolved against the executable's folder, not the process's
+            // current working directory.
             CacheHelper.ClearCacheJuegos();
-            string iconostring = Path.GetFullPath("Assets/Icons/InutilInside.ico");
+            string iconostring = Path.Combine(AppContext.BaseDirectory, "Assets", "Icons", "InutilInside.ico");
             LandaBex.Helpers.MainWindow.WindowsToastHelper.Enviar("Inutil Launcher", "✅ Caché de juegos eliminada", iconostring);
         }
 
@@ -622,7 +622,7 @@ namespace LandaBex.Views.Panels
             // This handler follows the same pattern as the game cache button, but for the torrent
             // info cache.
             CacheHelper.ClearCacheInfoTorrents();
-            string iconostring = Path.GetFullPath("Assets/Icons/InutilInside.ico");
+            string iconostring = Path.Combine(AppContext.BaseDirectory, "Assets", "Icons", "InutilInside.ico");
             LandaBex.Helpers.MainWindow.WindowsToastHelper.Enviar("Inutil Launcher", "✅ Caché de torrents eliminada",iconostring);
         }
 
@@ -630,7 +630,7 @@ namespace LandaBex.Views.Panels
         {
             // This handler follows the same pattern for the icon cache.
             CacheHelper.ClearCacheIconos();
-            string iconostring = Path.GetFullPath("Assets/Icons/InutilInside.ico");
+            string iconostring = Path.Combine(AppContext.BaseDirectory, "Assets", "Icons", "InutilInside.ico");
             LandaBex.Helpers.MainWindow.WindowsToastHelper.Enviar("Inutil Launcher", "✅ Caché de iconos eliminada", iconostring);
         }
 
