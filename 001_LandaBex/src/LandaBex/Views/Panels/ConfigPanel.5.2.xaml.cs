@@ -136,9 +136,10 @@ public sealed partial class ConfigPanel : Page
 
         heightSlider.SetBinding(Slider.IsEnabledProperty, new Binding
         {
-            Source = _settings,
-            Path = new PropertyPath("DockFondoAutoSize"),
-            Mode = BindingMode.OneTime
+            Source = autoSizeCheckBox,
+            Path = new PropertyPath("IsChecked"),
+            Mode = BindingMode.OneWay,
+            Converter = new InverseBoolConverter()
         });
 
         heightSlider.SetBinding(Slider.ValueProperty, new Binding
@@ -147,5 +148,12 @@ public sealed partial class ConfigPanel : Page
             Path = new PropertyPath("DockFondoHeight"),
             Mode = BindingMode.TwoWay
         });
+    }
+
+    private sealed class InverseBoolConverter : IValueConverter
+    {
+        public object Convert(object value, System.Type targetType, object parameter, string language) => !(value is bool b && b);
+
+        public object ConvertBack(object value, System.Type targetType, object parameter, string language) => !(value is bool b && b);
     }
 }
