@@ -141,7 +141,14 @@ namespace LandaBex.Views.Panels
             if (gen != null && !string.IsNullOrWhiteSpace(gen.RutaSalida) && File.Exists(gen.RutaSalida))
             {
                 // ✅ Usar el método auxiliar con await
-                await AbrirAddTorrentDialogConRutaAsync(gen.RutaSalida);
+                try
+                {
+                    await AbrirAddTorrentDialogConRutaAsync(gen.RutaSalida);
+                }
+                catch (Exception ex)
+                {
+                    Debug.WriteLine("❌ Error añadiendo torrent: " + ex.Message);
+                }
             }
         }
         private async void BtnEjecutarTorrent_Click(object sender, RoutedEventArgs e)
@@ -178,7 +185,8 @@ namespace LandaBex.Views.Panels
                     _avatarBase64 = Convert.ToBase64String(bytes);
                     // Mostrar en UI
                     var bmp = new BitmapImage();
-                    bmp.SetSource(await file.OpenAsync(FileAccessMode.Read));
+                    using (IRandomAccessStream imgStream = await file.OpenAsync(FileAccessMode.Read))
+                        bmp.SetSource(imgStream);
                     IMG_UserAvatar.Source = bmp;
                 }
                 Debug.WriteLine("✔ Avatar cargado (base64 listo)");
