@@ -280,13 +280,14 @@ namespace LandaBex.Views.Panels
                 }
             };
 
-            var enumerator = new MMDeviceEnumerator();
+            using var enumerator = new MMDeviceEnumerator();
             // Capture endpoints in the Active state only, so disabled or unplugged microphones are
             // not listed.
             var devices = enumerator.EnumerateAudioEndPoints(DataFlow.Capture, DeviceState.Active);
 
             foreach (var device in devices)
             {
+                using var deviceHandle = device;
                 lista.Add(new VoipDeviceItem
                 {
                     Id = device.ID,
@@ -312,13 +313,14 @@ namespace LandaBex.Views.Panels
                 }
             };
 
-            var enumerator = new MMDeviceEnumerator();
+            using var enumerator = new MMDeviceEnumerator();
             // Render endpoints are the output devices, listed after the "default" entry just like
             // the microphones.
             var devices = enumerator.EnumerateAudioEndPoints(DataFlow.Render, DeviceState.Active);
 
             foreach (var device in devices)
             {
+                using var deviceHandle = device;
                 lista.Add(new VoipDeviceItem
                 {
                     Id = device.ID,
