@@ -153,9 +153,8 @@ private void BindDockFondoControls(CheckBox autoSizeCheckBox, Slider heightSlide
 if (_settings != null)
 {
 autoSizeCheckBox.IsChecked = _settings.DockFondoAutoSize;
-// The slider is enabled when auto-size is on; this is set only once here and the checkbox callback
-// does not change it.
-heightSlider.IsEnabled = _settings.DockFondoAutoSize;
+// The slider is enabled when auto-size is off; the checkbox callback keeps it in step.
+heightSlider.IsEnabled = !_settings.DockFondoAutoSize;
 heightSlider.Value = _settings.DockFondoHeight;
 }
 
@@ -163,6 +162,7 @@ heightSlider.Value = _settings.DockFondoHeight;
 // write them back.
 autoSizeCheckBox.RegisterPropertyChangedCallback(ToggleButton.IsCheckedProperty, (sender, property) =>
 {
+heightSlider.IsEnabled = autoSizeCheckBox.IsChecked != true;
 if (_settings != null)
 _settings.DockFondoAutoSize = autoSizeCheckBox.IsChecked == true;
 });
