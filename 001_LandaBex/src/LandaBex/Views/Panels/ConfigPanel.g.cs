@@ -176,7 +176,7 @@ namespace LandaBex.Views.Panels
             string target = (CB_ColorTarget.SelectedItem as ComboBoxItem)?.Tag?.ToString() ?? "Fondo";
             settings.DockApplyColorTo = target;
             string hex = LandaBex.Helpers.ColorHelper.ToHex(ColorPicker_DockColor.Color);
-            if (((ComboBoxItem)CB_ColorTarget.SelectedItem)?.Tag?.ToString() != "fondo")
+            if (!string.Equals(target, "fondo", StringComparison.OrdinalIgnoreCase))
                 settings.DockIconBackgroundHex = hex;
             else
                 settings.DockBackgroundHex = hex;
