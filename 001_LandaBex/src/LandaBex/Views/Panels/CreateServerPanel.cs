@@ -94,7 +94,21 @@ public ObservableCollection<ServidorResumenDto> Servidores { get; } = new();
         }
         catch (Exception ex)
         {
+            await MostrarErrorAsync($"No se pudo cargar la lista de servidores:\n{ex.Message}");
         }
+    }
+
+    private async Task MostrarErrorAsync(string mensaje)
+    {
+        ContentDialog errorDialog = new ContentDialog
+        {
+            Title = "Error",
+            Content = mensaje,
+            CloseButtonText = "Aceptar",
+            XamlRoot = this.XamlRoot
+        };
+
+        await errorDialog.ShowAsync();
     }
 
     private async void CrearServidor_Click(object sender, RoutedEventArgs e)
@@ -380,19 +394,40 @@ public ObservableCollection<ServidorResumenDto> Servidores { get; } = new();
 
     private async void BT_SeleccionarIconoIco_Click(object sender, RoutedEventArgs e)
     {
-        await ElegirIconoExistenteAsync();
+        try
+        {
+            await ElegirIconoExistenteAsync();
+        }
+        catch (Exception ex)
+        {
+            await MostrarErrorAsync(ex.Message);
+        }
         ValidarPreparacionServidor();
     }
 
     private async void BT_SeleccionarPortadaLauncher_Click(object sender, RoutedEventArgs e)
     {
-        await ElegirImagenExistenteAsync();
+        try
+        {
+            await ElegirImagenExistenteAsync();
+        }
+        catch (Exception ex)
+        {
+            await MostrarErrorAsync(ex.Message);
+        }
         ValidarPreparacionServidor();
     }
 
     private async void BT_SeleccionarCoverServidor_Click(object sender, RoutedEventArgs e)
     {
-        await ElegirPortadaExistenteAsync();
+        try
+        {
+            await ElegirPortadaExistenteAsync();
+        }
+        catch (Exception ex)
+        {
+            await MostrarErrorAsync(ex.Message);
+        }
         ValidarPreparacionServidor();
     }
 
@@ -464,7 +499,7 @@ public ObservableCollection<ServidorResumenDto> Servidores { get; } = new();
             popup.RecursoSeleccionado != null)
         {
             NuevoServidor.UrlImagenServidor =
-                popup.RecursoSeleccionado.Nombre;
+                popup.RecursoSeleccionado.Url;
 
             IMG_Cover.Source =
                 new BitmapImage(
@@ -506,6 +541,8 @@ public ObservableCollection<ServidorResumenDto> Servidores { get; } = new();
             NuevoServidor.ServidorIcono =
                 popup.AssetSubido.Nombre;
         }
+
+        ValidarPreparacionServidor();
     }
 
     private async void SubirImagenPopup()
@@ -525,6 +562,8 @@ public ObservableCollection<ServidorResumenDto> Servidores { get; } = new();
             NuevoServidor.UrlImagenLauncher =
                 popup.AssetSubido.Nombre;
         }
+
+        ValidarPreparacionServidor();
     }
 
 
@@ -607,6 +646,8 @@ public ObservableCollection<ServidorResumenDto> Servidores { get; } = new();
         catch (Exception ex)
         {
             System.Diagnostics.Debug.WriteLine(ex);
+            FilesystemTreeView.RootNodes.Clear();
+            await MostrarErrorAsync($"No se pudo cargar el sistema de archivos:\n{ex.Message}");
         }
     }
 
@@ -741,6 +782,9 @@ public ObservableCollection<ServidorResumenDto> Servidores { get; } = new();
 
         _archivoSeleccionado = archivo;
 
+        if (_servidorSeleccionado != null)
+            RutaArchivoSeleccionado = Path.Combine(_servidorSeleccionado.localpath, archivo.FullPath.Replace("/", @"\"));
+
         // =========================================
         // CONFIGURABLE
         // =========================================
@@ -809,7 +853,15 @@ public ObservableCollection<ServidorResumenDto> Servidores { get; } = new();
         if (_servidorSeleccionado == null)
             return;
 
-        await CreateServerAPI.ActivarServidorAsync(_servidorSeleccionado.id);
+        try
+        {
+            await CreateServerAPI.ActivarServidorAsync(_servidorSeleccionado.id);
+        }
+        catch (Exception ex)
+        {
+            await MostrarErrorAsync(ex.Message);
+            return;
+        }
 
         _servidorSeleccionado.operativo = 1;
 
@@ -821,7 +873,15 @@ public ObservableCollection<ServidorResumenDto> Servidores { get; } = new();
         if (_servidorSeleccionado == null)
             return;
 
-        await CreateServerAPI.DesactivarServidorAsync(_servidorSeleccionado.id);
+        try
+        {
+            await CreateServerAPI.DesactivarServidorAsync(_servidorSeleccionado.id);
+        }
+        catch (Exception ex)
+        {
+            await MostrarErrorAsync(ex.Message);
+            return;
+        }
 
         _servidorSeleccionado.operativo = 0;
 
