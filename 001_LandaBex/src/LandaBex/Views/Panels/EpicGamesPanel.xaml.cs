@@ -23,6 +23,7 @@ namespace LandaBex.Views.Panels
         {
             InitializeComponent();
             Loaded += EpicGamesPanel_Loaded;
+            Unloaded += (s, e) => EpicGamesService.JuegoEncontrado -= OnJuegoEncontrado;
             _ = CargarPaginaEpic();
         }
 
@@ -62,6 +63,11 @@ namespace LandaBex.Views.Panels
             catch (Exception ex)
             {
                 Debug.WriteLine("❌ Error al cargar juegos Epic: " + ex.Message);
+                if (LoadingSpinner != null)
+                {
+                    LoadingSpinner.IsActive = false;
+                    LoadingSpinner.Visibility = Visibility.Collapsed;
+                }
             }
         }
 
