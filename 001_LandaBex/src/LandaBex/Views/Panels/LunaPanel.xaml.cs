@@ -251,6 +251,7 @@ public sealed partial class LunaPanel : Page
         {
             To = activar ? 0 : 42,
             Duration = TimeSpan.FromMilliseconds(200),
+            EnableDependentAnimation = true,
             EasingFunction = new Microsoft.UI.Xaml.Media.Animation.ExponentialEase
             {
                 EasingMode = Microsoft.UI.Xaml.Media.Animation.EasingMode.EaseOut
