@@ -170,7 +170,13 @@ public sealed partial class PCGamePanel : Page
         var result = await dialog.ShowAsync();
         if (result == ContentDialogResult.Primary)
         {
-            juego.Nombre = editDialog.Nombre?.Trim();
+            var nuevoNombre = editDialog.Nombre?.Trim();
+            if (string.IsNullOrEmpty(nuevoNombre))
+            {
+                System.Console.WriteLine("❌ Falta nombre.");
+                return;
+            }
+            juego.Nombre = nuevoNombre;
             juego.Seccion = editDialog.Seccion;
             juego.RutaEjecutable = editDialog.RutaEjecutable;
             juego.CarpetaInstalacion = editDialog.CarpetaInstalacion;
