@@ -447,13 +447,13 @@ public sealed partial class PerformancePanel : Page
                 // GroupBy never yields an empty group, so First always has an item.
                 var first = items.First();
                 // In process mode, processes with the same name share one group, and the title
-                // shows the ProcessId of the first item after sorting.
+                // shows the lowest ProcessId in the group.
                 var title = mode switch
                 {
                     "port" => group.Key,
                     "state" => group.Key,
                     "remote" => group.Key,
-                    _ => $"{group.Key} ({first.ProcessId})"
+                    _ => $"{group.Key} ({items.Min(x => x.ProcessId)})"
                 };
                 var subtitle = mode switch
                 {
