@@ -467,13 +467,16 @@ namespace LandaBex.Views.Panels
             // The work is not awaited and exceptions are swallowed, so a failing backend never
             // reaches the UI. Only a success is reported, marshalled back through DispatcherQueue
             // because this runs off the UI thread.
+            var curvePoints = _gpuFanCurvePoints
+                .Select(p => new GpuFanCurvePoint { TemperatureC = p.TemperatureC, FanPercent = p.FanPercent })
+                .ToList();
             Task.Run(() =>
             {
                 try
                 {
                     var percent = 0d;
                     var applied = GpuFanControlCoordinator.TryApplyCurve(
-                        _gpuFanCurvePoints.ToList(),
+                        curvePoints,
                         currentTemperature,
                         targetPercent => _monitor.SetGpuFanManual(targetPercent),
                         out percent);
