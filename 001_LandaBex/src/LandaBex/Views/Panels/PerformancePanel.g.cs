@@ -64,6 +64,7 @@ namespace LandaBex.Views.Panels
             var root = new Grid();
 
             var select = new CheckBox();
+            Bind(select, ToggleButton.IsCheckedProperty, "IsAffinityTarget", BindingMode.OneWay);
             root.Children.Add(select);
 
             var cpu = new TextBlock();
