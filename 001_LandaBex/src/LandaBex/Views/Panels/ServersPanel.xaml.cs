@@ -67,6 +67,17 @@ namespace LandaBex.Views.Panels
             catch (Exception ex)
             {
                 Console.WriteLine($"\u274C Error al cargar servidores: {ex}");
+                ActiveServersScroll.Content = new StackPanel { Children =
+                {
+                    new TextBlock
+                    {
+                        Text = "No se pudieron cargar los servidores",
+                        Foreground = new SolidColorBrush(Microsoft.UI.Colors.Gray),
+                        FontSize = 18,
+                        HorizontalAlignment = HorizontalAlignment.Center,
+                        Margin = new Thickness(20)
+                    }
+                } };
             }
         }
 
