@@ -24,7 +24,26 @@ namespace LandaBex.Views.Panels
         public SteamPanel()
         {
             InitializeComponent();
+            Loaded += (_, _) =>
+            {
+                SteamHelper.JuegoEncontrado -= OnJuegoEncontrado;
+                SteamHelper.JuegoEncontrado += OnJuegoEncontrado;
+            };
+            Unloaded += (_, _) => SteamHelper.JuegoEncontrado -= OnJuegoEncontrado;
             CargarJuegosSteam();
+        }
+
+        private void OnJuegoEncontrado(SteamGame juego)
+        {
+            DispatcherQueue.TryEnqueue(async () =>
+            {
+                if (_juegosSteam.Any(x => x.AppId == juego.AppId)) return;
+
+                _juegosSteam.Add(juego);
+
+                SteamListRepeater.ItemsSource = null;
+                SteamListRepeater.ItemsSource = _juegosSteam;
+            });
         }
 
         private async void CargarJuegosSteam()
@@ -38,18 +57,8 @@ namespace LandaBex.Views.Panels
                 SteamListRepeater.ItemsSource = _juegosSteam;
 
                 // Suscribir ANTES de llamar para cubrir juegos detectados en batches iniciales
-                SteamHelper.JuegoEncontrado += async juego =>
-                {
-                    DispatcherQueue.TryEnqueue(async () =>
-                    {
-                        if (_juegosSteam.Any(x => x.AppId == juego.AppId)) return;
-
-                        _juegosSteam.Add(juego);
-
-                        SteamListRepeater.ItemsSource = null;
-                        SteamListRepeater.ItemsSource = _juegosSteam;
-                    });
-                };
+                SteamHelper.JuegoEncontrado -= OnJuegoEncontrado;
+                SteamHelper.JuegoEncontrado += OnJuegoEncontrado;
 
                 await SteamHelper.ObtenerJuegosInstaladosAsync();
 
