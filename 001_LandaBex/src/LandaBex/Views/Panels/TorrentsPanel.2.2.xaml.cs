@@ -338,17 +338,27 @@ namespace LandaBex.Views.Panels
                 // The placeholder cover is shown first and stays in place when the returned data
                 // has no urlPortada.
                 GRD_Portada.Visibility = Visibility.Visible;
-                IMG_Portada.Source = new BitmapImage(new Uri("asset:///Assets/noCover.jpg"));
-                IMG_Fondo.Source = new BitmapImage(new Uri("asset:///Assets/noCover.jpg"));
+                IMG_Portada.Source = new BitmapImage(new Uri("ms-appx:///Assets/noCover.jpg"));
+                IMG_Fondo.Source = new BitmapImage(new Uri("ms-appx:///Assets/noCover.jpg"));
 
-                var respuesta = await ApiServiceHttpClient._archivosApi.GetAsync(clienteUrl2);
-                ArchivosADN DatosADN = await respuesta.Content.ReadFromJsonAsync<ArchivosADN>();
+                ArchivosADN? DatosADN = null;
+                try
+                {
+                    var respuesta = await ApiServiceHttpClient._archivosApi.GetAsync(clienteUrl2);
+                    if (respuesta.IsSuccessStatusCode)
+                        DatosADN = await respuesta.Content.ReadFromJsonAsync<ArchivosADN>();
+                }
+                catch (Exception ex)
+                {
+                    Debug.WriteLine($"[ERROR_TORRENTSPANEL_ADN] -> {ex.Message}");
+                }
                 TB_Nombre.Text = item.Nombre;
-                if (!string.IsNullOrEmpty(DatosADN.urlPortada))
+                if (DatosADN != null && !string.IsNullOrEmpty(DatosADN.urlPortada))
                 {
                     // Returns an absolute temp-file path, which the Uri constructor accepts. The
                     // cover and the background both use the same 200x300 file.
-                    string path = DescargarImagenTemporal(DatosADN.urlPortada);
+                    string urlPortada = DatosADN.urlPortada;
+                    string path = await Task.Run(() => DescargarImagenTemporal(urlPortada));
                     IMG_Portada.Source = new BitmapImage(new Uri(path));
                     IMG_Fondo.Source = new BitmapImage(new Uri(path));
                 }
@@ -385,7 +395,7 @@ namespace LandaBex.Views.Panels
             if (id != 0)
             {
                 ArchivosADN? datosADN = null;
-                await _archivosApi.ObtenerADNAsync(id);
+                datosADN = await _archivosApi.ObtenerADNAsync(id);
                 try
                 {
                     var clienteUrl = $"{ApiConfig.BaseUrl}/api/categorias";
