@@ -2,7 +2,7 @@
  * Loads the variants view for one item. The panel is shown first, then the item's variants are
  * fetched. Preview images are downloaded for the original and for each variant, one at a time.
  * Only then is the list view bound to the original followed by its variants. Any failure stops the
- * whole load and is only logged.
+ * whole load and is only logged; a failed preview image only leaves that row without its image.
  */
 using LandaBex.Helpers;
 using LandaBex.Models;
@@ -50,19 +50,26 @@ namespace LandaBex.Views.Panels
                 var list = new List<CommunityDownloadItem>();
 
                 // Imagen para el item original
-                var imgData = await _archivosApi.DescargarImagenAsync(item.Id.ToString());
-                // Null or empty data leaves the item's existing image untouched instead of failing
-                // to decode.
-                if (imgData != null && imgData.Length > 0)
+                try
                 {
-                    using (var stream = new MemoryStream(imgData))
+                    var imgData = await _archivosApi.DescargarImagenAsync(item.Id.ToString());
+                    // Null or empty data leaves the item's existing image untouched instead of failing
+                    // to decode.
+                    if (imgData != null && imgData.Length > 0)
                     {
-                        var bitmapImage = new BitmapImage();
-                        // Awaiting inside the using block keeps the memory stream open until the
-                        // bitmap has read it.
-                        await bitmapImage.SetSourceAsync(stream.AsRandomAccessStream());
-                        item.Imagen = bitmapImage;
+                        using (var stream = new MemoryStream(imgData))
+                        {
+                            var bitmapImage = new BitmapImage();
+                            // Awaiting inside the using block keeps the memory stream open until the
+                            // bitmap has read it.
+                            await bitmapImage.SetSourceAsync(stream.AsRandomAccessStream());
+                            item.Imagen = bitmapImage;
+                        }
                     }
+                }
+                catch (Exception exImg)
+                {
+                    Debug.WriteLine($"Error imagen variantes: {exImg.Message}");
                 }
                 // The original is added first so it always heads the list, with or without
                 // variants.
@@ -74,25 +81,32 @@ namespace LandaBex.Views.Panels
                     {
                         // Each download is awaited in turn, so three variants mean four sequential
                         // image requests in total, counting the original's.
-                        var variante_imgData = await _archivosApi.DescargarImagenAsync(itemVariante.Id.ToString());
-                        if (variante_imgData != null && variante_imgData.Length > 0)
+                        try
                         {
-                            using (var stream = new MemoryStream(variante_imgData))
+                            var variante_imgData = await _archivosApi.DescargarImagenAsync(itemVariante.Id.ToString());
+                            if (variante_imgData != null && variante_imgData.Length > 0)
                             {
-                                var bitmapImage = new BitmapImage();
-                                await bitmapImage.SetSourceAsync(stream.AsRandomAccessStream());
-                                itemVariante.Imagen = bitmapImage;
+                                using (var stream = new MemoryStream(variante_imgData))
+                                {
+                                    var bitmapImage = new BitmapImage();
+                                    await bitmapImage.SetSourceAsync(stream.AsRandomAccessStream());
+                                    itemVariante.Imagen = bitmapImage;
+                                }
                             }
+                        }
+                        catch (Exception exImg)
+                        {
+                            Debug.WriteLine($"Error imagen variantes: {exImg.Message}");
                         }
                     }
                     list.AddRange(_items);
                 }
-                // Bound only after every image is set, so no row appears without its preview.
+                // Bound only after every image has been attempted.
                 LV_Variantes.ItemsSource = list;
             }
             catch (Exception ex)
             {
-                // Any exception, even from the last image, skips the binding, so the list keeps
+                // Any exception outside the image loads skips the binding, so the list keeps
                 // its previous contents.
                 Debug.WriteLine($"Error variantes: {ex.Message}");
             }
