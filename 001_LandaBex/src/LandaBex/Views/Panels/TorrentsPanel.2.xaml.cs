@@ -128,15 +128,15 @@ public sealed partial class TorrentsPanel : Page, INotifyPropertyChanged
 
                 string full;
 
-                var uri = new Uri(item.ImagenUrl);
+                var uri = new Uri(item.ImagenUrl, UriKind.RelativeOrAbsolute);
 
-                if (uri.IsFile)
+                if (uri.IsAbsoluteUri && uri.IsFile)
                 {
                     var localPath = uri.LocalPath;
                     if (!File.Exists(localPath))
                         return;
 
-                    full = Config.CarpetaCovers;
+                    full = localPath;
                 }
                 else
                 {
@@ -219,7 +219,7 @@ public sealed partial class TorrentsPanel : Page, INotifyPropertyChanged
 
     private async Task GetCategorias()
     {
-        Categorias = _archivosApi.ObtenerCategoriasLegibles().Result;
+        Categorias = await _archivosApi.ObtenerCategoriasLegibles();
         CB_Categorias.ItemsSource = Categorias;
     }
 
