@@ -3,8 +3,8 @@
  * the panel's own properties, and turns each download or category into a small element tree bound
  * to that item. Every binding comes from ItemBinding with an explicit Source, so it resolves
  * against the given object whatever DataContext the element inherits. Values that change while a
- * download runs use one-way bindings and follow the item's change notifications. Cover, title,
- * button color and category fields are read once, when the view is built.
+ * download runs use one-way bindings and follow the item's change notifications. Cover, title
+ * and category fields are read once, when the view is built.
  */
 using System.ComponentModel;
 
@@ -57,9 +57,9 @@ namespace LandaBex.Views.Panels
             // can get back the item it belongs to.
             var accion = new Button { DataContext = descarga };
             accion.SetBinding(Control.IsEnabledProperty, ItemBinding(descarga, nameof(TorrentDownload.AccionEnabled), BindingMode.OneWay));
-            // The background is bound one time, so a later change to AccionColor does not recolor
-            // the button, while its label and enabled state keep following the item.
-            accion.SetBinding(Control.BackgroundProperty, ItemBinding(descarga, nameof(TorrentDownload.AccionColor), BindingMode.OneTime));
+            // The background is bound one way, so a later change to AccionColor recolors
+            // the button, just as its label and enabled state keep following the item.
+            accion.SetBinding(Control.BackgroundProperty, ItemBinding(descarga, nameof(TorrentDownload.AccionColor), BindingMode.OneWay));
             accion.SetBinding(ContentControl.ContentProperty, ItemBinding(descarga, nameof(TorrentDownload.AccionLabel), BindingMode.OneWay));
 
             var estado = new TextBlock();
