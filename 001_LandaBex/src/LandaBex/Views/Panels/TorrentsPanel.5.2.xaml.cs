@@ -142,10 +142,19 @@ namespace LandaBex.Views.Panels
 
             if (result == Microsoft.UI.Xaml.Controls.ContentDialogResult.Primary)
             {
-                // The entry is removed from `Archivos` only after the API call returns, so the
-                // list still shows it if the call throws.
-                await _archivosApi.EliminarAsync(item.Tag.ToString());
-                Archivos.Remove(archivoSeleccionado);
+                // The entry is removed from `Archivos` only when the API reports success, so the
+                // list still shows it if the delete fails.
+                try
+                {
+                    if (await _archivosApi.EliminarAsync(item.Tag.ToString()))
+                        Archivos.Remove(archivoSeleccionado);
+                    else
+                        await MostrarError("Error eliminando archivo.");
+                }
+                catch (Exception ex)
+                {
+                    await MostrarError("Error eliminando archivo: " + ex.Message);
+                }
             }
         }
 
