@@ -69,9 +69,11 @@ public sealed partial class TorrentsPanel : Page, INotifyPropertyChanged
         // 🖼️ guardar imagen si existe
         string savedImageName = "";
 
-        // A path beginning with "http" in any letter case is treated as a URL. Anything else must
-        // be an existing local file, or the handler throws before the JSON is written.
-        if (!string.IsNullOrWhiteSpace(dialog.ImagenPath))
+        // A path beginning with "http" in any letter case is treated as a URL. Anything else is
+        // used only if it is an existing local file; otherwise the entry is stored without a cover.
+        if (!string.IsNullOrWhiteSpace(dialog.ImagenPath) &&
+            (dialog.ImagenPath.StartsWith("http", StringComparison.OrdinalIgnoreCase) ||
+             File.Exists(dialog.ImagenPath)))
         {
             string tempPath;
 
@@ -307,7 +309,19 @@ public sealed partial class TorrentsPanel : Page, INotifyPropertyChanged
             if (result != ContentDialogResult.Primary)
                 return;
 
-            var ok = await _archivosApi.EliminarAsync(item.Tag.ToString());
+            bool ok;
+            try
+            {
+                ok = await _archivosApi.EliminarAsync(item.Tag.ToString());
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine("Error eliminando archivo: " + ex.Message);
+                return;
+            }
+
+            if (!ok)
+                return;
 
             Archivos.Remove(archivo);
         }
