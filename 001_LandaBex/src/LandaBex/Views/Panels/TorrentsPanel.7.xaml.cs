@@ -29,6 +29,7 @@ public sealed partial class TorrentsPanel : Page, INotifyPropertyChanged
         // The panel is shown before the first await, so it appears while the data is still
         // loading.
         MostrarPanelVariantes();
+        LV_Variantes.ItemsSource = null;
 
         try
         {
@@ -69,8 +70,7 @@ public sealed partial class TorrentsPanel : Page, INotifyPropertyChanged
                 lista.AddRange(variantes);
             }
 
-            // If any call above throws, this assignment is skipped and the list keeps its previous
-            // contents.
+            // If any call above throws, this assignment is skipped and the list stays empty.
             LV_Variantes.ItemsSource = lista;
         }
         catch (Exception ex)
