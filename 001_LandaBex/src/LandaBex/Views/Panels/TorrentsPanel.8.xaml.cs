@@ -137,6 +137,7 @@ public sealed partial class TorrentsPanel : Page , System.ComponentModel.INotify
     {
         _torrents.Clear();
         _torrentsMaster.Clear();
+        _categorias.Clear();
 
         // ⭐ Cargar categorías antes que los torrents
         try
@@ -713,7 +714,10 @@ public sealed partial class TorrentsPanel : Page , System.ComponentModel.INotify
 
             // SI el archivo no existe → error
             if (!File.Exists(torrentPath))
-                throw new FileNotFoundException("No se encontró el archivo .torrent", torrentPath);
+            {
+                await MostrarError("❌ No se encontró el archivo .torrent.");
+                return;
+            }
 
             // 1. Detener la descarga
             await Task.Run(() => TorrentService.Detener(item));
