@@ -85,23 +85,20 @@ public sealed partial class TorrentsPanel : Page, INotifyPropertyChanged
         string destino = TorrentPaths.GetTorrentFile(id);
         File.Copy(path, destino, overwrite: true);
         string destinoImagen = "";
-        if (!string.IsNullOrWhiteSpace(popup.ImagenPath))
+        if (!string.IsNullOrWhiteSpace(popup.ImagenPath) &&
+            (IsUrl(popup.ImagenPath) || File.Exists(popup.ImagenPath)))
         {
             string tempImagen;
             // A URL is downloaded to a temporary file, while a local file is turned into a cover
-            // by CrearPortada200x300DesdeArchivo. Any other value throws after the torrent copy is
-            // made, so no JSON is written for this id.
+            // by CrearPortada200x300DesdeArchivo. Any other value is skipped above, so the entry
+            // is stored without a cover.
             if (IsUrl(popup.ImagenPath))
             {
                 tempImagen = DescargarImagenTemporal(popup.ImagenPath);
             }
-            else if (File.Exists(popup.ImagenPath))
-            {
-                tempImagen = CrearPortada200x300DesdeArchivo(popup.ImagenPath);
-            }
             else
             {
-                throw new FileNotFoundException("La imagen no existe", popup.ImagenPath);
+                tempImagen = CrearPortada200x300DesdeArchivo(popup.ImagenPath);
             }
             // The temporary file's extension sets the stored image's extension, e.g. ".png" gives
             // GetTorrentImage(id, ".png").
