@@ -147,6 +147,7 @@ public sealed partial class TorrentsPanel : Page, INotifyPropertyChanged
         // returns. Without this, every stored torrent would be added twice.
         _torrents.Clear();
         _torrentsMaster.Clear();
+        _categorias.Clear();
         try
         {
             // If reading the stored categories fails, a message is shown and the built-in
