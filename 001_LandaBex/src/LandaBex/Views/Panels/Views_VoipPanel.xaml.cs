@@ -103,6 +103,7 @@ public sealed partial class VoipPanel : Page
     private bool _presenceRunning;
     private bool _blinkState = false;
     private DispatcherTimer _blinkTimer;
+    private readonly HashSet<(WebView2, ChatMessageItemModel)> _youtubeWebViewsConfigurados = new();
     public VoipPanel()
     {
         InitializeComponent();
@@ -495,7 +496,7 @@ public sealed partial class VoipPanel : Page
                         var counter = msg.count;
                         var msgId = msg.messageId;
 
-                        ChatMessageItemModel itemVideoModel = new ChatMessageItemModel();
+                        ChatMessageItemModel itemVideoModel = null;
 
                         await Dispatcher.InvokeAsync(() =>
                         {
@@ -525,19 +526,16 @@ public sealed partial class VoipPanel : Page
 
                         if(itemVideoModel != null)
                         {
-                            _ = Task.Run(async () =>
-                            {
-                                var message = await _chatService.UpdateMessageAsync(
-                                    itemVideoModel.ChannelId,
-                                    itemVideoModel.MessageId,
-                                    itemVideoModel);
+                            var message = await _chatService.UpdateMessageAsync(
+                                itemVideoModel.ChannelId,
+                                itemVideoModel.MessageId,
+                                itemVideoModel);
 
-                                if (_chatCache.TryGetValue(itemVideoModel.ChannelId, out var cache))
-                                {
-                                    cache.Messages[itemVideoModel.MessageId] = message;
-                                    cache.LastMessageId = message.Id;
-                                }
-                            });
+                            if (message != null && _chatCache.TryGetValue(itemVideoModel.ChannelId, out var cache))
+                            {
+                                cache.Messages[itemVideoModel.MessageId] = message;
+                                cache.LastMessageId = message.Id;
+                            }
                         }
                     }
                     catch (Exception ex)
@@ -554,7 +552,7 @@ public sealed partial class VoipPanel : Page
                     _lastFileSendProgress = 0;
                 else
                 {
-                    if (percent - _lastFileSendProgress < 2)
+                    if (percent - _lastFileSendProgress < 2 && percent < 100)
                         break;
 
                     _lastFileSendProgress = percent;
@@ -635,7 +633,7 @@ public sealed partial class VoipPanel : Page
                     _lastFileProgress = 0;
                 else
                 {
-                    if (percent1 - _lastFileProgress < 2)
+                    if (percent1 - _lastFileProgress < 2 && percent1 < 100)
                         break;
 
                     _lastFileProgress = percent1;
@@ -1172,6 +1170,9 @@ window.setTurnConfig && window.setTurnConfig([
             // Configurar eventos una sola vez
             if (!item.IsVideoOpen)
             {
+                if (_youtubeWebViewsConfigurados.Add((webView, item)))
+                {
+                bool scriptInyectado = false;
                 webView.CoreWebView2.ProcessFailed += (s, args) =>
                 {
                     // Si falla, cerrar y destruir
@@ -1233,11 +1234,11 @@ window.setTurnConfig && window.setTurnConfig([
         const d = player.getDuration();
         const start = (d && d > 0) ? Math.floor(Math.random() * d) : 0;
 
-        window.chrome.webview.postMessage(JSON.stringify({
-            type: 'yt-opened',
+        window.chrome.webview.postMessage({
+            action: 'yt-opened',
             start: start,
             messageId: " + "" + item.MessageId + "" + @"
-        }));
+        });
     }
 
     let wasPlaying = false;
@@ -1251,7 +1252,11 @@ window.setTurnConfig && window.setTurnConfig([
     });
 })();
 ";
-                    await webView.CoreWebView2.AddScriptToExecuteOnDocumentCreatedAsync(script);
+                    if (!scriptInyectado)
+                    {
+                        scriptInyectado = true;
+                        await webView.CoreWebView2.AddScriptToExecuteOnDocumentCreatedAsync(script);
+                    }
 
                     item.IsVideoOpen = true;
                     webView.Visibility = Visibility.Visible;
@@ -1283,7 +1288,7 @@ window.setTurnConfig && window.setTurnConfig([
                         var counter = msg.count;
                         var msgId = msg.messageId;
 
-                        ChatMessageItemModel itemVideoModel = new ChatMessageItemModel();
+                        ChatMessageItemModel itemVideoModel = null;
 
                         await Dispatcher.InvokeAsync(() =>
                         {
@@ -1313,22 +1318,20 @@ window.setTurnConfig && window.setTurnConfig([
 
                         if (itemVideoModel != null)
                         {
-                            _ = Task.Run(async () =>
-                            {
-                                var message = await _chatService.UpdateMessageAsync(
-                                    itemVideoModel.ChannelId,
-                                    itemVideoModel.MessageId,
-                                    itemVideoModel);
+                            var message = await _chatService.UpdateMessageAsync(
+                                itemVideoModel.ChannelId,
+                                itemVideoModel.MessageId,
+                                itemVideoModel);
 
-                                if (_chatCache.TryGetValue(itemVideoModel.ChannelId, out var cache) && message != null)
-                                {
-                                    cache.Messages[itemVideoModel.MessageId] = message;
-                                    cache.LastMessageId = message.Id;
-                                }
-                            });
+                            if (_chatCache.TryGetValue(itemVideoModel.ChannelId, out var cache) && message != null)
+                            {
+                                cache.Messages[itemVideoModel.MessageId] = message;
+                                cache.LastMessageId = message.Id;
+                            }
                         }
                     }
                 };
+                }
 
                 // Mostrar WebView2 y navegar
                 webView.Visibility = Visibility.Visible;
