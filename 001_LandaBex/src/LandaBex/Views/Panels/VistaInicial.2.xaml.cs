@@ -72,7 +72,9 @@ namespace LandaBex.Views.Panels
             GetLastFiles();
 
             // WebView
-            InicializarWebView(settings);
+            _ = InicializarWebView(settings).ContinueWith(
+                t => Debug.WriteLine($"❌ Error al inicializar WebView: {t.Exception?.GetBaseException().Message}"),
+                TaskContinuationOptions.OnlyOnFaulted);
 
             // Aplicar modo del panel de Epic
             await ApplyHomePageModeAsync(settings);
@@ -422,7 +424,7 @@ namespace LandaBex.Views.Panels
                 return exacto;
 
             // 🔍 2. Intentar coincidencia parcial inteligente
-            var mejor = resultados[0];
+            var mejor = resultados.FirstOrDefault();
             int mejorScore = -1;
 
             foreach (var r in resultados)
