@@ -1002,8 +1002,8 @@ namespace LandaBex.Views.Panels
         }
         /// <summary>
         /// Picks the first result whose lowercase name contains the whole lowercase title. Failing
-        /// that, it picks the highest GetSimilarityScore, and ties keep the earlier result. That
-        /// second path reads resultados[0] first, so it expects a non-empty list.
+        /// that, it picks the highest GetSimilarityScore, and ties keep the earlier result. An
+        /// empty list gives null.
         /// </summary>
         private Helpers.RawgGameBasic? GetBestMatch(
             string titulo,
@@ -1017,7 +1017,7 @@ namespace LandaBex.Views.Panels
             if (exacto != null)
                 return exacto;
 
-            Helpers.RawgGameBasic? mejor = resultados[0];
+            Helpers.RawgGameBasic? mejor = resultados.FirstOrDefault();
             int mejorScore = -1;
 
             foreach (var r in resultados)
