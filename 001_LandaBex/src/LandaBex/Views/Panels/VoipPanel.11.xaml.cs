@@ -491,7 +491,7 @@ public sealed partial class VoipPanel : Page
                         var lastFileModel = chatMessages
                             .SelectMany(m => m.Items)
                             .OfType<ChatMessageFileItemModel>()
-                            .LastOrDefault();
+                            .LastOrDefault(f => !f.IsIncoming && string.Equals(f.FileName, name, StringComparison.Ordinal));
 
                         if (lastFileModel != null)
                         {
