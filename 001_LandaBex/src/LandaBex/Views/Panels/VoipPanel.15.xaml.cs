@@ -281,6 +281,7 @@ namespace LandaBex.Views.Panels
             }
 
             _lastParticipantsSnapshot.Clear();
+            _lastRoomSnapshot.Clear();
         }
 
         // ══════════════════════════════════════════════════════════
@@ -492,6 +493,10 @@ namespace LandaBex.Views.Panels
                     {
                         break;
                     }
+                    catch (Exception)
+                    {
+                        // error transitorio: se reintenta en el siguiente ciclo
+                    }
                 }
             }, token);
         }
@@ -540,14 +545,14 @@ namespace LandaBex.Views.Panels
                 50,
                 ct);
 
-            foreach (var m in nuevos)
-            {
-                cache.Messages[m.Id] = m;
-                cache.LastMessageId = m.Id;
-            }
-
             DispatcherQueue.TryEnqueue(() =>
             {
+                foreach (var m in nuevos)
+                {
+                    cache.Messages[m.Id] = m;
+                    cache.LastMessageId = m.Id;
+                }
+
                 RefreshMessagesUI();
             });
         }
@@ -606,7 +611,7 @@ namespace LandaBex.Views.Panels
                 if (!info.Id.HasValue) return;
 
                 long newChannelId = info.Id.Value;
-                if (_currentTextChannelId == newChannelId) return; // no repintar si ya estamos ahí
+                if (_currentTextChannelId == newChannelId && ChatOverlay.Visibility == Visibility.Visible) return; // no repintar si ya estamos ahí
 
                 _currentTextChannelId = newChannelId;
                 _modoPrivado = false;
