@@ -88,10 +88,19 @@ public sealed partial class VoipPanel : Page
         if (file == null)
             return;
 
-        byte[] bytes = File.ReadAllBytes(file.Path);
+        byte[] bytes;
+        try
+        {
+            bytes = await File.ReadAllBytesAsync(file.Path);
+        }
+        catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+        {
+            MostrarError("ARCHIVO", ex.Message);
+            return;
+        }
         string mime = "application/octet-stream";
 
-        string base64 = Convert.ToBase64String(bytes);
+        string base64 = await Task.Run(() => Convert.ToBase64String(bytes));
 
         string prompt = string.IsNullOrWhiteSpace(InputMessage.Text) ? "." : InputMessage.Text;
 
@@ -186,7 +195,7 @@ public sealed partial class VoipPanel : Page
 
         if (_destinatarioPrivado == identity)
         {
-            _privateChatCache.Clear();
+            _privateChatCache.Remove(identity);
             IC_Messages.ItemsSource = null;
         }
     }
