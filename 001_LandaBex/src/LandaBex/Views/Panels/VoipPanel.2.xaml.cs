@@ -240,17 +240,23 @@ namespace LandaBex.Views.Panels
 
             // ✅ Asegurarnos de que el usuario actual esté en la lista visualmente si soy yo
             if (!string.IsNullOrWhiteSpace(localUser) &&
+                _isConnected &&
+                !string.IsNullOrWhiteSpace(_localConnectedRoomKey) &&
+                string.Equals(_canalSeleccionado?.Key, _localConnectedRoomKey, StringComparison.Ordinal) &&
                 !currentList.Contains(localUser, StringComparer.Ordinal))
             {
-                // The local user is appended after sorting, so it lands at the end. For example,
-                // ["b","c"] becomes ["b","c","a"]. This order is stored and compared as-is, so the
-                // same input keeps comparing equal.
+                // The local user is only added for the connected room, and the list is re-sorted
+                // so it stays comparable with other sorted lists.
                 currentList.Add(localUser);
+                currentList.Sort(StringComparer.Ordinal);
             }
 
             // A missing snapshot counts as an empty list, so the first non-empty call always
             // rebuilds.
-            _lastParticipantsSnapshot.TryGetValue(_canalSeleccionado?.Key, out var lastList);
+            var lastList = _canalSeleccionado?.Key != null &&
+                _lastParticipantsSnapshot.TryGetValue(_canalSeleccionado.Key, out var prevList)
+                ? prevList
+                : null;
             lastList ??= new List<string>();
 
             // ✅ 1) Si la lista de gente NO cambió, solo actualizar iconos
