@@ -333,15 +333,18 @@ namespace LandaBex.Views.Panels
 
             try
             {
-                var enumerator = new MMDeviceEnumerator();
+                using var enumerator = new MMDeviceEnumerator();
 
                 MMDeviceCollection devices =
                     enumerator.EnumerateAudioEndPoints(DataFlow.All, DeviceState.Active);
 
                 foreach (MMDevice d in devices)
                 {
-                    if (d.ID.Equals(deviceId, StringComparison.OrdinalIgnoreCase))
-                        return d.FriendlyName;
+                    using (d)
+                    {
+                        if (d.ID.Equals(deviceId, StringComparison.OrdinalIgnoreCase))
+                            return d.FriendlyName;
+                    }
                 }
             }
             catch
@@ -413,8 +416,9 @@ namespace LandaBex.Views.Panels
         {
             try
             {
-                _isScreenSharing = !_isScreenSharing;
-                await ExecJsAsync($"window.lkToggleScreenShare && window.lkToggleScreenShare({_isScreenSharing.ToString().ToLowerInvariant()});");
+                bool nuevoEstado = !_isScreenSharing;
+                await ExecJsAsync($"window.lkToggleScreenShare && window.lkToggleScreenShare({nuevoEstado.ToString().ToLowerInvariant()});");
+                _isScreenSharing = nuevoEstado;
                 BtnShareScreen.Content = _isScreenSharing ? "🛑 Detener pantalla" : "🖥 Compartir pantalla";
             }
             catch (Exception ex)
@@ -427,8 +431,9 @@ namespace LandaBex.Views.Panels
         {
             try
             {
-                _isWebcamActive = !_isWebcamActive;
-                await ExecJsAsync($"window.lkToggleWebcam && window.lkToggleWebcam({_isWebcamActive.ToString().ToLowerInvariant()});");
+                bool nuevoEstado = !_isWebcamActive;
+                await ExecJsAsync($"window.lkToggleWebcam && window.lkToggleWebcam({nuevoEstado.ToString().ToLowerInvariant()});");
+                _isWebcamActive = nuevoEstado;
                 BtnWebcam.Content = _isWebcamActive ? "🛑 Detener webcam" : "📷 Activar webcam";
             }
             catch (Exception ex)
