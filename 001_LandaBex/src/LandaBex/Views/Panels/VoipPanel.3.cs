@@ -310,7 +310,7 @@ public sealed partial class VoipPanel : Page
         var raw = await LiveKitWebView.ExecuteScriptAsync(js);
         // ExecuteScriptAsync devuelve el string con comillas dobles externas y
         // escapadas; hay que desescaparlas antes de parsear.
-        raw = raw.Trim('"').Replace("\\\"", "\"");
+        raw = JsonSerializer.Deserialize<string>(raw) ?? "";
 
         try
         {
