@@ -400,7 +400,7 @@ public sealed partial class VoipPanel : Page
         try
         {
             var detail = await _voipCommunitiesApi.ObtenerComunidadAsync(community.Id);
-            if (detail == null)
+            if (detail == null || !ReferenceEquals(_currentCommunity, community))
                 return;
 
             CargarCanalesComunidad(detail);
@@ -851,9 +851,8 @@ public sealed partial class VoipPanel : Page
                 var bytes = await Host.VoipCommunityIconHost.ReadImageBytesForDbAsync(stagedPath);
 
                 iconBase64Box.Text = Convert.ToBase64String(bytes);
-                // The content type comes from the original extension, such as .jpeg giving
-                // image/jpeg.
-                iconContentTypeBox.Text = GetIconContentType(ext);
+                // The stored bytes are always PNG after conversion, so the content type is PNG.
+                iconContentTypeBox.Text = GetIconContentType(".png");
 
                 imageUrlBox.Text = string.Empty;
                 iconInfo.Text = $"Listo: icono convertido a 128x128 PNG ({bytes.Length} bytes)";
@@ -869,6 +868,13 @@ public sealed partial class VoipPanel : Page
                     CloseButtonText = "Vale",
                     XamlRoot = iconInfo.XamlRoot
                 }.ShowAsync();
+            }
+            finally
+            {
+                if (stagedPath != null)
+                {
+                    try { File.Delete(stagedPath); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+                }
             }
         };
 
