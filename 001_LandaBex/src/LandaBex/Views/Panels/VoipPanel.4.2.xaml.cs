@@ -34,7 +34,8 @@ namespace LandaBex.Views.Panels
             try
             {
 
-                var root = JsonDocument.Parse(json).RootElement;
+                using var doc = JsonDocument.Parse(json);
+                var root = doc.RootElement.Clone();
                 string type = root.GetProperty("type").GetString();
 
                 string room = root.TryGetProperty("room", out var roomProp) && roomProp.ValueKind == JsonValueKind.String
