@@ -200,7 +200,8 @@ namespace LandaBex.Views.Panels
 
                 // Clicking the channel that is already open returns early, so its history and
                 // polling are not reset.
-                if (_currentTextChannelId == newChannelId)
+                if (_currentTextChannelId == newChannelId &&
+                    ChatOverlay.Visibility == Visibility.Visible)
                     return;
 
                 _currentTextChannelId = newChannelId;
@@ -210,6 +211,10 @@ namespace LandaBex.Views.Panels
                 // NotificarSiCorresponde).
                 _modoPrivado = false;
                 _destinatarioPrivado = null;
+
+                TB_Message.IsEnabled = true;
+                BtnSend.IsEnabled = true;
+                TB_Message.PlaceholderText = "Escribe un mensaje...";
 
                 MostrarChat();
 
@@ -501,6 +506,7 @@ namespace LandaBex.Views.Panels
 
             // 🔥 borra los mensajes del chat privado
             PrivateChatStorageHelper.ClearMessages(identity);
+            _privateChatCache.Remove(identity);
 
             // 🔥 si estás dentro de ese chat, refresca
             if (_destinatarioPrivado == identity)
