@@ -334,7 +334,8 @@ public sealed partial class VoipPanel : Page
                 var chunkBase64 = root.GetProperty("data").GetString();
 
                 if (_cancelledFileTransfers.Contains(chunkData) ||
-                    !_fileTransfers.TryGetValue(chunkData, out var chunkModel))
+                    !_fileTransfers.TryGetValue(chunkData, out var chunkModel) ||
+                    !chunkModel.IsAccepted)
                     break;
 
                 var bytes = Convert.FromBase64String(chunkBase64);
@@ -435,7 +436,7 @@ public sealed partial class VoipPanel : Page
                     var lastFile = chatCache
                         .SelectMany(m => m.Items)
                         .OfType<ChatMessageFileItemModel>()
-                        .LastOrDefault();
+                        .LastOrDefault(f => !f.IsIncoming && string.Equals(f.FileName, name, StringComparison.Ordinal));
 
                     if (lastFile != null)
                     {
@@ -504,7 +505,7 @@ public sealed partial class VoipPanel : Page
 
         try
         {
-            var devices = await DeviceInformation.FindAllAsync(DeviceClass.VideoCapture);
+            var devices = await DeviceInformation.FindAllAsync(DeviceClass.AudioRender);
 
             foreach (var dev in devices)
             {
