@@ -742,7 +742,14 @@ public sealed partial class VoipPanel : Page
             return;
         }
 
-        await EnviarPulsacionTecladoAsync(inputCode, e.Key.ToString(), true);
+        try
+        {
+            await EnviarPulsacionTecladoAsync(inputCode, e.Key.ToString(), true);
+        }
+        catch (Exception ex)
+        {
+            Debug.WriteLine($"❌ Error enviando input arcade: {ex.Message}");
+        }
     }
 
     /// <summary>
