@@ -211,7 +211,7 @@ namespace LandaBex.Views.Panels
 
             try
             {
-                var enumerator = new MMDeviceEnumerator();
+                using var enumerator = new MMDeviceEnumerator();
                 // Lists active endpoints of both flows, so a capture or a render id can be
                 // resolved.
                 var devices = enumerator.EnumerateAudioEndPoints(DataFlow.All, DeviceState.Active);
@@ -219,8 +219,11 @@ namespace LandaBex.Views.Panels
                 foreach (MMDevice device in devices)
                 {
                     // Ids are compared case-insensitively.
-                    if (device.ID.Equals(deviceId, StringComparison.OrdinalIgnoreCase))
-                        return device.FriendlyName;
+                    using (device)
+                    {
+                        if (device.ID.Equals(deviceId, StringComparison.OrdinalIgnoreCase))
+                            return device.FriendlyName;
+                    }
                 }
             }
             catch
