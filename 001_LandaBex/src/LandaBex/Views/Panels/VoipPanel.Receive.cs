@@ -142,9 +142,11 @@ public sealed partial class VoipPanel
         //=====================================================
         // REFRESCAR UI
         //=====================================================
-        GuardarChatPrivadoEnDisco(_destinatarioPrivado);
+        string chatRemitente = string.IsNullOrWhiteSpace(fileItem.Origin) ? _destinatarioPrivado : fileItem.Origin;
 
-        ActualizarChatSiActivo(_destinatarioPrivado);
+        GuardarChatPrivadoEnDisco(chatRemitente);
+
+        ActualizarChatSiActivo(chatRemitente);
 
         //=====================================================
         // AVISAR AL EMISOR
@@ -155,8 +157,8 @@ public sealed partial class VoipPanel
         {
             await LiveKitWebView.ExecuteScriptAsync($@"
             window.p2pSendFileCompleted(
-                '{remitente}',
-                '{fileItem.TransferId}');
+                {JsonSerializer.Serialize(remitente)},
+                {JsonSerializer.Serialize(fileItem.TransferId)});
         ");
         }
     }
@@ -428,6 +430,7 @@ public sealed partial class VoipPanel
                 if (_fileSendCancelTokens.TryGetValue(transferId, out var existingCancelToken))
                 {
                     existingCancelToken.Cancel();
+                    existingCancelToken.Dispose();
                     _fileSendCancelTokens.Remove(transferId);
                 }
 
@@ -760,8 +763,8 @@ public sealed partial class VoipPanel
                 await VoipCallManager.Instance.HandleIncomingCall(
                     from: from,
                     callId: callId,
-                    displayName: data!.Value.Gamertag!,
-                    avatar: data!.Value.PlayerHead!,
+                    displayName: displayName,
+                    avatar: avatar,
                     remoteProfile: data, // Pasar el perfil completo disponible
                     callFromSelf: callFromSelf
                 );
