@@ -45,7 +45,7 @@ namespace LandaBex.Views.Popups
             TB_RutaTorrent.Text = TorrentPath;
             TB_Titulo.Text = ExtraerNombreLimpio(torrentPath);
 
-            CargarCategorias().GetAwaiter();
+            CargarCategorias().ContinueWith(t => System.Diagnostics.Debug.WriteLine(t.Exception), TaskContinuationOptions.OnlyOnFaulted);
 
 
             inicializadopopup = true;
@@ -61,7 +61,7 @@ namespace LandaBex.Views.Popups
         }
         public async Task CargarCategorias()
         {
-            var Categorias = _archivosApi.ObtenerCategoriasLegibles().Result;
+            var Categorias = await _archivosApi.ObtenerCategoriasLegibles();
             CB_Categoria.ItemsSource = Categorias;
             CB_Categoria.SelectedIndex = 0;
         }
@@ -245,6 +245,7 @@ namespace LandaBex.Views.Popups
             if (!inicializadopopup) { return; }
             if ((CB_Tipo.SelectedItem as ComboBoxItem)?.Content?.ToString() == "Base")
             {
+                TipoSeleccionado = "base";
                 CB_TorrentPadre.Visibility = Visibility.Collapsed;
                 return;
             }
@@ -252,7 +253,7 @@ namespace LandaBex.Views.Popups
             {
                 TipoSeleccionado = (CB_Tipo.SelectedItem as ComboBoxItem)?.Content?.ToString();
                 CB_TorrentPadre.Visibility = Visibility.Visible;
-                CargarPadresSugeridos().GetAwaiter();
+                CargarPadresSugeridos().ContinueWith(t => System.Diagnostics.Debug.WriteLine(t.Exception), TaskContinuationOptions.OnlyOnFaulted);
             }
         }
 
