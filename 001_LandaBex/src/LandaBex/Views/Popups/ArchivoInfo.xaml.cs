@@ -24,6 +24,7 @@ namespace LandaBex.Views.Popups;
 public sealed partial class ArchivoInfo : ContentDialog
 {
     private readonly CommunityDownloadItem _item;
+    private static readonly HttpClient _httpClient = new HttpClient();
     public ArchivoInfo(CommunityDownloadItem item)
     {
         InitializeComponent();
@@ -51,7 +52,7 @@ public sealed partial class ArchivoInfo : ContentDialog
     {
         try
         {
-            var api = new GamesMetaDataApiClient(new HttpClient());
+            var api = new GamesMetaDataApiClient(_httpClient);
 
             var metadata = await api.GetByTituloAsync(_item.Titulo);
             foreach (var candidato in _candidatos)
