@@ -51,6 +51,13 @@ namespace LandaBex.Views.Popups
             catch (Exception ex)
             {
                 Debug.WriteLine("❌ Error al abrir juego en WebView2: " + ex.Message);
+                this.Content = new TextBlock()
+                {
+                    Text = "❌ Error al abrir juego: " + ex.Message,
+                    TextWrapping = TextWrapping.Wrap,
+                    HorizontalAlignment = HorizontalAlignment.Center,
+                    VerticalAlignment = VerticalAlignment.Center
+                };
             }
         }
 
