@@ -346,7 +346,12 @@ public sealed partial class NeoForgeModsDialog : ContentDialog
         finally { SetLoading(false); }
         // Placed after the finally block because LoadServerModsAsync returns at once while
         // _loading is still true.
-        if (deleted) await LoadServerModsAsync();
+        if (deleted)
+        {
+            string deletedMessage = StatusText.Text;
+            await LoadServerModsAsync();
+            StatusText.Text = deletedMessage;
+        }
     }
 
     /// <summary>
@@ -633,7 +638,12 @@ public sealed partial class NeoForgeModsDialog : ContentDialog
         finally { SetLoading(false); }
         // Outside the finally block so that SetLoading(false) has already cleared the busy flag
         // LoadServerModsAsync checks.
-        if (installSucceeded) await LoadServerModsAsync();
+        if (installSucceeded)
+        {
+            string installedMessage = StatusText.Text;
+            await LoadServerModsAsync();
+            StatusText.Text = installedMessage;
+        }
     }
 
     /// <summary>
