@@ -274,8 +274,8 @@ public sealed partial class PaperPluginsDialog : ContentDialog
             return;
         }
         // Happens when the project has no compatible version, so nothing in the versions list can
-        // be selected.
-        if (VersionsListView.SelectedItem is null && ProjectsListView.SelectedItem is ProjectRow selectedProject)
+        // be selected, or when the selected version offers no download at all.
+        if ((VersionsListView.SelectedItem is null || VersionsListView.SelectedItem is VersionRow { HasDownload: false, CanInstallExternal: false }) && ProjectsListView.SelectedItem is ProjectRow selectedProject)
         {
             var projectUri = new Uri($"https://hangar.papermc.io/{Uri.EscapeDataString(selectedProject.Owner)}/{Uri.EscapeDataString(selectedProject.Slug)}");
             OpenWebPage(projectUri.AbsoluteUri, "Se abrió la página del proyecto en Hangar. Consulta allí las descargas disponibles para otras versiones de Minecraft.");
@@ -290,6 +290,7 @@ public sealed partial class PaperPluginsDialog : ContentDialog
         // button was last refreshed.
         if (!CanModify || ProjectsListView.SelectedItem is not ProjectRow project || VersionsListView.SelectedItem is not VersionRow version || (!version.HasDownload && !version.CanInstallExternal)) return;
         SetBusy(true, $"Instalando {project.Name} {version.Name} en el servidor…");
+        string? failureMessage = null;
         try
         {
             InstallProgressBar.Visibility = Visibility.Visible;
@@ -334,9 +335,9 @@ public sealed partial class PaperPluginsDialog : ContentDialog
             // mode, and the handler call redraws the button as "open Hangar and upload".
             version.DownloadFailed = true;
             VersionsListView_SelectionChanged(this, null!);
-            StatusText.Text = $"ServerAPI no pudo instalar {project.Name}: {exception.Message}. Puedes abrir Hangar y subir el JAR manualmente.";
+            failureMessage = $"ServerAPI no pudo instalar {project.Name}: {exception.Message}. Puedes abrir Hangar y subir el JAR manualmente.";
         }
-        finally { SetBusy(false); InstallProgressBar.Visibility = Visibility.Collapsed; }
+        finally { SetBusy(false); InstallProgressBar.Visibility = Visibility.Collapsed; if (failureMessage is not null) StatusText.Text = failureMessage; }
     }
     /// <summary>
     /// Replaces the project list with a fresh query. It is skipped while busy, and versions are
@@ -487,14 +488,15 @@ public sealed partial class PaperPluginsDialog : ContentDialog
         {
             flyout.Hide();
             SetBusy(true, $"Eliminando {row.FileName}…");
+            string? message = null;
             try
             {
                 await _api.DeletePaperPluginAsync(_server.Name, row.FileName);
-                StatusText.Text = "Plugin eliminado. Reinicia Paper para aplicar el cambio.";
+                message = "Plugin eliminado. Reinicia Paper para aplicar el cambio.";
                 await LoadInstalledAsync();
             }
-            catch (Exception exception) { StatusText.Text = $"No se pudo eliminar el plugin: {exception.Message}"; }
-            finally { SetBusy(false); }
+            catch (Exception exception) { message = $"No se pudo eliminar el plugin: {exception.Message}"; }
+            finally { SetBusy(false); if (message is not null) StatusText.Text = message; }
         };
         flyout.ShowAt(button);
     }
