@@ -70,8 +70,11 @@ namespace LandaBex.Views.Popups
             catch (TaskCanceledException) { }
             finally
             {
-                LoadingSpinner.IsActive = false;
-                LoadingSpinner.Visibility = Microsoft.UI.Xaml.Visibility.Collapsed;
+                if (!token.IsCancellationRequested)
+                {
+                    LoadingSpinner.IsActive = false;
+                    LoadingSpinner.Visibility = Microsoft.UI.Xaml.Visibility.Collapsed;
+                }
             }
         }
 
@@ -154,7 +157,7 @@ namespace LandaBex.Views.Popups
             Secciones.Clear();
             foreach (var s in TvHelper.Secciones.Select(x => x.Nombre)) Secciones.Add(s);
             if (Secciones.Count == 0) Secciones.Add("General");
-            Seccion ??= Secciones[0];
+            if (string.IsNullOrEmpty(Seccion)) Seccion = Secciones[0];
         }
 
         private void SeccionCombo_TextSubmitted(ComboBox sender, ComboBoxTextSubmittedEventArgs args)
