@@ -30,6 +30,7 @@ public sealed partial class VoipCommunityUsersPopup : ContentDialog
     /// successful add, so Añadir always acts on a row from the current results.
     /// </summary>
     private CommunityUserSearchRow? _selectedUser;
+    private bool _keepStatusOnClear;
 
     public VoipCommunityUsersPopup(
         string communityName,
@@ -60,7 +61,17 @@ public sealed partial class VoipCommunityUsersPopup : ContentDialog
 
         // Members load each time the dialog opens rather than in the constructor, because the
         // loader is asynchronous.
-        Opened += async (_, _) => await RefreshMembersAsync();
+        Opened += async (_, _) =>
+        {
+            try
+            {
+                await RefreshMembersAsync();
+            }
+            catch (Exception ex)
+            {
+                TB_MemberCount.Text = ex.Message;
+            }
+        };
         LV_SearchResults.ItemsSource = Array.Empty<CommunityUserSearchRow>();
     }
 
@@ -88,12 +99,16 @@ public sealed partial class VoipCommunityUsersPopup : ContentDialog
         BTN_Add.IsEnabled = false;
 
         var query = TB_Search.Text?.Trim() ?? string.Empty;
+        var keepStatus = _keepStatusOnClear;
+        _keepStatusOnClear = false;
 
         // The length is checked after trimming, so a query of " a " counts as one letter and
         // clears the results.
         if (query.Length < 2)
         {
             LV_SearchResults.ItemsSource = Array.Empty<CommunityUserSearchRow>();
+            if (keepStatus && query.Length == 0)
+                return;
             TB_SearchStatus.Text = "Escribe al menos 2 letras para buscar usuarios registrados.";
             TB_SearchStatus.Foreground = new SolidColorBrush(Color.FromArgb(255, 189, 189, 189));
             return;
@@ -145,6 +160,7 @@ public sealed partial class VoipCommunityUsersPopup : ContentDialog
             // selected.
             BTN_Add.IsEnabled = false;
             await _addMemberAsync(_selectedUser.Gamertag);
+            _keepStatusOnClear = true;
             TB_Search.Text = string.Empty;
             _selectedUser = null;
             LV_SearchResults.ItemsSource = Array.Empty<CommunityUserSearchRow>();
