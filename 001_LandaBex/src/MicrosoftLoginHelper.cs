@@ -18,7 +18,7 @@ public class MicrosoftLoginHelper
     private const string Scope = "openid profile email User.Read";
     private const string AuthUrl = "https://login.microsoftonline.com/common/oauth2/v2.0/authorize";
 
-    private HttpListener? _listener;
+    private static HttpListener? _listener;
 
     public async Task<(string? Email, string? Nombre, byte[]? Imagen)> LoginAsync()
     {
@@ -30,8 +30,14 @@ public class MicrosoftLoginHelper
             $"&redirect_uri={HttpUtility.UrlEncode(RedirectUri)}&scope={HttpUtility.UrlEncode(Scope)}" +
             $"&state={state}";
 
-        _listener = new HttpListener();
+        _listener?.Close();
+        var listener = new HttpListener();
+        _listener = listener;
         _listener.Prefixes.Add("http://localhost:7414/microsoft/");
+        string? accessToken;
+        string? returnedState;
+        try
+        {
         _listener.Start();
 
         // Abrimos navegador del sistema en vez de WebView2
@@ -80,11 +86,15 @@ public class MicrosoftLoginHelper
 
         // Esperamos el segundo GET (con ?token=...)
         var tokenContext = await _listener.GetContextAsync();
-        string? accessToken = tokenContext.Request.QueryString["token"];
-        string? returnedState = tokenContext.Request.QueryString["state"];
+        accessToken = tokenContext.Request.QueryString["token"];
+        returnedState = tokenContext.Request.QueryString["state"];
 
         tokenContext.Response.Close();
-        _listener.Stop();
+        }
+        finally
+        {
+            listener.Close();
+        }
 
         if (string.IsNullOrEmpty(accessToken))
             return (null, null, null);
@@ -112,11 +122,11 @@ public class MicrosoftLoginHelper
     /// </summary>
     public async Task<(string? Email, string? Nombre, byte[]? Imagen)> ObtenerUsuarioDesdeGraphAsync(string accessToken)
     {
-        var client = new HttpClient();
+        using var client = new HttpClient();
         client.DefaultRequestHeaders.Authorization =
             new AuthenticationHeaderValue("Bearer", accessToken);
 
-        var infoResponse = await client.GetAsync("https://graph.microsoft.com/v1.0/me");
+        using var infoResponse = await client.GetAsync("https://graph.microsoft.com/v1.0/me");
         if (!infoResponse.IsSuccessStatusCode)
             return (null, null, null);
 
@@ -134,7 +144,7 @@ public class MicrosoftLoginHelper
         byte[]? imagen = null;
         try
         {
-            var photoResponse = await client.GetAsync("https://graph.microsoft.com/v1.0/me/photo/$value");
+            using var photoResponse = await client.GetAsync("https://graph.microsoft.com/v1.0/me/photo/$value");
             if (photoResponse.IsSuccessStatusCode)
             {
                 imagen = await photoResponse.Content.ReadAsByteArrayAsync();
