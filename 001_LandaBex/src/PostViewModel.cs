@@ -152,9 +152,16 @@ public class PostViewModel : INotifyPropertyChanged
                     tb.Inlines.Add(new Run { Text = texto.Substring(lastIndex, m.Index - lastIndex) });
                 }
 
-                var hyperlink = new Hyperlink { NavigateUri = new Uri(m.Value) };
-                hyperlink.Inlines.Add(new Run { Text = m.Value });
-                tb.Inlines.Add(hyperlink);
+                if (Uri.TryCreate(m.Value, UriKind.Absolute, out var uri))
+                {
+                    var hyperlink = new Hyperlink { NavigateUri = uri };
+                    hyperlink.Inlines.Add(new Run { Text = m.Value });
+                    tb.Inlines.Add(hyperlink);
+                }
+                else
+                {
+                    tb.Inlines.Add(new Run { Text = m.Value });
+                }
 
                 lastIndex = m.Index + m.Length;
             }
