@@ -51,7 +51,7 @@ public static class WebViewManager
 
             // Buscar el proceso más reciente — ESE es el renderer del fullscreen
             var fullscreenProc = all
-                .OrderByDescending(p => p.StartTime)
+                .OrderByDescending(p => SafeStartTime(p))
                 .FirstOrDefault();
 
             if (fullscreenProc != null)
@@ -63,11 +63,19 @@ public static class WebViewManager
             {
                 Console.WriteLine("⚠ No se encontró proceso fullscreen WebView2.");
             }
+
+            foreach (var p in all) p.Dispose();
         }
         catch (Exception ex)
         {
             Console.WriteLine("❌ Error detectando fullscreen: " + ex.Message);
         }
+    }
+
+    private static DateTime SafeStartTime(Process p)
+    {
+        try { return p.StartTime; }
+        catch { return DateTime.MinValue; }
     }
 
     // ----------------------- CERRAR FULLSCREEN -----------------------
