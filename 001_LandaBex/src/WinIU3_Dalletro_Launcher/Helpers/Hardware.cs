@@ -22,7 +22,8 @@ namespace WinIU3_Dalletro_Launcher.Helpers
                 {
                     // Only the first row with a non-blank ProcessorId counts, so on a machine with
                     // several processors the result depends on the order WMI lists them in.
-                    foreach (ManagementBaseObject mo in searcher.Get())
+                    using (var results = searcher.Get())
+                    foreach (ManagementBaseObject mo in results)
                     {
                         var id = mo["ProcessorId"]?.ToString();
                         if (!string.IsNullOrWhiteSpace(id))
@@ -50,7 +51,8 @@ namespace WinIU3_Dalletro_Launcher.Helpers
                 {
                     // With several adapters, for example an integrated and a discrete one, the
                     // first non-blank PNPDeviceID in listing order wins.
-                    foreach (ManagementBaseObject mo in searcher.Get())
+                    using (var results = searcher.Get())
+                    foreach (ManagementBaseObject mo in results)
                     {
                         var id = mo["PNPDeviceID"]?.ToString();
                         if (!string.IsNullOrWhiteSpace(id))
