@@ -167,9 +167,11 @@ namespace WinIU3_Dalletro_Launcher.Services.Api
             // 2) Refrescar desde API
             Console.WriteLine("[API] Solicitando servidores simples desde la API...");
 
-            // A failed refresh returns null, which becomes an empty list here, so this method
-            // never returns null even though its signature allows it.
-            var servidores = await ObtenerServidoresSimpleDesdeApiAsync(ct) ?? new List<ServidorSimpleDto>();
+            // A failed refresh returns null, which is passed on to the caller and leaves the
+            // in-memory cache as it was.
+            var servidores = await ObtenerServidoresSimpleDesdeApiAsync(ct);
+            if (servidores is null)
+                return null;
 
             // 3) Mantener caché y contexto intactos: refrescar selección contra el catálogo actual
             LandaBex.Domain.Cache.ServidorCache.Actualizar(
