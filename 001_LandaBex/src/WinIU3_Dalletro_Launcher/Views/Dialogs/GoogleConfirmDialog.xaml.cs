@@ -89,16 +89,10 @@ namespace WinIU3_Dalletro_Launcher.Views.Dialogs
             }
             catch (Exception ex)
             {
-                // Any failure from picking, decoding or reading is reported with its message in a
-                // second dialog on this dialog's XamlRoot.
-                var dialog = new ContentDialog
-                {
-                    Title = "Error al cargar imagen",
-                    Content = ex.Message,
-                    CloseButtonText = "Aceptar",
-                    XamlRoot = XamlRoot
-                };
-                await dialog.ShowAsync();
+                // Any failure from picking, decoding or reading is reported with its message in
+                // this dialog's error text, since only one ContentDialog can be open at a time.
+                TB_Error.Text = "Error al cargar imagen: " + ex.Message;
+                TB_Error.Visibility = Visibility.Visible;
             }
         }
         private async void ContentDialog_PrimaryButtonClick(ContentDialog sender, ContentDialogButtonClickEventArgs args)
