@@ -100,6 +100,7 @@ namespace WinIU3_Dalletro_Launcher.Views.GamePanels
             if (dto == null) return;
 
             _contenidoCache[cfg.Id] = dto;
+            if (_configActual != cfg) return;
 
             TB_ConfigEditor.Text = dto.Contenido;
             TB_ConfigEditor.IsReadOnly = !cfg.Editable;
@@ -136,7 +137,7 @@ namespace WinIU3_Dalletro_Launcher.Views.GamePanels
         {
             if (_configActual == null) return;
 
-            var dto = _contenidoCache[_configActual.Id];
+            if (!_contenidoCache.TryGetValue(_configActual.Id, out var dto)) return;
             var ok = await ServerConfigHelper.GuardarContenidoAsync(dto);
 
             if (ok)
@@ -245,8 +246,14 @@ namespace WinIU3_Dalletro_Launcher.Views.GamePanels
                 StringComparison.OrdinalIgnoreCase
             );
 
+            if (encontrado < 0 && inicio > 0)
+                encontrado = texto.IndexOf(buscar, 0, StringComparison.OrdinalIgnoreCase);
+
             if (encontrado < 0)
+            {
+                _buscarIndiceActual = -1;
                 return;
+            }
 
             _buscarIndiceActual = encontrado;
 
@@ -266,8 +273,30 @@ namespace WinIU3_Dalletro_Launcher.Views.GamePanels
 
         private void BT_BuscarAnterior_Click(object sender, RoutedEventArgs e)
         {
-            _buscarIndiceActual = -1;
-            BuscarEnLog();
+            var texto = TB_ServerLog.Text;
+            var buscar = TB_BuscarLog.Text;
+
+            if (string.IsNullOrWhiteSpace(texto) ||
+                string.IsNullOrWhiteSpace(buscar))
+                return;
+
+            int encontrado = _buscarIndiceActual > 0
+                ? texto.LastIndexOf(buscar, Math.Min(_buscarIndiceActual - 1, texto.Length - 1), StringComparison.OrdinalIgnoreCase)
+                : -1;
+
+            if (encontrado < 0)
+                encontrado = texto.LastIndexOf(buscar, StringComparison.OrdinalIgnoreCase);
+
+            if (encontrado < 0)
+            {
+                _buscarIndiceActual = -1;
+                return;
+            }
+
+            _buscarIndiceActual = encontrado;
+
+            TB_ServerLog.Focus(FocusState.Programmatic);
+            TB_ServerLog.Select(encontrado, buscar.Length);
         }
 
         private async void BT_LimpiarLog_Click(object sender, RoutedEventArgs e)
@@ -296,6 +325,8 @@ namespace WinIU3_Dalletro_Launcher.Views.GamePanels
 
         private async void BT_RecargarLog_Click(object sender, RoutedEventArgs e)
         {
+            if (_cargandoLog)
+                return;
             _cargandoLog = false;
             _logCache = "";
             await CargarLogServidorAsync();
