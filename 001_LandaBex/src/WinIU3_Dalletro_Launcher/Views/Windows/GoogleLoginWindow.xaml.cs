@@ -17,6 +17,7 @@ namespace WinIU3_Dalletro_Launcher.Views.Windows
         public GoogleLoginWindow()
         {
             InitializeComponent();
+            this.Closed += (s, e) => _tcs.TrySetResult("");
             this.Activate();
 
             // Configurar tamaño y centrar la ventana
@@ -74,6 +75,7 @@ namespace WinIU3_Dalletro_Launcher.Views.Windows
             catch (Exception ex)
             {
                 Console.WriteLine("❌ Error al inicializar WebView2: " + ex.Message);
+                _tcs.TrySetResult("");
             }
         }
 
