@@ -130,8 +130,19 @@ namespace InutilDock
                     if (!cfg.BackgroundTransparent)
                     {
                         if (!string.IsNullOrWhiteSpace(cfg.BackgroundHex))
-                            FormBackgroundHelper.BaseColorOverride =
-                                System.Drawing.ColorTranslator.FromHtml(cfg.BackgroundHex);
+                        {
+                            try
+                            {
+                                FormBackgroundHelper.BaseColorOverride =
+                                    System.Drawing.ColorTranslator.FromHtml(cfg.BackgroundHex);
+                            }
+                            catch (Exception ex)
+                            {
+                                // Un color no válido deja el de por defecto; fondo y medida se aplican igual.
+                                System.Diagnostics.Debug.WriteLine("Color del dock no válido: " + ex.Message);
+                                FormBackgroundHelper.BaseColorOverride = null;
+                            }
+                        }
                         else
                             FormBackgroundHelper.BaseColorOverride = Color.FromArgb(120, 20, 20, 20);
 
