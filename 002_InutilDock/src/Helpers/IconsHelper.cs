@@ -88,11 +88,13 @@ namespace InutilDock.Helpers
 			foreach (PictureBox pic in _iconos)
 			{
 				_form.Controls.Remove(pic);
+				pic.Image?.Dispose();
 				pic.Dispose();
 			}
 			_iconos.Clear();
 			_rutaPorIcono.Clear();
 			_accionesPersonalizadas.Clear();
+			_imagenOriginalPorIcono.Clear();
 			RecalcularLayout();
 			ActualizarTamañoBarra();
 			ReposicionarIconos();
@@ -226,6 +228,7 @@ namespace InutilDock.Helpers
 			{
 				ToolTip tt = new ToolTip();
 				tt.SetToolTip(pic, tooltip);
+				pic.Disposed += (s, e) => tt.Dispose();
 			}
 
 			pic.MouseEnter += (s, e) => _currentHovered = pic;
@@ -298,14 +301,28 @@ namespace InutilDock.Helpers
 					}
 					catch { bgColor = System.Drawing.Color.FromArgb(40, 40, 40); }
 
-					using (var bgBrush = new SolidBrush(bgColor))
-						g.FillRectangle(bgBrush, 0, 0, _defaultSize, _defaultSize);
+					int radius = Math.Max(1, _config.IconCornerRadius);
+					int w = _defaultSize;
+					int h = _defaultSize;
+					using (var path = new System.Drawing.Drawing2D.GraphicsPath())
+					{
+						var d = radius * 2;
+						path.AddArc(0, 0, d, d, 180, 90);
+						path.AddArc(w - d, 0, d, d, 270, 90);
+						path.AddArc(w - d, h - d, d, d, 0, 90);
+						path.AddArc(0, h - d, d, d, 90, 90);
+						path.CloseFigure();
+						using (var bgBrush = new SolidBrush(bgColor))
+							g.FillPath(bgBrush, path);
+					}
 
 					int padding = Math.Max(0, _config.IconPadding);
 					var rect = new Rectangle(padding, padding, _defaultSize - padding * 2, _defaultSize - padding * 2);
 					g.DrawImage(originalImage, rect);
 				}
+				var imagenAnterior = pic.Image;
 				pic.Image = bmp;
+				imagenAnterior?.Dispose();
 			}
 
 			ReposicionarIconos();
@@ -349,6 +366,7 @@ namespace InutilDock.Helpers
 			});
 			ctx.Items.Add("Ocultar", null, (s, e) => OcultarIconos());
 
+			ctx.Closed += (s, ev) => _form.BeginInvoke(new Action(ctx.Dispose));
 			// Mostrar el menú sobre el icono
 			ctx.Show(pic, e.Location);
 		}
