@@ -362,10 +362,16 @@ public static class SmartMonitorThemeCompiler
     }
 
     /// <summary>
-    /// Three bytes, high byte first: 4096 becomes 00 10 00; bits above 24 are masked off.
+    /// Three bytes, high byte first: 4096 becomes 00 10 00; values that do not fit in 24 bits are
+    /// rejected.
     /// </summary>
     private static void WriteUInt24Offset(byte[] target, int offset, int value)
     {
+        if (value < 0 || value > 0xFFFFFF)
+        {
+            throw new ArgumentOutOfRangeException(nameof(value), value, "El valor no cabe en 24 bits.");
+        }
+
         target[offset] = (byte)((value >> 16) & 0xFF);
         target[offset + 1] = (byte)((value >> 8) & 0xFF);
         target[offset + 2] = (byte)(value & 0xFF);
