@@ -69,9 +69,13 @@ public sealed class SystemMetricsProvider
         {
             // Only the first processor row is read; an error or no rows yields 4700.
             using var searcher = new ManagementObjectSearcher("select CurrentClockSpeed from Win32_Processor");
-            foreach (ManagementObject obj in searcher.Get())
+            using var results = searcher.Get();
+            foreach (ManagementObject obj in results)
             {
-                return Convert.ToInt32(obj["CurrentClockSpeed"]);
+                using (obj)
+                {
+                    return Convert.ToInt32(obj["CurrentClockSpeed"]);
+                }
             }
         }
         catch
