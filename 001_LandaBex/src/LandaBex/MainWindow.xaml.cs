@@ -168,7 +168,7 @@ namespace LandaBex
 
             _comunidadNovedadesService.OnNovedadesDetectadas += async novedades =>
             {
-                string iconoNotificacion = System.IO.Path.GetFullPath("Assets/Icons/InutilInside.ico");
+                string iconoNotificacion = System.IO.Path.Combine(AppContext.BaseDirectory, "Assets/Icons/InutilInside.ico");
 
                 if (!string.IsNullOrWhiteSpace(novedades.UltimoAutorAvatarUrl) &&
                     !string.IsNullOrWhiteSpace(novedades.UltimoAutorGamertag))

@@ -40,13 +40,13 @@ public sealed class CalmezoService
             {
                 Title = "Steam",
                 Type = CalmezoButtonType.Steam,
-                IconPath = CalmezoStorageService.CopyIconToStorage(Path.GetFullPath("Assets/IconPng/steamtranwhite.png"))
+                IconPath = CalmezoStorageService.CopyIconToStorage(Path.Combine(AppContext.BaseDirectory, "Assets/IconPng/steamtranwhite.png"))
             });
             currentButtons.Add(new CalmezoTopButtonSetting
             {
                 Title = "Sonidos",
                 Type = CalmezoButtonType.Sounds,
-                IconPath = CalmezoStorageService.CopyIconToStorage(Path.GetFullPath("Assets/Icons/settings.png")),
+                IconPath = CalmezoStorageService.CopyIconToStorage(Path.Combine(AppContext.BaseDirectory, "Assets/Icons/settings.png")),
                 SourceFolder = CalmezoStorageService.SoundsFolder
             });
         }
@@ -158,7 +158,7 @@ public sealed class CalmezoService
         {
             Title = title,
             Type = type,
-            IconPath = CalmezoStorageService.CopyIconToStorage(Path.GetFullPath(iconPath)),
+            IconPath = CalmezoStorageService.CopyIconToStorage(Path.Combine(AppContext.BaseDirectory, iconPath)),
             SourceFolder = sourceFolder
         });
     }
@@ -407,7 +407,7 @@ public sealed class CalmezoService
             return iconPath;
         }
 
-        var fallback = Path.GetFullPath("Assets/Icons/settings.png");
+        var fallback = Path.Combine(AppContext.BaseDirectory, "Assets/Icons/settings.png");
         return File.Exists(fallback) ? fallback : string.Empty;
     }
 

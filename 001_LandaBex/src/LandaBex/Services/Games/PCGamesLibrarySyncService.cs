@@ -77,7 +77,7 @@ public static class PCGamesLibrarySyncService
             WindowsToastHelper.Enviar(
                 "PC Games",
                 totalNew == 1 ? "Se ha detectado 1 juego nuevo." : $"Se han detectado {totalNew} juegos nuevos.",
-                Path.GetFullPath("Assets/Icons/InutilInside.ico"));
+                Path.Combine(AppContext.BaseDirectory, "Assets/Icons/InutilInside.ico"));
         }
     }
 

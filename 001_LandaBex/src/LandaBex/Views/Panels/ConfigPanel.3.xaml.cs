@@ -138,7 +138,7 @@ namespace LandaBex.Views.Panels
             {
                 Title = "Nuevo",
                 Type = CalmezoButtonType.Custom,
-                IconPath = CalmezoStorageService.CopyIconToStorage(Path.GetFullPath("Assets/Icons/settings.png"))
+                IconPath = CalmezoStorageService.CopyIconToStorage(Path.Combine(AppContext.BaseDirectory, "Assets/Icons/settings.png"))
             };
             _calmezoButtons.Add(button);
             // Selecting the new item raises LV_CalmezoTopButtons_SelectionChanged, which loads it

@@ -235,12 +235,12 @@ namespace LandaBex.Views.Panels
                 await File.WriteAllTextAsync(metadataPath, json);
 
                 TXT_ArcadeMetadataStatus.Text = CrearResumenArcadeMetadata(json, File.GetLastWriteTime(metadataPath));
-                WindowsToastHelper.Enviar("Metadatos Arcade actualizados", "Lista de metadatos descargada correctamente.", Path.GetFullPath("Assets/Icons/settings.png"));
+                WindowsToastHelper.Enviar("Metadatos Arcade actualizados", "Lista de metadatos descargada correctamente.", Path.Combine(AppContext.BaseDirectory, "Assets/Icons/settings.png"));
             }
             catch (Exception ex)
             {
                 TXT_ArcadeMetadataStatus.Text = "Error actualizando metadatos: " + ex.Message;
-                WindowsToastHelper.Enviar("Error Arcade", "No se pudieron actualizar los metadatos: " + ex.Message, Path.GetFullPath("Assets/Icons/settings.png"));
+                WindowsToastHelper.Enviar("Error Arcade", "No se pudieron actualizar los metadatos: " + ex.Message, Path.Combine(AppContext.BaseDirectory, "Assets/Icons/settings.png"));
             }
             finally
             {
@@ -392,14 +392,14 @@ namespace LandaBex.Views.Panels
                 WindowsToastHelper.Enviar(
                     "VoIP actualizado",
                     "✔ VoIP actualizado correctamente",
-                    Path.GetFullPath("Assets/Icons/settings.png"));
+                    Path.Combine(AppContext.BaseDirectory, "Assets/Icons/settings.png"));
             }
             catch (Exception ex)
             {
                 WindowsToastHelper.Enviar(
                     "Error actualización VoIP",
                     "❌ " + ex.Message,
-                    Path.GetFullPath("Assets/Icons/settings.png"));
+                    Path.Combine(AppContext.BaseDirectory, "Assets/Icons/settings.png"));
             }
         }
     }

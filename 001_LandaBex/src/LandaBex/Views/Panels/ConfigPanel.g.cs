@@ -212,7 +212,7 @@ namespace LandaBex.Views.Panels
             LandaBex.Helpers.MainWindow.WindowsToastHelper.Enviar(
                 "Configuración",
                 "Configuración gardada correctamente.",
-                Path.GetFullPath("Assets/Icons/settings.png"));
+                Path.Combine(AppContext.BaseDirectory, "Assets/Icons/settings.png"));
         }
 
         private void SelectComboBoxByTag(ComboBox? cb, string? tag)
