@@ -191,7 +191,7 @@ namespace LandaBex.Services
                         if (m.State == TorrentState.Seeding && torrent.Progress >= 1 && !torrent.NotificadoCompletado)
                         {
                             torrent.NotificadoCompletado = true;
-                            var imagen = !string.IsNullOrWhiteSpace(torrent.ImageUrl) && System.IO.File.Exists(torrent.ImageUrl) ? torrent.ImageUrl : Path.GetFullPath("Assets/Icons/torrent.png");
+                            var imagen = !string.IsNullOrWhiteSpace(torrent.ImageUrl) && System.IO.File.Exists(torrent.ImageUrl) ? torrent.ImageUrl : Path.Combine(AppContext.BaseDirectory, "Assets/Icons/torrent.png");
                             WindowsToastHelper.Enviar("Descarga completada", $"El torrent \"{torrent.Title}\" ha finalizado.", imagen);
                         }
 
@@ -387,8 +387,8 @@ namespace LandaBex.Services
             foreach (var item in Descargas)
             {
                 if (item.Manager != null &&
-                    (item.Manager.State == TorrentState.Downloading ||
-                     item.Manager.State == TorrentState.Seeding))
+                    item.Manager.State != TorrentState.Stopped &&
+                    item.Manager.State != TorrentState.Stopping)
                 {
                     await item.Manager.StopAsync();
                 }

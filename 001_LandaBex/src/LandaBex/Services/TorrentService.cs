@@ -630,16 +630,23 @@ namespace LandaBex.Services
                 // Guardar cada torrent en su JSON individual
                 foreach (var meta in lista)
                 {
-                    // Each item overwrites its own JSON file. An exception on any write ends the
-                    // loop, so the items after it are not written.
-                    string rutaJson = TorrentPaths.GetTorrentJson(meta.Id);
-
-                    string json = System.Text.Json.JsonSerializer.Serialize(meta, new System.Text.Json.JsonSerializerOptions
+                    // Each item overwrites its own JSON file. A failed write is logged and the
+                    // loop goes on, so the items after it are still written.
+                    try
                     {
-                        WriteIndented = true
-                    });
+                        string rutaJson = TorrentPaths.GetTorrentJson(meta.Id);
 
-                    await System.IO.File.WriteAllTextAsync(rutaJson, json);
+                        string json = System.Text.Json.JsonSerializer.Serialize(meta, new System.Text.Json.JsonSerializerOptions
+                        {
+                            WriteIndented = true
+                        });
+
+                        await System.IO.File.WriteAllTextAsync(rutaJson, json);
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine($"❌ Error guardando {meta.Id}: {ex.Message}");
+                    }
                 }
             }
             catch
@@ -711,11 +718,12 @@ namespace LandaBex.Services
                 {
                     string destino = System.IO.Path.Combine(newPath, System.IO.Path.GetFileName(dir));
 
-                    // When a folder with the same name already exists at the destination, files
-                    // are copied in under their relative paths, overwriting same-named files, and
-                    // the source folder is then deleted. Otherwise the whole folder moves in one
-                    // Directory.Move call.
-                    if (System.IO.Directory.Exists(destino))
+                    // When a folder with the same name already exists at the destination, or the
+                    // destination lies on another volume, files are copied in under their relative
+                    // paths, overwriting same-named files, and the source folder is then deleted.
+                    // Otherwise the whole folder moves in one Directory.Move call.
+                    if (System.IO.Directory.Exists(destino) ||
+                        !string.Equals(System.IO.Path.GetPathRoot(System.IO.Path.GetFullPath(dir)), System.IO.Path.GetPathRoot(System.IO.Path.GetFullPath(destino)), StringComparison.OrdinalIgnoreCase))
                     {
                         // Fusionar con la carpeta ya existente en el destino
                         foreach (var archivo in System.IO.Directory.GetFiles(dir, "*.*", System.IO.SearchOption.AllDirectories))
