@@ -131,7 +131,8 @@ public class MicrosoftLoginHelper
             return (null, null, null);
 
         var json = await infoResponse.Content.ReadAsStringAsync();
-        var data = JsonDocument.Parse(json).RootElement;
+        using var doc = JsonDocument.Parse(json);
+        var data = doc.RootElement;
 
         string? email = null;
         if (data.TryGetProperty("mail", out var mailProp))

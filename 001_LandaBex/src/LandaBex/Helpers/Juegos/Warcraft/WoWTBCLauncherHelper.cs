@@ -172,8 +172,9 @@ namespace LandaBex.Helpers.Juegos.Warcraft
                             double mbTot = total > 0 ? total / 1024.0 / 1024.0 : -1;
                             double vel = mbDesc / sw.Elapsed.TotalSeconds;
                             double eta = (vel > 0 && mbTot > 0) ? (mbTot - mbDesc) / vel : -1;
-                            string etaTxt = eta > 0 ? TimeSpan.FromSeconds(eta)
-                                .ToString(eta >= 3600 ? @"hh\:mm\:ss" : @"mm\:ss") : "--:--";
+                            string etaTxt = eta > 0 ? (eta >= 3600
+                                ? $@"{(long)(eta / 3600):00}:{TimeSpan.FromSeconds(eta):mm\:ss}"
+                                : TimeSpan.FromSeconds(eta).ToString(@"mm\:ss")) : "--:--";
                         int progress = total > 0 ? (int)((totalRead * 100) / total) : 0;
 
                         await _dispatcher.EnqueueAsync(() =>
