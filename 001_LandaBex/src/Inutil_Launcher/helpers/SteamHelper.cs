@@ -410,7 +410,7 @@ namespace Inutil_Launcher.helpers
                 }
 
                 // Extrae y guarda
-                var img = ExtraerIconoComoImageAltaCalidad(exePath, index: 0, size: size);
+                using var img = ExtraerIconoComoImageAltaCalidad(exePath, index: 0, size: size);
                 if (img != null)
                 {
                     // Saving to a .tmp file first and then moving it into place means an
@@ -644,7 +644,7 @@ namespace Inutil_Launcher.helpers
 
         public static bool EstaCorriendo(SteamGame juego)
         {
-            return ComprobarSiEstaCorriendo(juego.Name, juego.InstallDir);
+            return ComprobarSiEstaCorriendo(juego.Name, juego.InstallFullPath);
         }
 
         /// <summary>
@@ -653,19 +653,20 @@ namespace Inutil_Launcher.helpers
         /// </summary>
         private static bool ComprobarSiEstaCorriendo(string nombreJuego, string installDir)
         {
+            ProcNs[] procesos = Array.Empty<ProcNs>();
             try
             {
-                var procesos = ProcNs.GetProcesses();
+                procesos = ProcNs.GetProcesses();
 
                 foreach (var proc in procesos)
                 {
-                    // The name test checks whether the lowercased game name contains the
-                    // lowercased process name, so a process named "spacegame" matches a game
-                    // called "SpaceGame Deluxe".
+                    // The name test compares the normalized names whole, so a process named
+                    // "spacegame" matches a game called "Space Game" but not "SpaceGame Deluxe";
+                    // that one is found by the install-folder test below.
                     var procName = proc.ProcessName;
 
                     // Match por nombre
-                    if (nombreJuego != null && nombreJuego.ToLower().Contains(procName.ToLower()))
+                    if (nombreJuego != null && NormalizarNombre(nombreJuego) == NormalizarNombre(procName))
                         return true;
 
                     // Match por ruta de instalación
@@ -685,6 +686,10 @@ namespace Inutil_Launcher.helpers
                 }
             }
             catch { }
+            finally
+            {
+                foreach (var proc in procesos) proc.Dispose();
+            }
 
             return false;
         }
@@ -948,16 +953,16 @@ namespace Inutil_Launcher.helpers
                     continue;
 
                 // Titles are HTML-decoded so that entities become real characters before filtering
-                // and sorting. The filter below is a case-insensitive substring test, so a title
-                // containing any of those words anywhere is dropped.
+                // and sorting. The filter below matches whole words, case-insensitively, so
+                // "Pack" drops "Map Pack" but not "Backpack Hero".
                 string nameFound = WebUtility.HtmlDecode(m.Groups["name"].Value).Trim();
 
                 // Filtrar DLC / Soundtracks
-                if (nameFound.Contains("DLC", StringComparison.OrdinalIgnoreCase) ||
-                    nameFound.Contains("Soundtrack", StringComparison.OrdinalIgnoreCase) ||
-                    nameFound.Contains("OST", StringComparison.OrdinalIgnoreCase) ||
-                    nameFound.Contains("Pack", StringComparison.OrdinalIgnoreCase) ||
-                    nameFound.Contains("Bundle", StringComparison.OrdinalIgnoreCase))
+                if (Regex.IsMatch(nameFound, @"\bDLC\b", RegexOptions.IgnoreCase) ||
+                    Regex.IsMatch(nameFound, @"\bSoundtrack\b", RegexOptions.IgnoreCase) ||
+                    Regex.IsMatch(nameFound, @"\bOST\b", RegexOptions.IgnoreCase) ||
+                    Regex.IsMatch(nameFound, @"\bPack\b", RegexOptions.IgnoreCase) ||
+                    Regex.IsMatch(nameFound, @"\bBundle\b", RegexOptions.IgnoreCase))
                 {
                     continue;
                 }

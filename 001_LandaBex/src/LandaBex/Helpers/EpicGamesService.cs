@@ -345,7 +345,7 @@ namespace LandaBex.Helpers
                 }
 
                 // 🔍 2) Fallback: heurística como la que ya tenías
-                var exes = Directory.GetFiles(carpeta, "*.exe", SearchOption.AllDirectories)
+                var exes = Directory.EnumerateFiles(carpeta, "*.exe", new EnumerationOptions { RecurseSubdirectories = true, IgnoreInaccessible = true, AttributesToSkip = 0 })
                     .Where(p => !EsExeDescartable(p, g.DisplayName))
                     .ToList();
 
