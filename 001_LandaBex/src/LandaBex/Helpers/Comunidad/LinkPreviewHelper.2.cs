@@ -44,7 +44,13 @@ namespace LandaBex.Helpers.Comunidad
             if (string.Equals(post.LinkUrl, url, StringComparison.OrdinalIgnoreCase))
                 return;
 
-            var host = new Uri(url).Host.ToLowerInvariant();
+            if (!Uri.TryCreate(url, UriKind.Absolute, out var uri))
+            {
+                LimpiarLink(post);
+                return;
+            }
+
+            var host = uri.Host.ToLowerInvariant();
 
             // Instagram → chapucero
             if (host.Contains("instagram.com"))
@@ -97,6 +103,7 @@ namespace LandaBex.Helpers.Comunidad
             }
             catch
             {
+                LimpiarLink(post);
             }
         }
 
