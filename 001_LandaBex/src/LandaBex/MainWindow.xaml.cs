@@ -108,20 +108,19 @@ namespace LandaBex
 
         private void MainWindow_Closed(object sender, WindowEventArgs args)
         {
-            LiberarRecursosDeCierre();
+            _ = LiberarRecursosDeCierre();
         }
 
         private void CerrarAplicacionDeVerdad()
         {
             _forzarCierre = true;
             EjecutarTareasDeCierre();
-            Close();
         }
-        private void EjecutarTareasDeCierre()
+        private async void EjecutarTareasDeCierre()
         {
             try
             {
-                LiberarRecursosDeCierre();
+                await LiberarRecursosDeCierre();
                 Close();
             }
             catch (Exception ex)
@@ -129,17 +128,17 @@ namespace LandaBex
                 Console.WriteLine("❌ Error al cerrar recursos: " + ex.Message);
             }
         }
-        private void LiberarRecursosDeCierre()
+        private Task LiberarRecursosDeCierre()
         {
             if (_recursosCierreLiberados)
-                return;
+                return Task.CompletedTask;
 
             _recursosCierreLiberados = true;
             CerrarVentanasCalmezo();
             _comunidadNovedadesService?.Stop();
             _gameOptimizationService?.Stop();
             _gpuFanCurveService?.Stop();
-            TorrentService.PararTodoAsync();
+            return TorrentService.PararTodoAsync();
         }
         private void CerrarVentanasCalmezo()
         {

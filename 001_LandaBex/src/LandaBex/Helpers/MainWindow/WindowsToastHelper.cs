@@ -56,7 +56,7 @@ namespace LandaBex.Helpers.MainWindow
 
                     if (!string.IsNullOrWhiteSpace(finalPath) && System.IO.File.Exists(finalPath))
                     {
-                        builder.AddAppLogoOverride(new Uri(finalPath), ToastGenericAppLogoCrop.Circle);
+                        builder.AddAppLogoOverride(new Uri(System.IO.Path.GetFullPath(finalPath)), ToastGenericAppLogoCrop.Circle);
                     }
                 }
 
