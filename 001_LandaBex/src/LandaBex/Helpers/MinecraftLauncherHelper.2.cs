@@ -196,8 +196,9 @@ namespace LandaBex.Helpers
                     Console.WriteLine("⚠️ No se pudo eliminar carpeta raíz: " + ex.Message);
                 }
 
-                Console.WriteLine("✅ Carpeta eliminada completamente.");            
-                return true;
+                bool eliminada = !Directory.Exists(rutaObjetivo);
+                Console.WriteLine(eliminada ? "✅ Carpeta eliminada completamente." : "⚠️ La carpeta no se eliminó por completo.");
+                return eliminada;
             }
             catch (Exception ex)
             {

@@ -688,7 +688,8 @@ namespace LandaBex.Helpers
                 string rutaBase = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".minecraft");
                 Directory.CreateDirectory(rutaBase);
 
-                await VerificarYPrepararJavaAsync();
+                if (!await VerificarYPrepararJavaAsync())
+                    return;
 
                 if (!VerificarVersionInstalada(_versionMinecraft))
                 {
@@ -810,6 +811,7 @@ namespace LandaBex.Helpers
                 {
                     await _dispatcher.EnqueueAsync(() => _labelInfo.Text = $"❌ Error instalando NeoForge: {ex.Message}");
                     Console.WriteLine(ex);
+                    throw;
                 }
                 finally
                 {
