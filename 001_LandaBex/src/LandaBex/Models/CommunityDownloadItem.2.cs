@@ -111,7 +111,7 @@ namespace LandaBex.Models
         public bool TieneVariantes
         {
             get => _tieneVariantes;
-            set { _tieneVariantes = value; Notify(); Notify(nameof(BotonTexto)); }
+            set { _tieneVariantes = value; Notify(); Notify(nameof(BotonTexto)); Notify(nameof(BotonColor)); }
         }
 
     }
