@@ -196,7 +196,7 @@ public sealed partial class MainWindow : WindowEx
 
         _comunidadNovedadesService.OnNovedadesDetectadas += async (ComunidadNovedadesDto novedades) =>
         {
-            var icono = Path.GetFullPath("Assets/Icons/InutilInside.ico");
+            var icono = Path.Combine(AppContext.BaseDirectory, "Assets/Icons/InutilInside.ico");
 
             if (!string.IsNullOrWhiteSpace(novedades.UltimoAutorAvatarUrl) &&
                 !string.IsNullOrWhiteSpace(novedades.UltimoAutorGamertag))

@@ -237,7 +237,7 @@ namespace LandaBex.Views.Panels
             settings.DockApplyColorTo = dockColorTarget;
             var ppColor = ColorHelper.ToHex(ColorPicker_DockColor.Color);
             var dockTargetTag = (CB_ColorTarget.SelectedItem as ComboBoxItem)?.Tag?.ToString();
-            if (dockTargetTag != "fondo") settings.DockIconBackgroundHex = ppColor;
+            if (!string.Equals(dockColorTarget, "fondo", StringComparison.OrdinalIgnoreCase)) settings.DockIconBackgroundHex = ppColor;
             else settings.DockBackgroundHex = ppColor;
 
             // Perfil de Usuario
@@ -269,7 +269,7 @@ namespace LandaBex.Views.Panels
             settings.AutoLoginThisDevice = TS_AutoLoginThisDevice.IsOn;
 
             SettingsManager.Save(settings);
-            WindowsToastHelper.Enviar("Configuración", "Configuración gardada correctamente.", System.IO.Path.GetFullPath("Assets/Icons/settings.png"));
+            WindowsToastHelper.Enviar("Configuración", "Configuración gardada correctamente.", System.IO.Path.Combine(AppContext.BaseDirectory, "Assets/Icons/settings.png"));
         }
 
         private void SelectComboBoxByTag(ComboBox cb, string tag)

@@ -428,6 +428,7 @@ public sealed partial class ConfigPanel : Page
         using var devices = new MMDeviceEnumerator();
         foreach (var device in devices.EnumerateAudioEndPoints(DataFlow.Render, DeviceState.Active))
         {
+            using var deviceHandle = device;
             outputDevices.Add(new VoipDeviceItem
             {
                 Id = device.ID,

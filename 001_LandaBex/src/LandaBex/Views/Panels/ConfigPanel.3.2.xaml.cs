@@ -152,7 +152,7 @@ public sealed partial class ConfigPanel
 
         await Task.Delay(100); // deja que se pinte la UI
 
-        _detectedPCGames.Clear();
+        _detectedPCGames = new List<PCGameDetected>();
 
         var resultado = await GameScannerHelper.EscanearRutaAsync(ruta);
 
@@ -295,18 +295,25 @@ public sealed partial class ConfigPanel
         // Obtenemos la ruta REAL del .torrent para leer las trackers
         string torrentPath = file.Path;
 
-        if (!string.IsNullOrWhiteSpace(torrentPath))
+        try
         {
-            await AbrirAddTorrentDialogConRutaAsync(torrentPath);
-        }
-        else
-        {
-            // Caso raro: crear un archivo vacío en cache para MonoTorrent
-            string cacheTemp = TorrentPaths.GetTemp();
-            string tempTorrent = System.IO.Path.Combine(cacheTemp, "imported.torrent");
-            System.IO.File.WriteAllText(tempTorrent, "");
+            if (!string.IsNullOrWhiteSpace(torrentPath))
+            {
+                await AbrirAddTorrentDialogConRutaAsync(torrentPath);
+            }
+            else
+            {
+                // Caso raro: crear un archivo vacío en cache para MonoTorrent
+                string cacheTemp = TorrentPaths.GetTemp();
+                string tempTorrent = System.IO.Path.Combine(cacheTemp, "imported.torrent");
+                System.IO.File.WriteAllText(tempTorrent, "");
 
-            await AbrirAddTorrentDialogConRutaAsync(tempTorrent);
+                await AbrirAddTorrentDialogConRutaAsync(tempTorrent);
+            }
+        }
+        catch (Exception ex)
+        {
+            await MostrarError("❌ Error al añadir el torrent: " + ex.Message);
         }
     }
 
@@ -985,14 +992,14 @@ public sealed partial class ConfigPanel
     private void BTN_ClearCacheJuegos_Click(object sender, RoutedEventArgs e)
     {
         CacheHelper.ClearCacheJuegos();
-        WindowsToastHelper.Enviar("Inutil Launcher", "✅ Caché de juegos eliminada", Path.GetFullPath("Assets/Icons/InutilInside.ico"));
+        WindowsToastHelper.Enviar("Inutil Launcher", "✅ Caché de juegos eliminada", Path.Combine(AppContext.BaseDirectory, "Assets/Icons/InutilInside.ico"));
 
     }
 
     private void BTN_ClearCacheTorrents_Click(object sender, RoutedEventArgs e)
     {
         CacheHelper.ClearCacheInfoTorrents();
-        WindowsToastHelper.Enviar("Inutil Launcher", "✅ Caché de torrents eliminada", Path.GetFullPath("Assets/Icons/InutilInside.ico"));
+        WindowsToastHelper.Enviar("Inutil Launcher", "✅ Caché de torrents eliminada", Path.Combine(AppContext.BaseDirectory, "Assets/Icons/InutilInside.ico"));
     }
 
 

@@ -49,7 +49,7 @@ public sealed partial class ConfigPanel : Page
         WindowsToastHelper.Enviar(
             "Inutil Launcher",
             "✅ Caché de iconos eliminada",
-            Path.GetFullPath("Assets/Icons/InutilInside.ico"));
+            Path.Combine(AppContext.BaseDirectory, "Assets/Icons/InutilInside.ico"));
     }
 
     private void CargarDispositivosVoip()
@@ -304,7 +304,7 @@ public sealed partial class ConfigPanel : Page
             WindowsToastHelper.Enviar(
                 "VoIP actualizado",
                 "✔ VoIP actualizado correctamente",
-                Path.GetFullPath("Assets/Icons/settings.png")
+                Path.Combine(AppContext.BaseDirectory, "Assets/Icons/settings.png")
             );
         }
         catch (Exception ex)
@@ -312,7 +312,7 @@ public sealed partial class ConfigPanel : Page
             WindowsToastHelper.Enviar(
                 "Error actualización VoIP",
                 $"❌ {ex.Message}",
-                Path.GetFullPath("Assets/Icons/settings.png")
+                Path.Combine(AppContext.BaseDirectory, "Assets/Icons/settings.png")
             );
         }
     }

@@ -522,6 +522,8 @@ namespace LandaBex.Views.Panels
             if (!_dockPanelIsLoaded)
                 return;
 
+            SL_DockFondoHeight.IsEnabled = CB_DockAutoSizeFondo.IsChecked != true;
+
             // Copies the controls into the settings before the dock refresh is requested. When
             // MainWindow.Instance is null, the settings are still read but no dock redraw happens.
             ReadSettingsFromUI();

@@ -27,10 +27,12 @@ namespace LandaBex.Views.Panels
             if (_settings != null)
             {
                 chkAutoSize.IsChecked = _settings.DockFondoAutoSize;
+                sliderAltura.IsEnabled = !_settings.DockFondoAutoSize;
                 sliderAltura.Value = _settings.DockFondoHeight;
             }
             chkAutoSize.RegisterPropertyChangedCallback(ToggleButton.IsCheckedProperty, (s, p) =>
             {
+                sliderAltura.IsEnabled = chkAutoSize.IsChecked != true;
                 if (_settings != null)
                     _settings.DockFondoAutoSize = chkAutoSize.IsChecked == true;
             });

@@ -68,7 +68,7 @@ public sealed partial class ConfigPanel
 
             await Task.Delay(100);
 
-            _detectedPCGames.Clear();
+            _detectedPCGames = new List<PCGameDetected>();
 
             GameScannerResult resultado = await GameScannerHelper.EscanearRutaAsync(rutaEscanear);
 

@@ -167,7 +167,6 @@ namespace LandaBex.Views.Panels
             settings.DockIconPadding = (int)SL_DockPadding.Value;
             settings.DockAutoHide = TS_DockAutoHide.IsOn;
             settings.DockAutoHideSegundos = (int)SL_DockAutoHideSegundos.Value;
-            settings.DockBackgroundHex = LandaBex.Helpers.ColorHelper.ToHex(ColorPicker_DockColor.Color);
             settings.DockBackgroundTransparent = CB_DockBackgroundTransparent.IsChecked ?? false;
             settings.DockFondoAutoSize = CB_DockAutoSizeFondo.IsChecked ?? false;
             settings.DockFondoHeight = (int)SL_DockFondoHeight.Value;

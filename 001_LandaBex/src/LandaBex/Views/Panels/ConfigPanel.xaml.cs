@@ -286,7 +286,7 @@ namespace LandaBex.Views.Panels
             // time; with no item selected tagColor is null and the dock background color is used.
             var tagColor = (CB_ColorTarget.SelectedItem as ComboBoxItem)?.Tag?.ToString();
 
-            if (tagColor == "Icono")
+            if (tagColor == "iconos")
             {
                 ColorPicker_DockColor.Color = ColorHelper.FromHex(settings.DockIconBackgroundHex);
             }
