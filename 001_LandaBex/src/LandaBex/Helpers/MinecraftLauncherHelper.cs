@@ -1056,7 +1056,7 @@ namespace LandaBex.Helpers
 
                 if (javaProceso != null)
                 {
-                    _ = Task.Run(() => MonitorearPacksMientrasSeJuega(javaProceso)); // 👈 Lanza la vigilancia
+                    _ = Task.Run(() => { using (javaProceso) MonitorearPacksMientrasSeJuega(javaProceso); }); // 👈 Lanza la vigilancia
                 }
                 else
                 {
