@@ -527,19 +527,26 @@ public ObservableCollection<ServidorResumenDto> Servidores { get; } = new();
 
     private async void SubirIconoPopup()
     {
-        var iconos = await CreateServerAPI.ObtenerIconosServidorAsync();
-
-        var popup = new SubirAssetPopup(
-            ServerUploadType.Icon,
-            CreateServerAPI,
-            this.XamlRoot);
-
-        var result = await popup.ShowAsync();
-
-        if (result == ContentDialogResult.Primary && popup.AssetSubido != null)
+        try
         {
-            NuevoServidor.ServidorIcono =
-                popup.AssetSubido.Nombre;
+            var iconos = await CreateServerAPI.ObtenerIconosServidorAsync();
+
+            var popup = new SubirAssetPopup(
+                ServerUploadType.Icon,
+                CreateServerAPI,
+                this.XamlRoot);
+
+            var result = await popup.ShowAsync();
+
+            if (result == ContentDialogResult.Primary && popup.AssetSubido != null)
+            {
+                NuevoServidor.ServidorIcono =
+                    popup.AssetSubido.Nombre;
+            }
+        }
+        catch (Exception ex)
+        {
+            await MostrarErrorAsync(ex.Message);
         }
 
         ValidarPreparacionServidor();
@@ -547,20 +554,27 @@ public ObservableCollection<ServidorResumenDto> Servidores { get; } = new();
 
     private async void SubirImagenPopup()
     {
-        var portadas = await CreateServerAPI.ObtenerImagenesServidorAsync();
-
-        var popup = new SubirAssetPopup(
-            ServerUploadType.LauncherImage,
-            CreateServerAPI,
-            this.XamlRoot);
-
-        var result = await popup.ShowAsync();
-
-        if (result == ContentDialogResult.Primary &&
-            popup.AssetSubido != null)
+        try
         {
-            NuevoServidor.UrlImagenLauncher =
-                popup.AssetSubido.Nombre;
+            var portadas = await CreateServerAPI.ObtenerImagenesServidorAsync();
+
+            var popup = new SubirAssetPopup(
+                ServerUploadType.LauncherImage,
+                CreateServerAPI,
+                this.XamlRoot);
+
+            var result = await popup.ShowAsync();
+
+            if (result == ContentDialogResult.Primary &&
+                popup.AssetSubido != null)
+            {
+                NuevoServidor.UrlImagenLauncher =
+                    popup.AssetSubido.Nombre;
+            }
+        }
+        catch (Exception ex)
+        {
+            await MostrarErrorAsync(ex.Message);
         }
 
         ValidarPreparacionServidor();
@@ -906,8 +920,16 @@ public ObservableCollection<ServidorResumenDto> Servidores { get; } = new();
             description = ""
         };
 
-        await CreateServerAPI
-            .AñadirArchivoConfigAsync(_servidorSeleccionado.id, payload);
+        try
+        {
+            await CreateServerAPI
+                .AñadirArchivoConfigAsync(_servidorSeleccionado.id, payload);
+        }
+        catch (Exception ex)
+        {
+            await MostrarErrorAsync(ex.Message);
+            return;
+        }
 
         _archivoSeleccionado.EsConfigurable = true;
 
@@ -923,9 +945,17 @@ public ObservableCollection<ServidorResumenDto> Servidores { get; } = new();
             return;
 
 
-        await CreateServerAPI.QuitarArchivoConfigAsync(
-            _servidorSeleccionado.id,
-            RutaArchivoSeleccionado);
+        try
+        {
+            await CreateServerAPI.QuitarArchivoConfigAsync(
+                _servidorSeleccionado.id,
+                RutaArchivoSeleccionado);
+        }
+        catch (Exception ex)
+        {
+            await MostrarErrorAsync(ex.Message);
+            return;
+        }
 
         _archivoSeleccionado.EsConfigurable = false;
 
@@ -940,7 +970,14 @@ public ObservableCollection<ServidorResumenDto> Servidores { get; } = new();
         if (string.IsNullOrWhiteSpace(RutaArchivoSeleccionado))
             return;
 
-        await CreateServerAPI.ActualizarRutaLogAsync(_servidorSeleccionado.id,RutaArchivoSeleccionado);
+        try
+        {
+            await CreateServerAPI.ActualizarRutaLogAsync(_servidorSeleccionado.id,RutaArchivoSeleccionado);
+        }
+        catch (Exception ex)
+        {
+            await MostrarErrorAsync(ex.Message);
+        }
 
     }
 }
