@@ -133,7 +133,7 @@ public sealed partial class PCGamePanel : Page
 
         JuegoIndividual juego = PCGameHelper.Secciones
             .SelectMany(s => s.Juegos)
-            .FirstOrDefault(j => j.Nombre.Equals(nombreJuego, StringComparison.OrdinalIgnoreCase));
+            .FirstOrDefault(j => string.Equals(j.Nombre, nombreJuego, StringComparison.OrdinalIgnoreCase));
 
         if (juego == null)
         {
@@ -206,7 +206,7 @@ public sealed partial class PCGamePanel : Page
         {
             var juego = PCGameHelper.Secciones
                 .SelectMany(s => s.Juegos)
-                .FirstOrDefault(j => j.Nombre.Equals(nombreJuego, StringComparison.OrdinalIgnoreCase));
+                .FirstOrDefault(j => string.Equals(j.Nombre, nombreJuego, StringComparison.OrdinalIgnoreCase));
 
             if (juego is null)
             {
@@ -243,7 +243,7 @@ public sealed partial class PCGamePanel : Page
         {
             var juego = PCGameHelper.Secciones
                 .SelectMany(s => s.Juegos)
-                .FirstOrDefault(j => j.Nombre.Equals(nombreJuego, StringComparison.OrdinalIgnoreCase));
+                .FirstOrDefault(j => string.Equals(j.Nombre, nombreJuego, StringComparison.OrdinalIgnoreCase));
 
             if (juego is null)
             {
@@ -335,9 +335,9 @@ public sealed partial class PCGamePanel : Page
 
                 // 🔎 Buscar el juego en su sección original
                 var origenSeccion = PCGameHelper.Secciones
-                    .FirstOrDefault(s => s.Juegos.Any(j => j.Nombre.Equals(data, StringComparison.OrdinalIgnoreCase)));
+                    .FirstOrDefault(s => s.Juegos.Any(j => string.Equals(j.Nombre, data, StringComparison.OrdinalIgnoreCase)));
 
-                var juego = origenSeccion?.Juegos.FirstOrDefault(j => j.Nombre.Equals(data, StringComparison.OrdinalIgnoreCase));
+                var juego = origenSeccion?.Juegos.FirstOrDefault(j => string.Equals(j.Nombre, data, StringComparison.OrdinalIgnoreCase));
                 if (juego != null && origenSeccion != null)
                 {
                     // ❌ Quitarlo de la sección original
