@@ -180,8 +180,9 @@ namespace LandaBex.Views.Panels
                     GpuFanControlCoordinator.SetFullBoostForced(false);
                     // The out argument overwrites the preview computed above, so the message shows
                     // the percent the coordinator actually used.
+                    var curvePoints = _gpuFanCurvePoints.ToList();
                     applied = await Task.Run(() => GpuFanControlCoordinator.TryApplyCurve(
-                        _gpuFanCurvePoints.ToList(),
+                        curvePoints,
                         currentTemperature,
                         percent => _monitor.SetGpuFanManual(percent),
                         out previewPercent));
