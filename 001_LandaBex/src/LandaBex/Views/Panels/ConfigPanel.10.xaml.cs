@@ -87,7 +87,7 @@ public sealed partial class ConfigPanel : WinPage
                 // A URL goes to the download helper and an existing local file goes to the 200x300
                 // resizer. Any other text throws FileNotFoundException.
                 if (EsUrl(dialog.ImagenPath))
-                    tempImg = DescargarImagenTemporal(dialog.ImagenPath);
+                    tempImg = await Task.Run(() => DescargarImagenTemporal(dialog.ImagenPath));
                 else if (File.Exists(dialog.ImagenPath))
                     tempImg = CrearPortada200x300DesdeArchivo(dialog.ImagenPath);
                 else

@@ -60,7 +60,7 @@ namespace LandaBex.Views.Panels
                 {
                     string imagenFinal;
                     if (EsUrl(dialog.ImagenPath)) // ✅ Acceso directo
-                        imagenFinal = DescargarImagenTemporal(dialog.ImagenPath);
+                        imagenFinal = await Task.Run(() => DescargarImagenTemporal(dialog.ImagenPath));
                     else if (File.Exists(dialog.ImagenPath))
                         imagenFinal = CrearPortada200x300DesdeArchivo(dialog.ImagenPath);
                     else

@@ -135,7 +135,7 @@ namespace LandaBex.Views.Panels
         {
             // The combo box is bound to plain strings, which lets CB_Categorias_SelectionChanged
             // match SelectedItem as a string.
-            Categorias = _archivosApi.ObtenerCategoriasLegibles().Result;
+            Categorias = await _archivosApi.ObtenerCategoriasLegibles();
 
             CB_Categorias.ItemsSource = Categorias;
         }
@@ -365,8 +365,8 @@ namespace LandaBex.Views.Panels
             }
             else
             {
-                IMG_Portada.Source = new BitmapImage(new Uri("asset:///Assets/noCover.jpg"));
-                IMG_Fondo.Source = new BitmapImage(new Uri("asset:///Assets/noCover.jpg"));
+                IMG_Portada.Source = new BitmapImage(new Uri("ms-appx:///Assets/noCover.jpg"));
+                IMG_Fondo.Source = new BitmapImage(new Uri("ms-appx:///Assets/noCover.jpg"));
 
             }
 

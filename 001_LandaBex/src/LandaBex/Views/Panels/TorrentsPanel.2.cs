@@ -41,6 +41,7 @@ namespace LandaBex.Views.Panels
             // Shown before any await, so the panel is visible while loading and stays visible even
             // if loading fails.
             MostrarPanelVariantes();
+            LV_Variantes.ItemsSource = null;
 
             try
             {

@@ -79,7 +79,7 @@ public sealed partial class TorrentsPanel : Page, INotifyPropertyChanged
 
             if (dialog.ImagenPath.StartsWith("http", StringComparison.OrdinalIgnoreCase))
             {
-                tempPath = DescargarImagenTemporal(dialog.ImagenPath);
+                tempPath = await Task.Run(() => DescargarImagenTemporal(dialog.ImagenPath));
             }
             else
             {

@@ -42,10 +42,17 @@ public sealed partial class TorrentsPanel : Page, INotifyPropertyChanged
             // place; the item is still added to the list.
             if (bytesItem is { Length: > 0 })
             {
-                using var ms = new MemoryStream(bytesItem);
-                var bmp = new BitmapImage();
-                await bmp.SetSourceAsync(ms.AsRandomAccessStream());
-                item.Imagen = bmp;
+                try
+                {
+                    using var ms = new MemoryStream(bytesItem);
+                    var bmp = new BitmapImage();
+                    await bmp.SetSourceAsync(ms.AsRandomAccessStream());
+                    item.Imagen = bmp;
+                }
+                catch (Exception exImg)
+                {
+                    System.Diagnostics.Debug.WriteLine($"Error imagen variantes: {exImg.Message}");
+                }
             }
 
             lista.Add(item);
@@ -61,10 +68,17 @@ public sealed partial class TorrentsPanel : Page, INotifyPropertyChanged
                     if (bytes == null || bytes.Length == 0)
                         continue;
 
-                    using var ms = new MemoryStream(bytes);
-                    var bmp = new BitmapImage();
-                    await bmp.SetSourceAsync(ms.AsRandomAccessStream());
-                    v.Imagen = bmp;
+                    try
+                    {
+                        using var ms = new MemoryStream(bytes);
+                        var bmp = new BitmapImage();
+                        await bmp.SetSourceAsync(ms.AsRandomAccessStream());
+                        v.Imagen = bmp;
+                    }
+                    catch (Exception exImg)
+                    {
+                        System.Diagnostics.Debug.WriteLine($"Error imagen variantes: {exImg.Message}");
+                    }
                 }
 
                 lista.AddRange(variantes);

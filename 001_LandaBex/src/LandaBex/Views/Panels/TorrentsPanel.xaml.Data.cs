@@ -94,7 +94,7 @@ public sealed partial class TorrentsPanel : Page, INotifyPropertyChanged
             // is stored without a cover.
             if (IsUrl(popup.ImagenPath))
             {
-                tempImagen = DescargarImagenTemporal(popup.ImagenPath);
+                tempImagen = await Task.Run(() => DescargarImagenTemporal(popup.ImagenPath));
             }
             else
             {
