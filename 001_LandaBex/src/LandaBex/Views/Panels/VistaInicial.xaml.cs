@@ -143,7 +143,14 @@ namespace LandaBex.Views.Panels
             _ = GetLastFiles();
             // Sets up the embedded store view in every mode, even when a highlight view will later
             // cover its place.
-            await InicializarWebView(settings);
+            try
+            {
+                await InicializarWebView(settings);
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine($"❌ Error al inicializar WebView: {ex.Message}");
+            }
             await ApplyHomePageModeAsync(settings);
             // LoadDiscordChannels is async void, so the next step does not wait for Discord.
             LoadDiscordChannels();
