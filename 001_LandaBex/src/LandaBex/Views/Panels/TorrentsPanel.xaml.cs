@@ -137,7 +137,7 @@ public sealed partial class TorrentsPanel : Page, INotifyPropertyChanged
         Unloaded += TorrentsPanel_Unloaded;
         LV_Categorias.SelectionChanged += LV_Categorias_SelectionChanged; ;
         AplicarFiltroCategoria("Local Torrents");
-        GetCategorias().GetAwaiter();
+        GetCategorias().ContinueWith(t => System.Diagnostics.Debug.WriteLine(t.Exception), TaskContinuationOptions.OnlyOnFaulted);
         UpdatePageInfoText();
     }
 

@@ -34,7 +34,7 @@ namespace LandaBex.Views.Popups
         private List<CommunityDownloadItem> _todosLosPadres = new List<CommunityDownloadItem>();
         private List<string> ImagenesInternet = new();
         private int ImagenActualIndex = -1;
-        private readonly ArchivosApiClient _archivosApi = new ArchivosApiClient(new System.Net.Http.HttpClient());
+        private static readonly ArchivosApiClient _archivosApi = new ArchivosApiClient(new System.Net.Http.HttpClient());
 
 
         public AddTorrentDialog(string torrentPath, XamlRoot root)
