@@ -393,7 +393,7 @@ public sealed partial class VoipPanel : Page
                 {
                     string transferId = root.GetProperty("transferId").GetString();
 
-                    if (!_fileTransfers.TryGetValue(transferId, out var transfer) || _cancelledFileTransfers.Contains(transferId))
+                    if (!_fileTransfers.TryGetValue(transferId, out var transfer) || !transfer.IsAccepted || _cancelledFileTransfers.Contains(transferId))
                         break;
 
                     string data = root.GetProperty("data").GetString();
@@ -427,7 +427,7 @@ public sealed partial class VoipPanel : Page
                     if (!_incomingFiles.TryGetValue(transferId, out var stream))
                         break; // si no existe, ignoramos
 
-                    if (!_fileTransfers.TryGetValue(transferId, out var model))
+                    if (!_fileTransfers.TryGetValue(transferId, out var model) || !model.IsAccepted)
                         break; // no hay metadata, ignoramos
 
                     string fileName = model.FileName;

@@ -45,7 +45,9 @@ namespace LandaBex.Views.Panels
                 nuevasIds.Add(local);
             }
 
-            _lastParticipantsSnapshot.TryGetValue(_canalSeleccionado?.Key, out var anterioresTry);
+            List<string> anterioresTry = null;
+            if (_canalSeleccionado?.Key != null)
+                _lastParticipantsSnapshot.TryGetValue(_canalSeleccionado.Key, out anterioresTry);
             var anteriores = anterioresTry ?? new List<string>();
 
             if (SequenceEqual(anteriores, nuevasIds))
@@ -82,7 +84,8 @@ namespace LandaBex.Views.Panels
             }
 
             // actualizar snapshot
-            _lastParticipantsSnapshot[_canalSeleccionado?.Key] = nuevasIds;
+            if (_canalSeleccionado?.Key != null)
+                _lastParticipantsSnapshot[_canalSeleccionado.Key] = nuevasIds;
         }
 
         private void ActualizarIconosSinReconstruir(JsonElement participants)
@@ -616,6 +619,10 @@ namespace LandaBex.Views.Panels
                 _currentTextChannelId = newChannelId;
                 _modoPrivado = false;
                 _destinatarioPrivado = null;
+
+                TB_Message.IsEnabled = true;
+                BtnSend.IsEnabled = true;
+                TB_Message.PlaceholderText = "Escribe un mensaje...";
 
                 // Actualizar visibilidad y estado del UI
                 MostrarChat();

@@ -192,10 +192,10 @@ public sealed partial class VoipPanel : Page
             return;
 
         PrivateChatStorageHelper.ClearMessages(identity);
+        _privateChatCache.Remove(identity);
 
         if (_destinatarioPrivado == identity)
         {
-            _privateChatCache.Remove(identity);
             IC_Messages.ItemsSource = null;
         }
     }

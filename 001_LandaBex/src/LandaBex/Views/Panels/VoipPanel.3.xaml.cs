@@ -709,8 +709,9 @@ public sealed partial class VoipPanel : Page
         if (_currentCommunity == null || _currentCommunity.IsLocalDefault)
             return;
 
-        var detail = await _voipCommunitiesApi.ObtenerComunidadAsync(_currentCommunity.Id);
-        if (detail == null)
+        var community = _currentCommunity;
+        var detail = await _voipCommunitiesApi.ObtenerComunidadAsync(community.Id);
+        if (detail == null || !ReferenceEquals(_currentCommunity, community))
             return;
 
         CargarCanalesComunidad(detail);
@@ -961,6 +962,10 @@ public sealed partial class VoipPanel : Page
                 catch (TaskCanceledException)
                 {
                     break;
+                }
+                catch (Exception)
+                {
+                    // A failed check is retried on the next cycle.
                 }
             }
         }, token);

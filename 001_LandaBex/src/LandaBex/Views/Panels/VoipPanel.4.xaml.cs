@@ -113,16 +113,16 @@ namespace LandaBex.Views.Panels
             // Keying by Id makes a message delivered twice overwrite itself instead of showing
             // twice. LastMessageId ends on the last item returned, which relies on results
             // arriving in ascending order.
-            foreach (var m in nuevos)
-            {
-                cache.Messages[m.Id] = m;
-                cache.LastMessageId = m.Id;
-            }
-
-            // After the awaits this code may not be on the UI thread, so the refresh is marshalled
-            // to the dispatcher.
+            // After the awaits this code may not be on the UI thread, so the cache update and the
+            // refresh are marshalled to the dispatcher.
             DispatcherQueue.TryEnqueue(() =>
             {
+                foreach (var m in nuevos)
+                {
+                    cache.Messages[m.Id] = m;
+                    cache.LastMessageId = m.Id;
+                }
+
                 RefreshMessagesUI();
             });
         }
@@ -511,9 +511,6 @@ namespace LandaBex.Views.Panels
             // 🔥 si estás dentro de ese chat, refresca
             if (_destinatarioPrivado == identity)
             {
-                // When the open chat is the one cleared, the whole in-memory private cache is
-                // emptied for all identities, so other chats reload from disk when opened next.
-                _privateChatCache.Clear();
                 IC_Messages.ItemsSource = null;
             }
         }

@@ -368,7 +368,7 @@ public sealed partial class VoipPanel : Page
                 if (!_incomingFiles.TryGetValue(endData, out var ms))
                     break;
 
-                if (!_fileTransfers.TryGetValue(endData, out var fileModel))
+                if (!_fileTransfers.TryGetValue(endData, out var fileModel) || !fileModel.IsAccepted)
                     break;
 
                 var fileName1 = fileModel.FileName;

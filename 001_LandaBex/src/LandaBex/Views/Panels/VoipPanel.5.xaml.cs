@@ -631,16 +631,19 @@ public sealed partial class VoipPanel : Page
 
         try
         {
-            var enumerator = new MMDeviceEnumerator();
+            using var enumerator = new MMDeviceEnumerator();
             // Lists active endpoints of both flows, so a capture or a render id can be
             // resolved.
             var devices = enumerator.EnumerateAudioEndPoints(DataFlow.All, DeviceState.Active);
 
             foreach (MMDevice device in devices)
             {
-                // Ids are compared case-insensitively.
-                if (device.ID.Equals(deviceId, StringComparison.OrdinalIgnoreCase))
-                    return device.FriendlyName;
+                using (device)
+                {
+                    // Ids are compared case-insensitively.
+                    if (device.ID.Equals(deviceId, StringComparison.OrdinalIgnoreCase))
+                        return device.FriendlyName;
+                }
             }
         }
         catch
@@ -858,13 +861,14 @@ public sealed partial class VoipPanel : Page
     {
         try
         {
-            // The flag is flipped before the script runs, and the new value is sent as the
-            // requested state rather than asking the page to toggle.
-            _isScreenSharing = !_isScreenSharing;
+            // The new value is sent as the requested state rather than asking the page to
+            // toggle, and the flag changes only once the script has run.
+            bool nuevoEstado = !_isScreenSharing;
 
             await ExecJsAsync(
-                $"window.lkToggleScreenShare && window.lkToggleScreenShare({_isScreenSharing.ToString().ToLowerInvariant()});"
+                $"window.lkToggleScreenShare && window.lkToggleScreenShare({nuevoEstado.ToString().ToLowerInvariant()});"
             );
+            _isScreenSharing = nuevoEstado;
 
             ActualizarIconosVoip();
         }
@@ -880,11 +884,12 @@ public sealed partial class VoipPanel : Page
     {
         try
         {
-            _isWebcamActive = !_isWebcamActive;
+            bool nuevoEstado = !_isWebcamActive;
 
             await ExecJsAsync(
-                $"window.lkToggleWebcam && window.lkToggleWebcam({_isWebcamActive.ToString().ToLowerInvariant()});"
+                $"window.lkToggleWebcam && window.lkToggleWebcam({nuevoEstado.ToString().ToLowerInvariant()});"
             );
+            _isWebcamActive = nuevoEstado;
 
             ActualizarIconosVoip();
         }

@@ -760,7 +760,14 @@ public sealed partial class VoipPanel : Page
     {
         var inputCode = $"Key:{e.Key}";
         _pressedKeyboardInputs.Remove(inputCode);
-        await EnviarPulsacionTecladoAsync(inputCode, e.Key.ToString(), false);
+        try
+        {
+            await EnviarPulsacionTecladoAsync(inputCode, e.Key.ToString(), false);
+        }
+        catch (Exception ex)
+        {
+            Debug.WriteLine($"❌ Error enviando input arcade: {ex.Message}");
+        }
     }
 
     /// <summary>

@@ -455,11 +455,12 @@ namespace LandaBex.Views.Panels
             {
                 // The flag is flipped before the script runs, and the new value is sent as the
                 // requested state rather than asking the page to toggle.
-                _isScreenSharing = !_isScreenSharing;
+                bool nuevoEstado = !_isScreenSharing;
 
                 await ExecJsAsync(
-                    $"window.lkToggleScreenShare && window.lkToggleScreenShare({_isScreenSharing.ToString().ToLowerInvariant()});"
+                    $"window.lkToggleScreenShare && window.lkToggleScreenShare({nuevoEstado.ToString().ToLowerInvariant()});"
                 );
+                _isScreenSharing = nuevoEstado;
 
                 ActualizarIconosVoip();
             }
@@ -475,11 +476,12 @@ namespace LandaBex.Views.Panels
         {
             try
             {
-                _isWebcamActive = !_isWebcamActive;
+                bool nuevoEstado = !_isWebcamActive;
 
                 await ExecJsAsync(
-                    $"window.lkToggleWebcam && window.lkToggleWebcam({_isWebcamActive.ToString().ToLowerInvariant()});"
+                    $"window.lkToggleWebcam && window.lkToggleWebcam({nuevoEstado.ToString().ToLowerInvariant()});"
                 );
+                _isWebcamActive = nuevoEstado;
 
                 ActualizarIconosVoip();
             }

@@ -91,7 +91,7 @@ public sealed partial class VoipPanel
         // Pedir al WebView que reenvíe el archivo activo
         //=====================================================
         await LiveKitWebView.ExecuteScriptAsync($@"
-        window.p2pSendFileRequest('{currentPasscode}', '{transferId}', {JsonSerializer.Serialize(fileName)}, {size});
+        window.p2pSendFileRequest({JsonSerializer.Serialize(currentPasscode)}, {JsonSerializer.Serialize(transferId)}, {JsonSerializer.Serialize(fileName)}, {size});
     ");
     }
 }

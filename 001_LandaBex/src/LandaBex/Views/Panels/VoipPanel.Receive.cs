@@ -335,7 +335,7 @@ public sealed partial class VoipPanel
                 // abre/crea el chat privado si todavía no existe.
                 //=====================================================
                 await LiveKitWebView.ExecuteScriptAsync($@"
-                window.p2pRequest('{gamertag}', 'isRequest');
+                window.p2pRequest({JsonSerializer.Serialize(gamertag)}, 'isRequest');
             ");
 
                 return;
@@ -885,7 +885,7 @@ public sealed partial class VoipPanel
         if (!conectado.Contains("true"))
         {
             await LiveKitWebView.ExecuteScriptAsync($@"
-window.p2pRequest('{_destinatarioPrivado}');
+window.p2pRequest({JsonSerializer.Serialize(_destinatarioPrivado)});
 ");
         }
 
@@ -893,7 +893,7 @@ window.p2pRequest('{_destinatarioPrivado}');
         // ENVIAR MENSAJE P2P
         //=====================================================
         await LiveKitWebView.ExecuteScriptAsync($@"
-window.p2pSendMessage('{_destinatarioPrivado}', {JsonSerializer.Serialize(text)});
+window.p2pSendMessage({JsonSerializer.Serialize(_destinatarioPrivado)}, {JsonSerializer.Serialize(text)});
 ");
 
         //=====================================================
