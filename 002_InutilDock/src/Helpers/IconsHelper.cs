@@ -70,11 +70,13 @@ namespace InutilDock.Helpers
 			foreach (PictureBox pic in _iconos)
 			{
 				_form.Controls.Remove(pic);
+				pic.Image?.Dispose();
 				pic.Dispose();
 			}
 			_iconos.Clear();
 			_rutaPorIcono.Clear();
 			_accionesPersonalizadas.Clear();
+			_imagenOriginalPorIcono.Clear();
 			_rutasCargadas.Clear();
 			_tooltipsCargados.Clear();
 		}
