@@ -92,13 +92,17 @@ public sealed class SystemMetricsProvider
             // WMI reports both sizes in kilobytes, so dividing by 1024 gives MB; a conversion
             // overflow is caught like any other failure.
             using var searcher = new ManagementObjectSearcher("select TotalVisibleMemorySize,FreePhysicalMemory from Win32_OperatingSystem");
-            foreach (ManagementObject obj in searcher.Get())
+            using var results = searcher.Get();
+            foreach (ManagementObject obj in results)
             {
-                var totalKb = Convert.ToUInt64(obj["TotalVisibleMemorySize"]);
-                var freeKb = Convert.ToUInt64(obj["FreePhysicalMemory"]);
-                var total = Convert.ToInt32(totalKb / 1024UL);
-                var free = Convert.ToInt32(freeKb / 1024UL);
-                return (total, free);
+                using (obj)
+                {
+                    var totalKb = Convert.ToUInt64(obj["TotalVisibleMemorySize"]);
+                    var freeKb = Convert.ToUInt64(obj["FreePhysicalMemory"]);
+                    var total = Convert.ToInt32(totalKb / 1024UL);
+                    var free = Convert.ToInt32(freeKb / 1024UL);
+                    return (total, free);
+                }
             }
         }
         catch
