@@ -86,7 +86,7 @@ public static class WebViewManager
 
         try
         {
-            var proc = Process.GetProcessById(_fullscreenPid);
+            using var proc = Process.GetProcessById(_fullscreenPid);
 
             // Esto CIERRA SOLO el renderer fullscreen
             proc.Kill(entireProcessTree: true);

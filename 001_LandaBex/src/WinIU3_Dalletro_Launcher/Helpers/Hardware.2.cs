@@ -14,7 +14,8 @@ namespace WinIU3_Dalletro_Launcher.Helpers
             {
                 using (var searcher = new ManagementObjectSearcher("select ProcessorId from Win32_Processor"))
                 {
-                    foreach (var obj in searcher.Get())
+                    using (var results = searcher.Get())
+                    foreach (var obj in results)
                     {
                         string id = obj["ProcessorId"]?.ToString();
                         if (!string.IsNullOrWhiteSpace(id))
@@ -40,7 +41,8 @@ namespace WinIU3_Dalletro_Launcher.Helpers
             {
                 using (var searcher = new ManagementObjectSearcher("select PNPDeviceID from Win32_VideoController"))
                 {
-                    foreach (var obj in searcher.Get())
+                    using (var results = searcher.Get())
+                    foreach (var obj in results)
                     {
                         string id = obj["PNPDeviceID"]?.ToString();
                         if (!string.IsNullOrWhiteSpace(id))

@@ -103,7 +103,7 @@ namespace WinIU3_Dalletro_Launcher.Services.Api
         /// <summary>
         /// Memory first, then ObtenerServidoresSimpleAsync with its own cache, then the API.
         /// </summary>
-        public async Task<List<ServidorSimpleDto>> ObtenerServidoresSimpleConCacheAsync(CancellationToken ct = default)
+        public async Task<List<ServidorSimpleDto>?> ObtenerServidoresSimpleConCacheAsync(CancellationToken ct = default)
         {
             // ✅ Primero intenta desde la cache en memoria
             if (!ServidorCache.EstaCaducada && ServidorCache.ServidoresLowInfo != null)
@@ -114,10 +114,12 @@ namespace WinIU3_Dalletro_Launcher.Services.Api
 
             // ❌ Si caducó o no existe, pide a la API
             Console.WriteLine("[API] Solicitando servidores simples desde la API...");
-            // A failure anywhere inside gives null, which becomes an empty list, so this method
-            // never returns null. That list is then passed to ServidorCache.Actualizar along with
-            // the cache's current Activos, or an empty list if there are none.
-            var servidores = await ObtenerServidoresSimpleAsync(ct) ?? new List<ServidorSimpleDto>();
+            // A failure anywhere inside gives null, which is passed on to the caller and leaves
+            // the in-memory cache as it was. A list is passed to ServidorCache.Actualizar along
+            // with the cache's current Activos, or an empty list if there are none.
+            var servidores = await ObtenerServidoresSimpleAsync(ct);
+            if (servidores is null)
+                return null;
 
             // ✅ Actualiza la cache en memoria
             ServidorCache.Actualizar(servidores, ServidorCache.Activos ?? new List<UserGameActiveDto>());

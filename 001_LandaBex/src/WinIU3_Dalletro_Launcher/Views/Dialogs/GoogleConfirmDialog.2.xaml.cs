@@ -72,14 +72,8 @@ namespace WinIU3_Dalletro_Launcher.Views.Dialogs
             }
             catch (Exception ex)
             {
-                ContentDialog dialogError = new ContentDialog
-                {
-                    Title = "Error al cargar imagen",
-                    Content = ex.Message,
-                    CloseButtonText = "Aceptar",
-                    XamlRoot = this.XamlRoot
-                };
-                await dialogError.ShowAsync();
+                TB_Error.Text = "Error al cargar imagen: " + ex.Message;
+                TB_Error.Visibility = Visibility.Visible;
             }
         }
 
