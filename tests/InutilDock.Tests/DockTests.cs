@@ -82,6 +82,16 @@ namespace InutilDock.Tests
         }
 
         [Fact]
+        public void ColorDeFondoNoValido_LaBarraTomaSuAnchoYElColorPorDefecto()
+        {
+            DockManager.Inicializar(new DockConfig { DockEnTodasPantallas = false, BackgroundHex = "#zz" });
+            var barra = Assert.Single(DockManager.BarrasActivas);
+
+            Assert.Equal(24 + 3 * 64 + 2 * 14, barra.Width);
+            Assert.Equal(Color.FromArgb(20, 20, 20).ToArgb(), barra.BackColor.ToArgb());
+        }
+
+        [Fact]
         public void PlataformasYJuegosDesdeJson_ClicMuestraJuegosConVolverYVuelve()
         {
             GuardarPng(Path.Combine(_raiz, "icons", "Plataformas", "steam.png"), Color.Red);

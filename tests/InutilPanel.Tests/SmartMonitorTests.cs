@@ -38,6 +38,23 @@ public class SmartMonitorTests
     }
 
     [Fact]
+    public void Compile_DatosMasAllaDe24Bits_NoEscribeUnOffsetCortado()
+    {
+        var imagen = Path.Combine(Path.GetTempPath(), $"panel_{Guid.NewGuid():N}.png");
+        using (var bitmap = new Bitmap(4, 2))
+        {
+            bitmap.Save(imagen);
+        }
+
+        // 2900 x 2900 x 2 bytes llevan los datos del segundo widget más allá de 0xFFFFFF.
+        var theme = new SmartMonitorThemeDefinition { Width = 2900, Height = 2900 };
+        theme.Widgets.Add(new SmartMonitorImageWidget(0, 0, 2900, 2900, imagen));
+        theme.Widgets.Add(new SmartMonitorImageWidget(0, 0, 4, 2, imagen));
+
+        Assert.Throws<ArgumentOutOfRangeException>(() => SmartMonitorThemeCompiler.Compile(theme));
+    }
+
+    [Fact]
     public async Task PrepareAndSendInutilTheme_LlegaIntactoTrasReenviarBloqueRechazadoYTelemetriaSigueSensores()
     {
         var carpeta = Path.Combine(Path.GetTempPath(), $"panel_{Guid.NewGuid():N}");

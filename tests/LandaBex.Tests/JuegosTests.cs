@@ -76,6 +76,25 @@ namespace LandaBex.Tests
         }
 
         [Fact]
+        public void EstaCorriendo_PorCarpetaDeInstalacionYNombreEntero()
+        {
+            using var actual = System.Diagnostics.Process.GetCurrentProcess();
+            string carpeta = Path.GetDirectoryName(actual.MainModule.FileName);
+
+            // El proceso se reconoce por la ruta completa de su carpeta, no por su nombre corto
+            Assert.True(SteamHelper.EstaCorriendo(new SteamGame
+            {
+                Name = "Juego Sin Proceso Propio", InstallDir = Path.GetFileName(carpeta), InstallFullPath = carpeta
+            }));
+            // Un título que solo contiene el nombre de un proceso no está en marcha
+            Assert.False(SteamHelper.EstaCorriendo(new SteamGame
+            {
+                Name = "The " + actual.ProcessName + " Chronicles", InstallDir = "Chronicles",
+                InstallFullPath = Path.Combine(Raiz, "NoCorre")
+            }));
+        }
+
+        [Fact]
         public void PCGames_SeccionCambiadaSobreviveAGuardarYRecargar()
         {
             var secciones = PCGameHelper.CargarSeccionesJuegos();

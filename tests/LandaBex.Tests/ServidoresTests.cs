@@ -132,6 +132,22 @@ namespace LandaBex.Tests
         }
 
         [Fact]
+        public async Task ListaSimple_UnFalloNoDejaEnMemoriaUnaListaVacia()
+        {
+            var ultima = typeof(LandaBex.Domain.Cache.ServidorCache).GetProperty("UltimaActualizacion")!;
+            ultima.SetValue(null, DateTime.MinValue);
+            var respuestas = 0;
+            var h = new HandlerGrabador(_ => ++respuestas == 1
+                ? HandlerGrabador.Json("", HttpStatusCode.InternalServerError)
+                : HandlerGrabador.Json("[{\"id\":\"s2\",\"nombre\":\"Rust\",\"estaActivo\":true}]"));
+            var api = new ServidoresApiClient(new HttpClient(h));
+
+            Assert.Null(await api.ObtenerServidoresSimpleConCacheAsync());
+            Assert.Equal("Rust", Assert.Single(await api.ObtenerServidoresSimpleConCacheAsync()).Nombre);
+            ultima.SetValue(null, DateTime.MinValue);
+        }
+
+        [Fact]
         public async Task ListaSimple_SeGuardaEnMemoriaYDiscoYUnFalloDaListaVacia()
         {
             var respuestas = 0;

@@ -74,6 +74,9 @@ namespace LandaBex.Tests
             // Un icono distinto con el mismo nombre no pisa al guardado.
             File.WriteAllBytes(icono, new byte[] { 9, 9, 9, 9 });
             Assert.Equal(Path.Combine(CalmezoStorageService.IconsFolder, "logo_1.png"), CalmezoStorageService.CopyIconToStorage(icono));
+            // Ni un sonido con el mismo nombre y tamaño pero otro contenido.
+            File.WriteAllBytes(sonido, new byte[] { 6, 7 });
+            Assert.Equal(Path.Combine(CalmezoStorageService.SoundsFolder, "risa_1.wav"), CalmezoStorageService.CopySoundToStorage(sonido));
 
             var ajustes = LauncherSettings.Load();
             ajustes.CalmezoButtons = new List<CalmezoTopButtonSetting> { boton };
