@@ -199,7 +199,7 @@ namespace LandaBex.Services.Input
 
         private static string BuildDeviceId(RawGameController controller)
         {
-            var index = string.IsNullOrWhiteSpace(controller.DisplayName)
+            var name = string.IsNullOrWhiteSpace(controller.DisplayName)
                 ? "unknown"
                 : controller.DisplayName.Trim();
 
@@ -216,7 +216,7 @@ namespace LandaBex.Services.Input
                     : other.DisplayName.Trim();
                 if (other.HardwareVendorId == controller.HardwareVendorId
                     && other.HardwareProductId == controller.HardwareProductId
-                    && string.Equals(otherName, index, StringComparison.Ordinal))
+                    && string.Equals(otherName, name, StringComparison.Ordinal))
                 {
                     position++;
                 }
@@ -225,7 +225,7 @@ namespace LandaBex.Services.Input
             // Example: vendor 10, product 255 and name " Pad " give "000A:00FF:Pad"; a blank name
             // gives "unknown" in the last field. A second connected controller of the same model
             // gets ":2" appended, a third ":3", and so on.
-            var id = $"{controller.HardwareVendorId:X4}:{controller.HardwareProductId:X4}:{index}";
+            var id = $"{controller.HardwareVendorId:X4}:{controller.HardwareProductId:X4}:{name}";
             return position > 0 ? $"{id}:{position + 1}" : id;
         }
 
