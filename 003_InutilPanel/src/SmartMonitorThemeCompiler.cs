@@ -57,7 +57,7 @@ public static class SmartMonitorThemeCompiler
         // The limit is 62 widgets, the number of 64-byte slots between offset 128 and the header
         // end; ids are index + 1, so they stay within 1 to 62 and CheckedByte never fails for
         // them.
-        if (theme.Widgets.Count > WidgetRecordSize - 2)
+        if (theme.Widgets.Count > (HeaderSize - FirstWidgetRecordOffset) / WidgetRecordSize)
         {
             throw new InvalidOperationException("El formato img.dat reserva 62 registros de widget en la cabecera.");
         }
@@ -112,20 +112,20 @@ public static class SmartMonitorThemeCompiler
 
         // The theme block starts at offset 64, reusing the record size as its start; width and
         // height go little-endian at 0x08 and 0x0A within it.
-        const int theme = WidgetRecordSize;
-        header[theme + 0x00] = 0x81;
-        header[theme + 0x07] = 0x01;
-        WriteUInt16LittleEndian(header, theme + 0x08, (ushort)width);
-        WriteUInt16LittleEndian(header, theme + 0x0A, (ushort)height);
-        header[theme + 0x0C] = 0xF7;
-        header[theme + 0x0D] = 0x9E;
-        header[theme + 0x12] = 0x01;
+        const int themeBlock = WidgetRecordSize;
+        header[themeBlock + 0x00] = 0x81;
+        header[themeBlock + 0x07] = 0x01;
+        WriteUInt16LittleEndian(header, themeBlock + 0x08, (ushort)width);
+        WriteUInt16LittleEndian(header, themeBlock + 0x0A, (ushort)height);
+        header[themeBlock + 0x0C] = 0xF7;
+        header[themeBlock + 0x0D] = 0x9E;
+        header[themeBlock + 0x12] = 0x01;
 
         // These two bytes are set only when the theme has at least one widget.
         if (hasWidgets)
         {
-            header[theme + 0x14] = 0x01;
-            header[theme + 0x15] = 0x2C;
+            header[themeBlock + 0x14] = 0x01;
+            header[themeBlock + 0x15] = 0x2C;
         }
 
         return header;

@@ -34,10 +34,10 @@ public sealed partial class YmodemThemeSender
     private static byte[] BuildHeader(string remoteName, int fileLength)
     {
         var header = new byte[128];
-        var safeName = Encoding.ASCII.GetBytes(remoteName);
-        var safeLength = Encoding.ASCII.GetBytes(fileLength.ToString());
-        safeName.CopyTo(header);
-        safeLength.CopyTo(header, safeName.Length + 1);
+        var nameBytes = Encoding.ASCII.GetBytes(remoteName);
+        var lengthBytes = Encoding.ASCII.GetBytes(fileLength.ToString());
+        nameBytes.CopyTo(header);
+        lengthBytes.CopyTo(header, nameBytes.Length + 1);
         return header;
     }
     private void SendCommand(string command)
@@ -135,10 +135,9 @@ public sealed partial class YmodemThemeSender
         for (var offset = 0; offset < frame.Length; offset += 64)
         {
             var payload = new byte[64];
-            var payloadSpan = payload.AsSpan();
             var chunkLength = Math.Min(64, frame.Length - offset);
-            frame.AsSpan(offset, chunkLength).CopyTo(payloadSpan);
-            SendPayload(payloadSpan);
+            frame.AsSpan(offset, chunkLength).CopyTo(payload);
+            SendPayload(payload);
         }
     }
 
@@ -146,11 +145,11 @@ public sealed partial class YmodemThemeSender
     {
         // Index 0 of the 65-byte report stays zero and the payload starts at index 1; any bytes
         // past 64 are dropped.
-        Span<byte> reportPayload = stackalloc byte[65];
+        Span<byte> report = stackalloc byte[65];
         var copyLength = Math.Min(payload.Length, 64);
-        payload[..copyLength].CopyTo(reportPayload[1..]);
+        payload[..copyLength].CopyTo(report[1..]);
 
-        _client.WriteRawReport(reportPayload);
+        _client.WriteRawReport(report);
     }
 
     private void DrainInput(TimeSpan duration)
