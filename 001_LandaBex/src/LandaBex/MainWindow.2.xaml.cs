@@ -419,9 +419,9 @@ public sealed partial class MainWindow : WindowEx
         this.Width = 1550;
         this.Height = 950;
         this.CenterOnScreen();
-        QuitarOcionesWSindowsBarraTitulo();
+        QuitarOpcionesWindowsBarraTitulo();
     }
-    private void QuitarOcionesWSindowsBarraTitulo()
+    private void QuitarOpcionesWindowsBarraTitulo()
     {
     }
     private void BringToFront()

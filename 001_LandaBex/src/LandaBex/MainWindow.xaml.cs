@@ -463,9 +463,9 @@ namespace LandaBex
             Height = 950;
             this.CenterOnScreen();
 
-            QuitarOcionesWSindowsBarraTitulo();
+            QuitarOpcionesWindowsBarraTitulo();
         }
-        private void QuitarOcionesWSindowsBarraTitulo()
+        private void QuitarOpcionesWindowsBarraTitulo()
         {
         }
 

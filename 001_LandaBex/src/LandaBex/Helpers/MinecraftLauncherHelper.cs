@@ -863,11 +863,11 @@ namespace LandaBex.Helpers
                 {
                     var path = new MinecraftPath();
                     var launcher = new MinecraftLauncher(path);
-                    var ofssesion = MSession.CreateOfflineSession(GetOfflineMinecraftUsername());
+                    var sesionOffline = MSession.CreateOfflineSession(GetOfflineMinecraftUsername());
 
                     var options = new MLaunchOption
                     {
-                        Session = ofssesion,
+                        Session = sesionOffline,
                         JavaPath = _rutaJava,
                         MaximumRamMb = 4096
                     };

@@ -615,8 +615,8 @@ namespace LandaBex.Views.Panels
             // The toast icon path is resolved against the executable's folder, not the process's
             // current working directory.
             CacheHelper.ClearCacheJuegos();
-            string iconostring = Path.Combine(AppContext.BaseDirectory, "Assets", "Icons", "InutilInside.ico");
-            LandaBex.Helpers.MainWindow.WindowsToastHelper.Enviar("Inutil Launcher", "✅ Caché de juegos eliminada", iconostring);
+            string rutaIcono = Path.Combine(AppContext.BaseDirectory, "Assets", "Icons", "InutilInside.ico");
+            LandaBex.Helpers.MainWindow.WindowsToastHelper.Enviar("Inutil Launcher", "✅ Caché de juegos eliminada", rutaIcono);
         }
 
         private void BTN_ClearCacheTorrents_Click(object sender, RoutedEventArgs e)
@@ -624,16 +624,16 @@ namespace LandaBex.Views.Panels
             // This handler follows the same pattern as the game cache button, but for the torrent
             // info cache.
             CacheHelper.ClearCacheInfoTorrents();
-            string iconostring = Path.Combine(AppContext.BaseDirectory, "Assets", "Icons", "InutilInside.ico");
-            LandaBex.Helpers.MainWindow.WindowsToastHelper.Enviar("Inutil Launcher", "✅ Caché de torrents eliminada",iconostring);
+            string rutaIcono = Path.Combine(AppContext.BaseDirectory, "Assets", "Icons", "InutilInside.ico");
+            LandaBex.Helpers.MainWindow.WindowsToastHelper.Enviar("Inutil Launcher", "✅ Caché de torrents eliminada",rutaIcono);
         }
 
         private void BTN_ClearCacheIconos_Click(object sender, RoutedEventArgs e)
         {
             // This handler follows the same pattern for the icon cache.
             CacheHelper.ClearCacheIconos();
-            string iconostring = Path.Combine(AppContext.BaseDirectory, "Assets", "Icons", "InutilInside.ico");
-            LandaBex.Helpers.MainWindow.WindowsToastHelper.Enviar("Inutil Launcher", "✅ Caché de iconos eliminada", iconostring);
+            string rutaIcono = Path.Combine(AppContext.BaseDirectory, "Assets", "Icons", "InutilInside.ico");
+            LandaBex.Helpers.MainWindow.WindowsToastHelper.Enviar("Inutil Launcher", "✅ Caché de iconos eliminada", rutaIcono);
         }
 
         /// <summary>

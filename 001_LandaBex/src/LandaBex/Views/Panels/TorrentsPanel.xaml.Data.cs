@@ -60,19 +60,19 @@ public sealed partial class TorrentsPanel : Page, INotifyPropertyChanged
 
     private async void AgregarTorrent(object sender, RoutedEventArgs e)
     {
-        FileOpenPicker foldpicker = new FileOpenPicker();
-        foldpicker.FileTypeFilter.Add(".torrent");
+        FileOpenPicker picker = new FileOpenPicker();
+        picker.FileTypeFilter.Add(".torrent");
         // In a desktop WinUI app the picker must be tied to the owning window handle before it is
         // shown, or showing it fails.
-        nint value = WindowNative.GetWindowHandle(App.MainAppWindow);
-        InitializeWithWindow.Initialize(foldpicker, value);
-        StorageFile val = await foldpicker.PickSingleFileAsync();
+        nint hwnd = WindowNative.GetWindowHandle(App.MainAppWindow);
+        InitializeWithWindow.Initialize(picker, hwnd);
+        StorageFile archivo = await picker.PickSingleFileAsync();
         // A null file means the user cancelled the picker.
-        if (val == null)
+        if (archivo == null)
         {
             return;
         }
-        string path = val.Path;
+        string path = archivo.Path;
         AddTorrentDialog popup = new AddTorrentDialog(path, XamlRoot);
         ContentDialogResult result = await popup.ShowAsync();
         if (result != ContentDialogResult.Primary)
