@@ -12,7 +12,7 @@ namespace LandaBex.Tests
     public class SettingsTests
     {
         private static string Dir => Path.Combine(TestEnvironment.LocalAppData, "Inutil_Launcher");
-        private static string File_ => Path.Combine(Dir, "launcher_settings.json");
+        private static string SettingsFile => Path.Combine(Dir, "launcher_settings.json");
 
         private static void Borrar()
         {
@@ -29,7 +29,7 @@ namespace LandaBex.Tests
             Assert.Equal(CloseBehavior.Ask, s.CloseBehavior);
 
             LauncherSettings.Save(s);
-            Assert.True(File.Exists(File_));
+            Assert.True(File.Exists(SettingsFile));
             // Defaults of a first start carry the migration id, so the next load keeps them as saved.
             s.HomePageMode = "custom";
             LauncherSettings.Save(s);
@@ -70,7 +70,7 @@ namespace LandaBex.Tests
         {
             Borrar();
             Directory.CreateDirectory(Dir);
-            File.WriteAllText(File_, contenido);
+            File.WriteAllText(SettingsFile, contenido);
             var s = LauncherSettings.Load();
             Assert.NotNull(s);
             Assert.Equal(64, s.DockIconWidth);
@@ -81,14 +81,14 @@ namespace LandaBex.Tests
         {
             Borrar();
             Directory.CreateDirectory(Dir);
-            File.WriteAllText(File_, "{\"HomePageMode\":\"steam\",\"DockIconWidth\":50}");
+            File.WriteAllText(SettingsFile, "{\"HomePageMode\":\"steam\",\"DockIconWidth\":50}");
 
             var s = LauncherSettings.Load();
             Assert.Equal("TorrentV2", s.HomePageMode);
             Assert.Equal(50, s.DockIconWidth);
 
             // The rewritten file carries the id, so a later choice survives the next load.
-            var guardado = JsonDocument.Parse(File.ReadAllText(File_)).RootElement;
+            var guardado = JsonDocument.Parse(File.ReadAllText(SettingsFile)).RootElement;
             Assert.False(string.IsNullOrEmpty(guardado.GetProperty("AppliedHomePageModeMigrationId").GetString()));
         }
 
