@@ -21,8 +21,7 @@ namespace MonoTorrent
         public static BValue Decode(byte[] data)
         {
             int pos = 0;
-            var value = Read(data, ref pos);
-            return value;
+            return Read(data, ref pos);
         }
 
         private static BValue Read(byte[] d, ref int pos)

@@ -17,7 +17,7 @@ using LibreHardwareMonitor.Hardware;
 using MonoTorrent;
 using MonoTorrent.Client;
 using Newtonsoft.Json;
-using NvAPIWrapper.Gpu;
+using NvAPIWrapper.GPU;
 using System.Diagnostics;
 using System.Management;
 using System.Net.NetworkInformation;
