@@ -5,7 +5,7 @@
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Data;
 
-namespace LandaBex.Helpers.Converters.LandaBex.Helpers.Converters;
+namespace LandaBex.Helpers.Converters;
 
 public class BoolToVisibilityConverter : IValueConverter
 {

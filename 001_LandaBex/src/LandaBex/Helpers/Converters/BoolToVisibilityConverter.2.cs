@@ -5,7 +5,7 @@ using System.Runtime.InteropServices.WindowsRuntime;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
 
-namespace LandaBex.Helpers.Converters.LandaBex.Helpers.Converters;
+namespace LandaBex.Helpers.Converters;
 
     public class BoolToVisibilityConverter : IValueConverter
     {
