@@ -1,6 +1,6 @@
 // Stand-ins so the linked app files compile on net10.0: SteamHelper.cs names these WinUI and
 // Windows Forms namespaces without using a type from them, and the community DTOs use the app's
-// ComentarioViewModel, whose file (Models/Comunidad/ChatPanel.xaml.cs) needs WinUI.
+// ComentarioViewModel, whose file (Models/Comunidad/ComentarioViewModel.cs) needs WinUI.
 namespace Microsoft.UI.Dispatching { }
 namespace System.Windows.Forms { }
 // ChatMessageFileItemModel.2.cs names these two the same way.
