@@ -74,14 +74,12 @@ namespace InutilDock
 
                 Image img = _data.CargarIcono(_launcherRoot, @"\Plataformas\" + p.IconPath);
 
-                var plataforma = p;
-
                 _icons.AgregarIcono(
                     img,
                     p.Nombre,
                     null,
                     "",
-                    () => CargarJuegos(plataforma)
+                    () => CargarJuegos(p)
                 );
             }
 

@@ -45,24 +45,17 @@ public static class Config
 
     public static void Save()
     {
-        try
+        System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(_configPath)!);
+        var data = new ConfigData
         {
-            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(_configPath)!);
-            var data = new ConfigData
-            {
-                TorrentDownloadFolder = TorrentDownloadFolder,
-                MaxSimultaneousDownloads = MaxSimultaneousDownloads,
-                DownloadSpeedLimitKB = DownloadSpeedLimitKB,
-                AutoResumeTorrents = AutoResumeTorrents,
-                SaveCategoriesOnExit = SaveCategoriesOnExit
-            };
-            var json = System.Text.Json.JsonSerializer.Serialize(data, new JsonSerializerOptions { WriteIndented = true });
-            System.IO.File.WriteAllText(_configPath, json);
-        }
-        catch
-        {
-            throw;
-        }
+            TorrentDownloadFolder = TorrentDownloadFolder,
+            MaxSimultaneousDownloads = MaxSimultaneousDownloads,
+            DownloadSpeedLimitKB = DownloadSpeedLimitKB,
+            AutoResumeTorrents = AutoResumeTorrents,
+            SaveCategoriesOnExit = SaveCategoriesOnExit
+        };
+        var json = System.Text.Json.JsonSerializer.Serialize(data, new JsonSerializerOptions { WriteIndented = true });
+        System.IO.File.WriteAllText(_configPath, json);
     }
 
     private class ConfigData
