@@ -12,7 +12,6 @@ using LandaBex.Models;
 using LandaBex.Models.Discord;
 using LandaBex.Models.Discord.Audio;
 using LandaBex.Models.Discord.Video.Rtp;
-using LandaBex.Models.Discord.Video.Phase13;
 using LandaBex.Models.AutoUpdater;
 using LandaBex.Models.ChatMessages;
 using LandaBex.Models.Mods;
