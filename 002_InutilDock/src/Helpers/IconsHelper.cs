@@ -204,20 +204,7 @@ namespace InutilDock.Helpers
 				}
 				catch { bgColor = System.Drawing.Color.FromArgb(40, 40, 40); }
 
-				int radius = Math.Max(1, _config.IconCornerRadius);
-				int w = _defaultSize;
-				int h = _defaultSize;
-				using (var path = new System.Drawing.Drawing2D.GraphicsPath())
-				{
-					var d = radius * 2;
-					path.AddArc(0, 0, d, d, 180, 90);
-					path.AddArc(w - d, 0, d, d, 270, 90);
-					path.AddArc(w - d, h - d, d, d, 0, 90);
-					path.AddArc(0, h - d, d, d, 90, 90);
-					path.CloseFigure();
-					using (SolidBrush bg = new SolidBrush(bgColor))
-						g.FillPath(bg, path);
-				}
+				RellenarFondoRedondeado(g, bgColor);
 				int padding = Math.Max(0, _config.IconPadding);
 				var rect = new Rectangle(padding, padding, _defaultSize - padding * 2, _defaultSize - padding * 2);
 				g.DrawImage(imagen, rect);
@@ -275,6 +262,25 @@ namespace InutilDock.Helpers
 		/// Regenera el fondo de todos los iconos usando la imagen original y el config actual.
 		/// Se usa cuando cambia el color de fondo o cambian características de visualización.
 		/// </summary>
+		// Fondo del icono con el radio de esquina configurado, el mismo al añadirlo y al regenerarlo.
+		private void RellenarFondoRedondeado(Graphics g, System.Drawing.Color bgColor)
+		{
+			int radius = Math.Max(1, _config.IconCornerRadius);
+			int w = _defaultSize;
+			int h = _defaultSize;
+			using (var path = new System.Drawing.Drawing2D.GraphicsPath())
+			{
+				var d = radius * 2;
+				path.AddArc(0, 0, d, d, 180, 90);
+				path.AddArc(w - d, 0, d, d, 270, 90);
+				path.AddArc(w - d, h - d, d, d, 0, 90);
+				path.AddArc(0, h - d, d, d, 90, 90);
+				path.CloseFigure();
+				using (SolidBrush bg = new SolidBrush(bgColor))
+					g.FillPath(bg, path);
+			}
+		}
+
 		public void RegenerarFondos()
 		{
 			foreach (var pic in _iconos)
@@ -303,20 +309,7 @@ namespace InutilDock.Helpers
 					}
 					catch { bgColor = System.Drawing.Color.FromArgb(40, 40, 40); }
 
-					int radius = Math.Max(1, _config.IconCornerRadius);
-					int w = _defaultSize;
-					int h = _defaultSize;
-					using (var path = new System.Drawing.Drawing2D.GraphicsPath())
-					{
-						var d = radius * 2;
-						path.AddArc(0, 0, d, d, 180, 90);
-						path.AddArc(w - d, 0, d, d, 270, 90);
-						path.AddArc(w - d, h - d, d, d, 0, 90);
-						path.AddArc(0, h - d, d, d, 90, 90);
-						path.CloseFigure();
-						using (var bgBrush = new SolidBrush(bgColor))
-							g.FillPath(bgBrush, path);
-					}
+					RellenarFondoRedondeado(g, bgColor);
 
 					int padding = Math.Max(0, _config.IconPadding);
 					var rect = new Rectangle(padding, padding, _defaultSize - padding * 2, _defaultSize - padding * 2);
