@@ -257,9 +257,10 @@ public static class PCGamesLibrarySyncService
     }
 
     /// <summary>
-    /// Returns true when the incoming executable's file name equals its game name while the stored
-    /// one's does not, or when the incoming folder size is not larger. For example, stored 2 GB and
-    /// incoming 1 GB gives true; incoming 3 GB with no name match gives false.
+    /// Returns true when the stored candidate stays. It gives false when the incoming executable's
+    /// file name equals its game name while the stored one's does not; otherwise true when the
+    /// incoming folder size is not larger. For example, stored 2 GB and incoming 1 GB gives true;
+    /// incoming 3 GB with no name match gives false.
     /// </summary>
     private static bool IsBetterCandidate(PendingPCGameCandidate current, GameCandidate incoming)
     {
@@ -269,7 +270,7 @@ public static class PCGamesLibrarySyncService
         if (incomingExeName.Equals(incoming.Nombre, StringComparison.OrdinalIgnoreCase) &&
             !currentExeName.Equals(current.Name, StringComparison.OrdinalIgnoreCase))
         {
-            return true;
+            return false;
         }
 
         return incoming.TamanoCarpeta <= current.SizeBytes;
