@@ -72,8 +72,8 @@ namespace LandaBex.Views.Panels
         private void BTN_SaveGpuFanCurve_Click(object sender, RoutedEventArgs e)
         {
             NormalizeGpuFanCurvePoints();
-            SaveGpuFanCurve();
             TB_GpuFanStatus.Text = "Curva de ventilador guardada.";
+            SaveGpuFanCurve();
         }
 
         private void LoadGpuFanCurve()
