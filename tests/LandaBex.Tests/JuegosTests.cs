@@ -62,6 +62,12 @@ namespace LandaBex.Tests
             string directo = Escribir(Path.Combine(carpeta, "Dark Saga III.exe"));
             Assert.Equal(directo, SteamHelper.BuscarExeJuego(juego));
             Assert.Null(SteamHelper.BuscarExeJuego(new SteamGame { Name = "X", InstallFullPath = Path.Combine(Raiz, "NoExiste") }));
+
+            // Una palabra de la lista negra que forma parte del nombre del juego no descarta su exe
+            string crash = Path.Combine(Raiz, "common", "Crash Rally");
+            string exeCrash = Escribir(Path.Combine(crash, "bin", "CrashRally.exe"));
+            Assert.Equal(exeCrash, SteamHelper.BuscarExeJuego(new SteamGame { Name = "Crash Rally", InstallFullPath = crash }));
+            Assert.Equal(exeCrash, EpicGamesService.BuscarExeJuego(new EpicGame { DisplayName = "Crash Rally", InstallLocation = crash }));
         }
 
         [Fact]

@@ -827,7 +827,7 @@ public static class SteamHelper
             "anticheat","eac","easyanticheat","battleye","belauncher"
         };
 
-        if (blacklist.Any(k => fileNameNoExt.Contains(k)))
+        if (blacklist.Any(k => fileNameNoExt.Contains(k) && !gameNameNorm.Contains(k)))
             return true;
 
         // Demasiado corto tras normalizar -> casi seguro basura

@@ -1089,7 +1089,8 @@ namespace Inutil_Launcher.helpers
 
         /// <summary>
         /// The lowercased file name without its extension is rejected if it contains any token as a
-        /// substring, so "GameLauncher" and "setup_x64" are both rejected. It is also rejected if
+        /// substring that the normalized game name lacks, so "GameLauncher" and "setup_x64" are both
+        /// rejected, while "CrashRally" stays for the game "Crash Rally". It is also rejected if
         /// it normalizes to two characters or fewer, such as "ds".
         /// </summary>
         internal static bool LooksLikeBlacklistedExe(string exePath, string gameNameNorm)
@@ -1105,8 +1106,8 @@ namespace Inutil_Launcher.helpers
                 "eac", "easyanticheat", "battleye", "belauncher"
             };
 
-            // si contiene alguno de los tokens, se descarta
-            if (blacklistTokens.Any(k => fn.Contains(k))) return true;
+            // si contiene alguno de los tokens que no estén en el nombre del juego, se descarta
+            if (blacklistTokens.Any(k => fn.Contains(k) && !gameNameNorm.Contains(k))) return true;
 
             var fnNorm = NormalizarNombre(fn);
             if (fnNorm.Length <= 2) return true; // exe demasiado corto -> sospechoso

@@ -374,7 +374,7 @@ namespace LandaBex.Helpers
 
             // descartar utilidades / setups comunes
             string[] patrones = { "launcher", "install", "setup", "unins", "updater", "patch", "tool", "editor", "server", "report", "crash", "anticheat", "eac", "battleye", "cef", "vcredist" };
-            if (patrones.Any(k => nombre.Contains(k))) return true;
+            if (patrones.Any(k => nombre.Contains(k) && !NormalizarNombre(nombreJuego).Contains(k))) return true;
 
             // descartar nombres demasiado cortos o que claramente no refieren al juego
             if (NormalizarNombre(nombre).Length <= 2) return true;
