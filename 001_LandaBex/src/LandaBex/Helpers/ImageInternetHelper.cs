@@ -86,6 +86,12 @@ namespace LandaBex.Helpers
             if (string.IsNullOrWhiteSpace(searchText))
                 return new();
 
+            if (source == ImageSourceType.QwantImages)
+            {
+                var imagenes = await QwantImages(searchText, width, height);
+                return imagenes.Count > 0 ? imagenes : null;
+            }
+
             int? gameId = await SteamGridDBService.SearchGameIdAsync(searchText);
             if (gameId == null)
                 return null;
