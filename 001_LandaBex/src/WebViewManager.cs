@@ -46,11 +46,15 @@ public static class WebViewManager
 
         try
         {
-            // Buscar TODOS los procesos del WebView2
+            // Buscar los renderers del WebView2 de esta vista (no los de otras apps ni los auxiliares)
+            var propios = sender.Environment.GetProcessInfos()
+                .Where(i => i.Kind == CoreWebView2ProcessKind.Renderer)
+                .Select(i => i.ProcessId).ToHashSet();
             var all = Process.GetProcessesByName("msedgewebview2");
 
             // Buscar el proceso más reciente — ESE es el renderer del fullscreen
             var fullscreenProc = all
+                .Where(p => propios.Contains(p.Id))
                 .OrderByDescending(p => SafeStartTime(p))
                 .FirstOrDefault();
 
