@@ -306,7 +306,7 @@ namespace LandaBex.Views.Panels
                 _ = EnviarConfiguracionVoipAsync();
                 MainWindow.Instance?.AplicarSidebarDesdeSettings();
             }
-            catch (Exception) { }
+            catch (Exception ex) { WindowsToastHelper.Enviar("Configuración", "No se pudo guardar la configuración: " + ex.Message, System.IO.Path.Combine(AppContext.BaseDirectory, "Assets/Icons/settings.png")); }
         }
 
         private void TS_SteamLoadOnStartup_Toggled(object sender, RoutedEventArgs e)

@@ -163,8 +163,9 @@ public sealed partial class ConfigPanel : Page
             // ReadSettingsFromUI has run, not from the toggle directly.
             TB_PerformanceAdminStatus.Text = BuildRunAsAdminStatusText(SettingsManager.Settings.PerformanceRunAsAdministrator);
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            LandaBex.Helpers.MainWindow.WindowsToastHelper.Enviar("Configuración", "No se pudo guardar la configuración: " + ex.Message, Path.Combine(AppContext.BaseDirectory, "Assets/Icons/settings.png"));
         }
     }
 
